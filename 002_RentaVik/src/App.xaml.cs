@@ -1,0 +1,118 @@
+using System;
+using System.IO;
+using Xamarin.Forms;
+using RentaVik.Data;
+using Prism;
+using Prism.Ioc;
+using Prism.Unity;
+using Prism.Services;
+using RentaVik.ViewModels;
+using RentaVik.Models;
+using RentaVik.ViewModels.IxvotiaWorkoutVMs;
+using RentaVik.Services.Interfaces;
+using RentaVik.Services;
+using RentaVik.Views;
+using RentaVik.Views.Workouts.Ixvotia;
+using RentaVik.Views.WorkoutReports.Ixvotia;
+using Microsoft.AppCenter;
+using Microsoft.AppCenter.Analytics;
+using Microsoft.AppCenter.Crashes;
+
+
+
+namespace RentaVik
+{
+    /// <summary>
+    /// Main Application class definition.
+    /// </summary>
+    /// <remarks>
+    /// This app uses Prism platform.
+    /// App Center:  This is the new Analytics and Crash reporting from Microsoft that replaces Hockey.
+    ///              Use Start AFTER InitComponents.
+    /// </remarks>
+    public partial class App : PrismApplication
+    {
+        static RentaVikDatabase database;
+        public static RentaVikDatabase Database
+        {
+            get
+            {
+                // Created on first access and reused after that. The check is not locked, so two
+                // threads touching Database at once could each build an instance.
+                if (database == null)
+                {
+                    // Create the Database object.
+                    database = new RentaVikDatabase(Path.Combine(
+                        Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "TSoXDB.db3"));
+                }
+                // Every caller shares this one instance, so all results go to the same file under
+                // local app data.
+                return database;
+            }
+        }
+
+
+        public App(IPlatformInitializer initializer) : base(initializer) { }
+
+        protected override void OnStart()
+        {
+            // App Center starts here, after InitializeComponent has already run in OnInitialized,
+            // so reporting begins once resources are loaded.
+            base.OnStart();
+            // Handle when your app starts
+
+            // Start App Center
+            AppCenter.Start("ios={ios-app-secret};android={android-app-secret};", typeof(Analytics), typeof(Crashes));
+        }
+
+
+        protected override async void OnInitialized()
+        {
+            // Loads App.xaml resources such as the interval colours. Navigating before this would
+            // leave pages unable to resolve those keys.
+            InitializeComponent();
+
+            // Registered page names are combined into one navigation URI, so MainPage opens
+            // wrapped in a NavigationPage and gets a navigation bar.
+            await NavigationService.NavigateAsync("NavigationPage/MainPage");
+        }
+
+
+        /// <summary>
+        ///  Service, ViewModel, Views type dictionary registrations.
+        /// </summary>
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            // Must be registered so the "NavigationPage/" segment of the start URI can be
+            // resolved.
+            containerRegistry.RegisterForNavigation<NavigationPage>();
+
+            // Service registrations
+           
+            containerRegistry.Register<IPageDialogService, CustomDialogService>();
+
+            // View registrations (View -> ViewModel is set by default.)
+            containerRegistry.RegisterForNavigation<MainPage, MainPageViewModel>();
+
+            containerRegistry.RegisterForNavigation<ObnerexWorkoutPage, ObnerexWorkoutViewModel>();
+            containerRegistry.RegisterForNavigation<ObnerexWorkoutReportPage, ObnerexWorkoutReportViewModel>();
+            // Pages registered without a ViewModel get one matched by Prism's naming convention.
+            containerRegistry.RegisterForNavigation<ResultsLogsPage>();
+            containerRegistry.RegisterForNavigation<SettingsMenuPage>();
+            containerRegistry.RegisterForNavigation<AllResultsLogsPage>();
+            containerRegistry.RegisterForNavigation<ReportsMenuPage>();
+            containerRegistry.RegisterForNavigation<AllResultGraphsPage>();
+            containerRegistry.RegisterForNavigation<DeviceReportsPage>();
+            containerRegistry.RegisterForNavigation<MaintenancePage>();
+            containerRegistry.RegisterForNavigation<UpdatesIssuesPage>();
+            containerRegistry.RegisterForNavigation<MyResultGraphsPage>();
+            containerRegistry.RegisterForNavigation<MyResultLogsPage>();
+            containerRegistry.RegisterForNavigation<RpmResultGraphsPage>();
+            containerRegistry.RegisterForNavigation<RentaVikWebPage>();
+            containerRegistry.RegisterForNavigation<AboutRentaVikPage>();
+            containerRegistry.RegisterForNavigation<AdvancedWorkoutsMenuPage>();
+
+            containerRegistry.RegisterForNavigation<QRCodePage, QRCodePageViewModel>();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace RentaVik.BLE.FTMS
+{
+    /// <summary>
+    /// 4.11.          Spin Down Control Point
+    /// Table 4.22: Supported Spin Down Status Field
+    /// </summary>
+    public enum SpinDownStatus
+    {
+        /// <summary>
+        /// Status values start at 0x02 because the table defines no codes below it.
+        /// </summary>
+        Success = 0x02,
+        Error = 0x03,
+        StopPedaling = 0x04,
+    }
+}
