@@ -8,12 +8,8 @@ using Prism.Unity;
 using Prism.Services;
 using RentaVik.ViewModels;
 using RentaVik.Models;
-using RentaVik.ViewModels.IxvotiaWorkoutVMs;
-using RentaVik.Services.Interfaces;
 using RentaVik.Services;
 using RentaVik.Views;
-using RentaVik.Views.Workouts.Ixvotia;
-using RentaVik.Views.WorkoutReports.Ixvotia;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
@@ -88,31 +84,13 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<NavigationPage>();
 
             // Service registrations
-           
+            containerRegistry.Register<IAppService, AppService>();
             containerRegistry.Register<IPageDialogService, CustomDialogService>();
 
             // View registrations (View -> ViewModel is set by default.)
             containerRegistry.RegisterForNavigation<MainPage, MainPageViewModel>();
 
-            containerRegistry.RegisterForNavigation<ObnerexWorkoutPage, ObnerexWorkoutViewModel>();
-            containerRegistry.RegisterForNavigation<ObnerexWorkoutReportPage, ObnerexWorkoutReportViewModel>();
             // Pages registered without a ViewModel get one matched by Prism's naming convention.
-            containerRegistry.RegisterForNavigation<ResultsLogsPage>();
-            containerRegistry.RegisterForNavigation<SettingsMenuPage>();
-            containerRegistry.RegisterForNavigation<AllResultsLogsPage>();
-            containerRegistry.RegisterForNavigation<ReportsMenuPage>();
-            containerRegistry.RegisterForNavigation<AllResultGraphsPage>();
-            containerRegistry.RegisterForNavigation<DeviceReportsPage>();
-            containerRegistry.RegisterForNavigation<MaintenancePage>();
-            containerRegistry.RegisterForNavigation<UpdatesIssuesPage>();
-            containerRegistry.RegisterForNavigation<MyResultGraphsPage>();
-            containerRegistry.RegisterForNavigation<MyResultLogsPage>();
-            containerRegistry.RegisterForNavigation<RpmResultGraphsPage>();
-            containerRegistry.RegisterForNavigation<RentaVikWebPage>();
-            containerRegistry.RegisterForNavigation<AboutRentaVikPage>();
-            containerRegistry.RegisterForNavigation<AdvancedWorkoutsMenuPage>();
-
-            containerRegistry.RegisterForNavigation<QRCodePage, QRCodePageViewModel>();
         }
     }
 }

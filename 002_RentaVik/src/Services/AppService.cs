@@ -23,7 +23,7 @@ namespace RentaVik.Services {
         public HttpClient _client;
         Uri uri;
 
-        string BaseUrl = "https://app.training-backend.example";
+        string BaseUrl = Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://app.training-backend.example";
 
         //===Accounts=== 
         public AppService() {

@@ -33,6 +33,7 @@ using Microsoft.AppCenter.Crashes;
 using System.Collections.ObjectModel;
 using ZXing;
 using Microsoft.AppCenter.Analytics;
+using SettingKey = RentaVik.Consts.PreferencesId;
 
 namespace RentaVik.ViewModels
 {

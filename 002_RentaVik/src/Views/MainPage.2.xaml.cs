@@ -13,6 +13,9 @@ using Xamarin.Forms.Xaml;
 
 namespace RentaVik.Views {
   public partial class MainPage : ContentPage {
+    RadSideDrawer drawer;
+    StackLayout NaviBar;
+    internal ListView list;
 
     private void InitializeComponent() {
       Resources = new ResourceDictionary();
@@ -250,7 +253,7 @@ namespace RentaVik.Views {
       };
       shortcutTapped.SetBinding(EventToCommandBehavior.CommandProperty, "SCItemTappedCommand");
       shortcutList.Behaviors.Add(shortcutTapped);
-      shortcutList.ItemTemplate = new DataTemplate(new ShortcutItemTemplate { root = this }.LoadDataTemplate);
+      shortcutList.ItemTemplate = new ShortcutItemTemplate { root = this }.LoadDataTemplate();
       drawerContent.Children.Add(shortcutList);
 
       var exitButton = new Button {

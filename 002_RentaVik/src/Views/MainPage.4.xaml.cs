@@ -6,15 +6,17 @@ using RentaVik.Models;
 using RentaVik.Resources;
 using RentaVik.ViewModels;
 
-namespace RentaVik.Views
+namespace RentaVik.DataService
 {
-    public partial class MainPage : ContentPage
+    public class MainItemTemplate
     {
+        public Views.MainPage root;
+
         /// <summary>
         /// Builds the ViewCell used for each list entry; returned as object so the caller can hand
         /// it to a DataTemplate factory.
         /// </summary>
-        private object LoadDataTemplate()
+        public object LoadDataTemplate()
         {
 
             var grid = new Grid { StyleId = "listGrid" };
@@ -41,7 +43,7 @@ namespace RentaVik.Views
             // resolves on the page view model, not on the item.
             button.SetBinding(BindableObject.BindingContextProperty, new Binding()
             {
-                Source = list,
+                Source = root.list,
                 Path = "BindingContext",
             });
             // The parameter comes from the grid, whose context is still the tapped item, so the

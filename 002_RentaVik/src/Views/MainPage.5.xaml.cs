@@ -1,24 +1,19 @@
 using Xamarin.Forms;
-using RentaVik.Dbs;
 using RentaVik.Resources;
 using System.Windows.Input;
 using Xamarin.Forms.Xaml;
 using RentaVik.ViewModels;
 using RentaVik.Models;
-using RentaVik.Managers;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.CommunityToolkit.UI.Views.Options;
 using System.Security.Cryptography.X509Certificates;
 
-namespace RentaVik.Views
+namespace RentaVik.DataService
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class MainPage : ContentPage
+    public class ShortcutItemTemplate
     {
-        public MainPage()
-        {
-            InitializeComponent();
-        }
+        public Views.MainPage root;
 
 
         public DataTemplate LoadDataTemplate()

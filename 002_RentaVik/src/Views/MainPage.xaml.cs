@@ -76,7 +76,7 @@ namespace RentaVik.Views
             // DisplayAlert must run on the UI thread.
             Device.BeginInvokeOnMainThread(async () =>
             {
-                if (await Application.Current.MainPage.DisplayAlert(Resources.AppResources.ConfirmWindow, Resources.AppResources.ExitAppInfo, Resources.AppResources.Confirm, Resources.AppResources.Cancel))
+                if (await Application.Current.MainPage.DisplayAlert(RentaVik.Resources.AppResources.ConfirmWindow, RentaVik.Resources.AppResources.ExitAppInfo, RentaVik.Resources.AppResources.Confirm, RentaVik.Resources.AppResources.Cancel))
                 {
                     Process.GetCurrentProcess().Kill();
                 }

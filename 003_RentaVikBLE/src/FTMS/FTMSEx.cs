@@ -156,13 +156,12 @@ namespace RentaVik.BLE.FTMS
             {
                 treadMill.Inclination = BitConverter.ToInt16(data, position);
                 position += 2;
+                treadMill.RampAngleSetting = BitConverter.ToInt16(data, position);
+                position += 2;
             }
 
             if (bitArray[4])
             {
-                // One flag covers three 16-bit fields, 6 bytes in total.
-                treadMill.RampAngleSetting = BitConverter.ToInt16(data, position);
-                position += 2;
                 treadMill.PositiveElevationGain = BitConverter.ToInt16(data, position);
                 position += 2;
                 treadMill.NegativeElevationGain = BitConverter.ToInt16(data, position);
@@ -243,7 +242,8 @@ namespace RentaVik.BLE.FTMS
 
             var crossTrainer = new CrossTrainer();
 
-            byte position = 2;
+            // The flags field is 3 bytes long.
+            byte position = 3;
 
             if (!bitArray[0])
             {
@@ -281,8 +281,6 @@ namespace RentaVik.BLE.FTMS
 
             if (bitArray[5])
             {
-                crossTrainer.RampAngleSetting = BitConverter.ToInt16(data, position);
-                position += 2;
                 crossTrainer.PositiveElevationGain = BitConverter.ToInt16(data, position);
                 position += 2;
                 crossTrainer.NegativeElevationGain = BitConverter.ToInt16(data, position);
@@ -292,6 +290,8 @@ namespace RentaVik.BLE.FTMS
             if (bitArray[6])
             {
                 crossTrainer.Inclination = BitConverter.ToInt16(data, position);
+                position += 2;
+                crossTrainer.RampAngleSetting = BitConverter.ToInt16(data, position);
                 position += 2;
             }
 

@@ -1,0 +1,266 @@
+// Stand-in for the phone that runs the app: sets up the Xamarin.Forms platform, answers dialogs as a person would,
+// prints the screen (the page tree: nothing is drawn) and lets a script or a test tap and type on it.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Prism;
+using Prism.Ioc;
+using RentaVik.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace RentaVik.Host
+{
+    public static class Phone
+    {
+        static string lastScreen = "";
+
+        public static MainLoop Loop { get; private set; }
+
+        /// <summary>Answers for alerts, action sheets and prompts, taken in order; when empty, the person accepts / picks the first choice.</summary>
+        public static ConcurrentQueue<string> Answers { get; } = new ConcurrentQueue<string>();
+
+        /// <summary>Answers for the app's platform permission messages ("1" granted when empty).</summary>
+        public static ConcurrentQueue<string> PlatformAnswers { get; } = new ConcurrentQueue<string>();
+
+        /// <summary>Everything the phone printed (screens, dialogs, platform requests), for tests to read.</summary>
+        public static StringBuilder Log { get; } = new StringBuilder();
+
+        public static void Print(string text)
+        {
+            lock (Log) { Log.AppendLine(text); }
+            Console.WriteLine(text);
+        }
+
+        /// <summary>Sets up the platform once per process: main loop, Forms services, device services, dialog answers.</summary>
+        public static void Start()
+        {
+            if (Loop != null)
+            {
+                return;
+            }
+            Loop = new MainLoop();
+            var platform = Environment.GetEnvironmentVariable("RENTAVIK_PLATFORM");
+            Device.PlatformServices = new FormsPlatform(Loop, string.IsNullOrEmpty(platform) ? Device.Android : platform);
+            Device.Info = new PhoneInfo();
+            Device.SetIdiom(TargetIdiom.Phone);
+            DependencyService.Register<ISystemResourcesProvider, SystemResources>();
+            DeviceServices.Register();
+            SubscribeDialogs();
+            Device.StartTimer(TimeSpan.FromMilliseconds(100), () => { Refresh(); return true; });
+        }
+
+        /// <summary>Creates the app as the phone's launcher does and starts it.</summary>
+        public static App StartApp() => Loop.Invoke(() =>
+        {
+            var app = new App(new Initializer());
+            Application.Current = app;
+            app.SendStart();
+            return app;
+        });
+
+        class Initializer : IPlatformInitializer
+        {
+            public void RegisterTypes(IContainerRegistry containerRegistry)
+            {
+            }
+        }
+
+        static string NextAnswer(ConcurrentQueue<string> queue) => queue.TryDequeue(out var answer) ? answer : null;
+
+        static void SubscribeDialogs()
+        {
+            var owner = new object();
+            MessagingCenter.Subscribe<Page, AlertArguments>(owner, Page.AlertSignalName, (page, args) =>
+            {
+                var answer = args.Accept == null ? null : NextAnswer(Answers);
+                var accept = args.Accept != null && (answer == null || answer == args.Accept || answer == "accept");
+                Print($"[Alert] {args.Title}: {args.Message} [{args.Accept}/{args.Cancel}] -> {(accept ? args.Accept : args.Cancel)}");
+                args.SetResult(accept);
+            });
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(owner, Page.ActionSheetSignalName, (page, args) =>
+            {
+                var buttons = (args.Buttons ?? Enumerable.Empty<string>()).Where(b => b != null).ToList();
+                var answer = NextAnswer(Answers) ?? buttons.FirstOrDefault() ?? args.Cancel;
+                Print($"[ActionSheet] {args.Title}: {string.Join(" | ", buttons)} [{args.Destruction}/{args.Cancel}] -> {answer}");
+                args.SetResult(answer);
+            });
+            MessagingCenter.Subscribe<Page, PromptArguments>(owner, Page.PromptSignalName, (page, args) =>
+            {
+                var answer = NextAnswer(Answers) ?? args.InitialValue ?? "";
+                Print($"[Prompt] {args.Title}: {args.Message} -> {answer}");
+                args.SetResult(answer);
+            });
+            MessagingCenter.Subscribe<MainPageViewModel>(owner, "CheckBLEPermission", sender =>
+            {
+                var answer = int.Parse(NextAnswer(PlatformAnswers) ?? "1");
+                Print($"[Platform] CheckBLEPermission -> {answer}");
+                MessagingCenter.Send<object, int>(owner, "GetBLEPermission", answer);
+            });
+        }
+
+        /// <summary>Marks shown pages as a renderer would, and prints the screen when it changed.</summary>
+        static void Refresh()
+        {
+            foreach (var page in ShownPages())
+            {
+                page.IsPlatformEnabled = true;
+            }
+            var screen = Render();
+            if (screen != lastScreen)
+            {
+                lastScreen = screen;
+                Print(screen);
+            }
+        }
+
+        static IEnumerable<Page> ShownPages()
+        {
+            var page = Application.Current?.MainPage;
+            while (page != null)
+            {
+                yield return page;
+                var modal = page.Navigation.ModalStack.LastOrDefault();
+                if (modal != null && modal != page)
+                {
+                    page = modal;
+                    continue;
+                }
+                page = page is NavigationPage nav ? nav.CurrentPage
+                    : page is TabbedPage tabs ? tabs.CurrentPage
+                    : page is FlyoutPage flyout ? flyout.Detail
+                    : null;
+            }
+        }
+
+        public static Page TopPage => ShownPages().LastOrDefault();
+
+        /// <summary>The visible elements of the top page in screen order, list rows included.</summary>
+        public static IEnumerable<Element> Elements(Element root = null)
+        {
+            root = root ?? TopPage;
+            if (root == null || (root is VisualElement visual && !visual.IsVisible))
+            {
+                yield break;
+            }
+            yield return root;
+            IEnumerable<Element> children = root is ListView list
+                ? Enumerable.Range(0, list.TemplatedItems.Count).Select(i => (Element)list.TemplatedItems[i])
+                : ((IElementController)root).LogicalChildren;
+            foreach (var child in children.ToList())
+            {
+                foreach (var element in Elements(child))
+                {
+                    yield return element;
+                }
+            }
+        }
+
+        static string Clean(string text)
+        {
+            if (string.IsNullOrWhiteSpace(text))
+            {
+                return null;
+            }
+            var plain = new string(text.Where(c => c < '\uE000' || c > '\uF8FF').ToArray()).Trim();
+            return plain.Length > 0 ? plain : "icon " + string.Join(" ", text.Trim().Select(c => ((int)c).ToString("X4")));
+        }
+
+        static string Describe(Element element)
+        {
+            switch (element)
+            {
+                case Button button: return Clean(button.Text) is string b ? $"[{b}]" : null;
+                case Label label: return Clean(label.Text ?? label.FormattedText?.ToString());
+                case Entry entry: return $"<{entry.Placeholder}: {(entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? "***" : entry.Text)}>";
+                case Editor editor: return $"<{editor.Placeholder}: {editor.Text}>";
+                case Picker picker: return $"<{picker.Title}: {picker.SelectedItem}>";
+                case DatePicker date: return $"<date: {date.Date:yyyy-MM-dd}>";
+                case Switch toggle: return $"(switch {(toggle.IsToggled ? "on" : "off")})";
+                case CheckBox check: return $"(check {(check.IsChecked ? "on" : "off")})";
+                case TextCell cell: return Clean(cell.Text);
+                default: return null;
+            }
+        }
+
+        public static string Render()
+        {
+            var page = TopPage;
+            if (page == null)
+            {
+                return "";
+            }
+            var text = new StringBuilder($"=== {page.GetType().Name}{(string.IsNullOrEmpty(page.Title) ? "" : $" \"{page.Title}\"")}");
+            foreach (var line in Elements().Select(Describe).Where(l => l != null))
+            {
+                text.Append("\n  ").Append(line);
+            }
+            return text.ToString();
+        }
+
+        /// <summary>Current screen text, read on the main loop.</summary>
+        public static string Screen => Loop.Invoke(Render);
+
+        /// <summary>Taps the first visible button with this text, else the list row or tappable view that shows it.</summary>
+        public static bool Tap(string text) => Loop.Invoke(() =>
+        {
+            var elements = Elements().ToList();
+            if (elements.OfType<Button>().FirstOrDefault(b => Clean(b.Text) == text || $"[{Clean(b.Text)}]" == text) is Button button)
+            {
+                ((IButtonController)button).SendClicked();
+                return true;
+            }
+            foreach (var label in elements.Where(e => Describe(e) == text))
+            {
+                for (Element e = label; e != null; e = e.Parent)
+                {
+                    if (e is Cell cell && cell.Parent is ListView list)
+                    {
+                        list.NotifyRowTapped(list.TemplatedItems.GetGlobalIndexOfItem(cell.BindingContext), cell);
+                        return true;
+                    }
+                    if (e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
+                    {
+                        tap.SendTapped(view);
+                        return true;
+                    }
+                }
+            }
+            return false;
+        });
+
+        /// <summary>Types into the entry or editor with this placeholder.</summary>
+        public static bool Type(string placeholder, string text) => Loop.Invoke(() =>
+        {
+            var input = Elements().OfType<InputView>().FirstOrDefault(i => (i as Entry)?.Placeholder == placeholder || (i as Editor)?.Placeholder == placeholder);
+            if (input == null)
+            {
+                return false;
+            }
+            input.Text = text;
+            return true;
+        });
+
+        /// <summary>The hardware back button.</summary>
+        public static void Back() => Loop.Invoke(() => TopPage?.SendBackButtonPressed());
+
+        /// <summary>Waits until the condition holds on the main loop, or throws after the timeout.</summary>
+        public static void WaitFor(Func<bool> condition, int seconds = 10, string what = null)
+        {
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            while (!Loop.Invoke(condition))
+            {
+                if (DateTime.UtcNow > until)
+                {
+                    throw new TimeoutException($"Timed out waiting for {what ?? "condition"}. Screen:\n{Screen}");
+                }
+                Thread.Sleep(50);
+            }
+        }
+
+        public static void WaitForText(string text, int seconds = 10) => WaitFor(() => Render().Contains(text), seconds, $"\"{text}\"");
+    }
+}

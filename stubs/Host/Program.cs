@@ -1,0 +1,55 @@
+// The program's start: the phone stand-in with the backend stand-in, running the app until stopped.
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace RentaVik.Host
+{
+    public static class Program
+    {
+        public static async Task Main()
+        {
+            var server = await Server.ServerHost.StartAsync();
+            Environment.SetEnvironmentVariable("RENTAVIK_SERVER", server.Url);
+            Phone.Print($"[Host] backend stand-in at {server.Url}; app data in {Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)}");
+            Phone.Start();
+            Phone.StartApp();
+            var stop = new ManualResetEventSlim();
+            Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
+            new Thread(() => ReadCommands(stop)) { IsBackground = true }.Start();
+            stop.Wait();
+            await server.StopAsync();
+        }
+
+        /// <summary>
+        /// What a person does on the phone, one line each: "tap TEXT", "type PLACEHOLDER=TEXT", "answer TEXT"
+        /// (next dialog answer), "back", "screen", "wait SECONDS", "quit". End of input leaves the app running.
+        /// </summary>
+        static void ReadCommands(ManualResetEventSlim stop)
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                Thread.Sleep(500);
+                var space = line.IndexOf(' ');
+                var verb = space < 0 ? line.Trim() : line.Substring(0, space);
+                var arg = space < 0 ? "" : line.Substring(space + 1).Trim();
+                switch (verb)
+                {
+                    case "tap": Phone.Print($"> tap {arg}: {(Phone.Tap(arg) ? "ok" : "not on screen")}"); break;
+                    case "type":
+                        var parts = arg.Split('=', 2);
+                        Phone.Print($"> type {parts[0]}: {(parts.Length == 2 && Phone.Type(parts[0], parts[1]) ? "ok" : "no such field")}");
+                        break;
+                    case "answer": Phone.Answers.Enqueue(arg); break;
+                    case "back": Phone.Back(); break;
+                    case "screen": Console.WriteLine(Phone.Screen); break;
+                    case "wait": Thread.Sleep(TimeSpan.FromSeconds(double.Parse(arg))); break;
+                    case "quit": stop.Set(); return;
+                    case "": break;
+                    default: Console.WriteLine("commands: tap TEXT | type PLACEHOLDER=TEXT | answer TEXT | back | screen | wait SECONDS | quit"); break;
+                }
+            }
+        }
+    }
+}
