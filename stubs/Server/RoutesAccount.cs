@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -465,7 +466,7 @@ namespace RentaVik.Server
         }
 
         /// <summary>Copies the profile fields present in the body (create or update shape).</summary>
-        static bool Apply(Member p, System.Text.Json.Nodes.JsonNode b)
+        static bool Apply(Member p, JsonNode b)
         {
             try
             {

@@ -141,7 +141,7 @@ namespace RentaVik.Server
                         return Web.Error(400, "invalid_request");
                     }
                     var code = Store.Code(12);
-                    s.StravaCodes[code] = athlete ?? "1";
+                    s.ActivityCodes[code] = athlete ?? "1";
                     return Results.Redirect(Join(redirect_uri, '?', $"state=&code={code}&scope={Uri.EscapeDataString(scope ?? "")}"));
                 }
             });
@@ -149,7 +149,7 @@ namespace RentaVik.Server
             {
                 lock (s)
                 {
-                    if (grant_type != "authorization_code" || code == null || !s.StravaCodes.Remove(code, out var athlete))
+                    if (grant_type != "authorization_code" || code == null || !s.ActivityCodes.Remove(code, out var athlete))
                     {
                         return Results.Json(new { message = "Bad Request" }, statusCode: 400);
                     }
@@ -160,7 +160,7 @@ namespace RentaVik.Server
             {
                 lock (s)
                 {
-                    if (grant_type != "refresh_token" || refresh_token == null || !s.StravaRefresh.Remove(refresh_token, out var athlete))
+                    if (grant_type != "refresh_token" || refresh_token == null || !s.ActivityRefresh.Remove(refresh_token, out var athlete))
                     {
                         return Results.Json(new { message = "Bad Request" }, statusCode: 400);
                     }
@@ -172,7 +172,7 @@ namespace RentaVik.Server
                 lock (s)
                 {
                     var t = Web.Credential(ctx, "Bearer");
-                    if (t == null || !s.StravaAccess.TryGetValue(t, out var e) || e.Exp < DateTimeOffset.UtcNow.ToUnixTimeSeconds())
+                    if (t == null || !s.ActivityAccess.TryGetValue(t, out var e) || e.Exp < DateTimeOffset.UtcNow.ToUnixTimeSeconds())
                     {
                         return Results.Json(new { message = "Authorization Error" }, statusCode: 401);
                     }
@@ -181,12 +181,12 @@ namespace RentaVik.Server
                         return Results.Json(new { message = "Bad Request" }, statusCode: 400);
                     }
                     var key = $"{e.Athlete}|{start_date_local}|{elapsed_time}";
-                    if (s.StravaActivities.TryGetValue(key, out var existing))
+                    if (s.Activities.TryGetValue(key, out var existing))
                     {
                         return Results.Json(new { message = $"duplicate of activity {existing}" }, statusCode: 409);
                     }
-                    long id = s.StravaActivities.Count + 1;
-                    s.StravaActivities[key] = id;
+                    long id = s.Activities.Count + 1;
+                    s.Activities[key] = id;
                     return Results.Json(new { id, name, start_date_local, elapsed_time, distance = distance ?? 0 }, statusCode: 201);
                 }
             });
@@ -196,8 +196,8 @@ namespace RentaVik.Server
         {
             string access = Store.Code(20), refresh = Store.Code(20);
             long expiresAt = DateTimeOffset.UtcNow.AddHours(6).ToUnixTimeSeconds();
-            s.StravaAccess[access] = (athlete, expiresAt);
-            s.StravaRefresh[refresh] = athlete;
+            s.ActivityAccess[access] = (athlete, expiresAt);
+            s.ActivityRefresh[refresh] = athlete;
             return new { token_type = "Bearer", expires_at = expiresAt, expires_in = 21600, refresh_token = refresh, access_token = access };
         }
 

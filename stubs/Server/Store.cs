@@ -14,7 +14,7 @@ using System.Text.RegularExpressions;
 namespace RentaVik.Server
 {
     /// <summary>A login of the backend; Profile is null until the app creates the member profile.</summary>
-    public sealed class Account
+    internal sealed class Account
     {
         public string Id { get; set; }
         public string Email { get; set; }
@@ -49,7 +49,7 @@ namespace RentaVik.Server
     }
 
     /// <summary>The member profile as the app reads it (camelCase names on the wire).</summary>
-    public sealed class Member
+    internal sealed class Member
     {
         public string MemberID { get; set; }
         public string Email { get; set; }
@@ -174,8 +174,6 @@ namespace RentaVik.Server
 
     internal sealed record Identity(string Provider, string Subject, string Email, string Name);
 
-    internal sealed record Mail(string To, string Subject, string Body);
-
     internal sealed record AttendanceEntry(string MemberId, string GroupId, DateTime At, int Status);
 
     public sealed class Store
@@ -184,7 +182,6 @@ namespace RentaVik.Server
         internal readonly Dictionary<string, Group> Groups = new Dictionary<string, Group>();
         internal readonly Dictionary<string, string> SocialLinks = new Dictionary<string, string>();
         internal readonly Dictionary<string, string> VerifyCodes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-        internal readonly List<Mail> Outbox = new List<Mail>();
         internal readonly Dictionary<string, string> QuickLogins = new Dictionary<string, string>();
         internal readonly List<Purchase> Purchases = new List<Purchase>();
         internal readonly Dictionary<string, HashSet<string>> LessonCache = new Dictionary<string, HashSet<string>>();
@@ -196,10 +193,10 @@ namespace RentaVik.Server
         internal readonly Dictionary<string, byte[]> Faces = new Dictionary<string, byte[]>();
         internal readonly Dictionary<string, (Identity Id, string Redirect)> ProviderCodes = new Dictionary<string, (Identity, string)>();
         internal readonly Dictionary<string, Identity> ProviderAccess = new Dictionary<string, Identity>();
-        internal readonly Dictionary<string, string> StravaCodes = new Dictionary<string, string>();
-        internal readonly Dictionary<string, (string Athlete, long Exp)> StravaAccess = new Dictionary<string, (string, long)>();
-        internal readonly Dictionary<string, string> StravaRefresh = new Dictionary<string, string>();
-        internal readonly Dictionary<string, long> StravaActivities = new Dictionary<string, long>();
+        internal readonly Dictionary<string, string> ActivityCodes = new Dictionary<string, string>();
+        internal readonly Dictionary<string, (string Athlete, long Exp)> ActivityAccess = new Dictionary<string, (string, long)>();
+        internal readonly Dictionary<string, string> ActivityRefresh = new Dictionary<string, string>();
+        internal readonly Dictionary<string, long> Activities = new Dictionary<string, long>();
         internal Dictionary<string, List<JsonElement>> Sensors = new Dictionary<string, List<JsonElement>>();
         internal List<Template> Templates = new List<Template>();
         internal List<Firmware> Firmware = new List<Firmware>();
@@ -219,7 +216,7 @@ namespace RentaVik.Server
         {
             lock (this)
             {
-                var member = Find(account) ?? throw new ArgumentException("unknown account " + account);
+                var member = (account != null && Accounts.TryGetValue(account, out var byId) ? byId : Find(account)) ?? throw new ArgumentException("unknown account " + account);
                 purchase.MemberId = member.Id;
                 purchase.OrderId ??= $"OD{nextOrder++:D6}";
                 if (purchase.OrderTime == default)
@@ -240,14 +237,14 @@ namespace RentaVik.Server
             }
         }
 
+        /// <summary>The account whose login is this e-mail or ID number.</summary>
         internal Account Find(string account)
         {
             if (string.IsNullOrEmpty(account))
             {
                 return null;
             }
-            return Accounts.TryGetValue(account, out var a) ? a
-                : Accounts.Values.FirstOrDefault(x => string.Equals(x.Email, account, StringComparison.OrdinalIgnoreCase) || x.IdNumber == account);
+            return Accounts.Values.FirstOrDefault(x => string.Equals(x.Email, account, StringComparison.OrdinalIgnoreCase) || x.IdNumber == account);
         }
 
         internal Account CreateAccount(string email, string password, bool migrated)
@@ -293,9 +290,10 @@ namespace RentaVik.Server
             return Groups.Values.Where(g => g.Members.Contains(memberId));
         }
 
+        /// <summary>No mail system here: the mail is printed.</summary>
         internal void SendMail(string to, string subject, string body)
         {
-            Outbox.Add(new Mail(to, subject, body));
+            Console.WriteLine($"[server mail] to {to}: {subject}: {body}");
         }
 
         internal static bool PasswordOk(string p)
@@ -349,7 +347,10 @@ namespace RentaVik.Server
             foreach (var sa in seed.Accounts)
             {
                 var a = new Account { Id = sa.Id, Email = sa.Email, IdNumber = sa.IdNumber, Roles = sa.Roles ?? "", Migrated = sa.Migrated, EmailConfirmed = true, Profile = sa.Profile };
-                a.SetPassword(sa.Password);
+                if (sa.Password != null)
+                {
+                    a.SetPassword(sa.Password);
+                }
                 s.Accounts[a.Id] = a;
             }
             foreach (var g in seed.Groups)
