@@ -10,6 +10,8 @@ using RentaVik.ViewModels;
 using RentaVik.Models;
 using RentaVik.Services;
 using RentaVik.Views;
+using RentaVik.Dialogs.Views;
+using RentaVik.Dialogs.ViewModels;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
@@ -91,6 +93,13 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<MainPage, MainPageViewModel>();
 
             // Pages registered without a ViewModel get one matched by Prism's naming convention.
+            containerRegistry.RegisterForNavigation<MachinesPage>();
+            containerRegistry.RegisterForNavigation<SpinDownPage>();
+            containerRegistry.RegisterDialog<DeviceListDialog, DeviceListDialogViewModels>();
+            containerRegistry.RegisterDialog<OptionDialog, OptionDialogViewModel>();
+            containerRegistry.RegisterDialog<MachineInfoDialog, MachineInfoDialogViewModel>();
+            containerRegistry.RegisterDialog<IntensityDialog, IntensityDialogViewModel>();
+            containerRegistry.RegisterDialog<DFUDialog, DFUDialogViewModel>();
         }
     }
 }

@@ -13,6 +13,7 @@ namespace RentaVik.Host
             Environment.SetEnvironmentVariable("RENTAVIK_SERVER", server.Url);
             Phone.Print($"[Host] backend stand-in at {server.Url}; app data in {Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)}");
             Phone.Start();
+            Peripherals.Peripherals.AddAll();
             Phone.StartApp();
             var stop = new ManualResetEventSlim();
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
@@ -23,7 +24,8 @@ namespace RentaVik.Host
 
         /// <summary>
         /// What a person does on the phone, one line each: "tap TEXT", "type PLACEHOLDER=TEXT", "answer TEXT"
-        /// (next dialog answer), "back", "screen", "wait SECONDS", "quit". End of input leaves the app running.
+        /// (next dialog answer), "back", "screen", "wait SECONDS", "pedal KMH" (ride the simulated indoor bike), "quit".
+        /// End of input leaves the app running.
         /// </summary>
         static void ReadCommands(ManualResetEventSlim stop)
         {
@@ -45,9 +47,13 @@ namespace RentaVik.Host
                     case "back": Phone.Back(); break;
                     case "screen": Console.WriteLine(Phone.Screen); break;
                     case "wait": Thread.Sleep(TimeSpan.FromSeconds(double.Parse(arg))); break;
+                    case "pedal":
+                        Peripherals.Peripherals.IndoorBike.Pedal(double.Parse(arg));
+                        Phone.Print($"> pedal the indoor bike at {arg} km/h");
+                        break;
                     case "quit": stop.Set(); return;
                     case "": break;
-                    default: Console.WriteLine("commands: tap TEXT | type PLACEHOLDER=TEXT | answer TEXT | back | screen | wait SECONDS | quit"); break;
+                    default: Console.WriteLine("commands: tap TEXT | type PLACEHOLDER=TEXT | answer TEXT | back | screen | wait SECONDS | pedal KMH | quit"); break;
                 }
             }
         }

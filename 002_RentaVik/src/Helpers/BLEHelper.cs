@@ -539,9 +539,9 @@ namespace RentaVik.Helpers
                 return;
             }
 
-            // May replace value through the ref parameter, which is why value is checked for null
+            // May replace value through the out parameter, which is why value is checked for null
             // again afterward.
-            FitnessEx.IsCheckSumString(value, ref value);
+            FitnessEx.IsCheckSumString(value, out value);
             if (value == null || value.Length < 4)
             {
                 return;
@@ -646,7 +646,7 @@ namespace RentaVik.Helpers
                 return;
             }
 
-            FitnessEx.IsCheckSumString(value, ref value);
+            FitnessEx.IsCheckSumString(value, out value);
             if (value == null)
             {
                 return;
@@ -668,7 +668,7 @@ namespace RentaVik.Helpers
                 await charaWrite.WriteAsync(FitnessEx.ConvertToA0(0, (byte)machineModel.MeterID));
                 // Each value is cast to one byte, so height or weight above 255 wraps around.
                 var infos = new byte[] { (byte)member.Gender, (byte)member.Height, (byte)member.Weight };
-                await charaWrite.WriteAsync(FitnessEx.ConvertToA3TreadMill(FitnessSportMode.Quick, member.Birth, infos, 0, (byte)machineModel.MeterID));
+                await charaWrite.WriteAsync(FitnessEx.ConvertToA3TreadMill(FitnessSportMode.Other, member.Birth, infos, 0, (byte)machineModel.MeterID));
 
                 var data = new TreadmillSportSetDataModel()
                 {
@@ -683,7 +683,7 @@ namespace RentaVik.Helpers
             else
             {
                 await charaWrite.WriteAsync(FitnessEx.ConvertToA0(0, (byte)machineModel.MeterID));
-                await charaWrite.WriteAsync(FitnessEx.ConvertToA5(FitnessStartCommand.Ready, 0, (byte)machineModel.MeterID));
+                await charaWrite.WriteAsync(FitnessEx.ConvertToA5(FitnessStartCommand.Reset, 0, (byte)machineModel.MeterID));
                 await charaWrite.WriteAsync(FitnessEx.ConvertToA2(0, (byte)machineModel.MeterID));
             }
         }
@@ -698,7 +698,7 @@ namespace RentaVik.Helpers
 
             await charaWrite.WriteAsync(FitnessEx.ConvertToA0(0, (byte)machineModel.MeterID));
             var infos = new byte[] { (byte)member.Gender, (byte)member.Height, (byte)member.Weight };
-            await charaWrite.WriteAsync(FitnessEx.ConvertToA3TreadMill(FitnessSportMode.Program, member.Birth, infos, 0, (byte)machineModel.MeterID));
+            await charaWrite.WriteAsync(FitnessEx.ConvertToA3TreadMill(FitnessSportMode.TreadmillProgram, member.Birth, infos, 0, (byte)machineModel.MeterID));
 
             await WriteLanteVioA4A6A7A8A9AA(programs, machineModel, current, target);
 
@@ -711,8 +711,8 @@ namespace RentaVik.Helpers
 
             await charaWrite.WriteAsync(FitnessEx.ConvertToA0(0, (byte)machineModel.MeterID));
 
-            await charaWrite.WriteAsync(FitnessEx.ConvertToA3(FitnessSportMode.Proficient, 0, (byte)machineModel.MeterID));
-            await charaWrite.WriteAsync(FitnessEx.ConvertToA5(FitnessStartCommand.Ready, 0, (byte)machineModel.MeterID));
+            await charaWrite.WriteAsync(FitnessEx.ConvertToA3(FitnessSportMode.Watt, 0, (byte)machineModel.MeterID));
+            await charaWrite.WriteAsync(FitnessEx.ConvertToA5(FitnessStartCommand.Reset, 0, (byte)machineModel.MeterID));
             await charaWrite.WriteAsync(FitnessEx.ConvertToA2(0, (byte)machineModel.MeterID));
         }
 
@@ -726,13 +726,13 @@ namespace RentaVik.Helpers
 
             if ((int?)machineModel.MeterID == 210)
             {
-                await charaWrite.WriteAsync(FitnessEx.ConvertToA5(FitnessStartCommand.Exit, 0, (byte)machineModel.MeterID));
+                await charaWrite.WriteAsync(FitnessEx.ConvertToA5(FitnessStartCommand.Stop, 0, (byte)machineModel.MeterID));
                 await charaWrite.WriteAsync(FitnessEx.ConvertToAF(0, (byte)machineModel.MeterID));
             }
             else
             {
                 await charaWrite.WriteAsync(FitnessEx.ConvertToA5(FitnessStartCommand.Pause, 0, (byte)machineModel.MeterID));
-                await charaWrite.WriteAsync(FitnessEx.ConvertToA5(FitnessStartCommand.Exit, 0, (byte)machineModel.MeterID));
+                await charaWrite.WriteAsync(FitnessEx.ConvertToA5(FitnessStartCommand.Stop, 0, (byte)machineModel.MeterID));
             }
         }
 

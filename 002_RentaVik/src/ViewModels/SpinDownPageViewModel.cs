@@ -173,7 +173,7 @@ namespace RentaVik.ViewModels
                         SpinDownAction = AppResources.StopPedaling;
                         SDAColor = Color.Red;
                         SpinDownInfo = AppResources.StopPedalingInfo;
-                        SpinDownPhase = SpinDownStatus.StopDetcet;
+                        SpinDownPhase = SpinDownStatus.StopPedaling;
                         break;
                 }
             }
@@ -217,7 +217,7 @@ namespace RentaVik.ViewModels
                 case SpinDownStatus.Error:
                     Progress = 0;
                     break;
-                case SpinDownStatus.StopDetcet:
+                case SpinDownStatus.StopPedaling:
                     if (Speed >= 37)
                     {
                         Progress = 60;

@@ -6,9 +6,7 @@ namespace RentaVik.BLE.FTMS
     /// </summary>
     public enum SpinDownStatus
     {
-        /// <summary>
-        /// Status values start at 0x02 because the table defines no codes below it.
-        /// </summary>
+        SpinningStart = 0x01,
         Success = 0x02,
         Error = 0x03,
         StopPedaling = 0x04,
