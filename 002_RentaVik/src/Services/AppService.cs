@@ -163,14 +163,14 @@ namespace RentaVik.Services {
             _client = new HttpClient() { Timeout = TimeSpan.FromSeconds(10) };
             // Firmware checks go to the vendor host with no Authorization header, so they work
             // before the user signs in.
-            uri = new Uri("https://api.jaltenex.plus/v2/firmware/check/" + newVerStr);
+            uri = new Uri((Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://api.jaltenex.plus") + "/v2/firmware/check/" + newVerStr);
             HttpResponseMessage response = await _client.GetAsync(uri);
             return response;
         }
 
         public async Task<HttpResponseMessage> GetFirmwareLog(string newVerStr) {
             _client = new HttpClient() { Timeout = TimeSpan.FromSeconds(10) };
-            uri = new Uri("https://api.jaltenex.plus/v2/firmware/changelog/" + newVerStr);
+            uri = new Uri((Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://api.jaltenex.plus") + "/v2/firmware/changelog/" + newVerStr);
             HttpResponseMessage response = await _client.GetAsync(uri);
             return response;
         }

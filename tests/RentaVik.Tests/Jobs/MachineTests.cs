@@ -1,5 +1,6 @@
 using System.Linq;
 using RentaVik.Host;
+using RentaVik.Models.Schedule;
 using Xunit;
 
 namespace RentaVik.Tests.Jobs
@@ -23,6 +24,57 @@ namespace RentaVik.Tests.Jobs
             Assert.Equal((1, 16, 0, 15), ((int)machines["RV Treadmill"].MinSpeed, (int)machines["RV Treadmill"].MaxSpeed, (int)machines["RV Treadmill"].MinIncline, (int)machines["RV Treadmill"].MaxIncline));
             Assert.Equal((1, 32, 300), ((int)machines["T-SoX Bike"].MinLoad, (int)machines["T-SoX Bike"].MaxLoad, (int)machines["T-SoX Bike"].MaxWatt));
             Assert.Equal((64, "Short", 24), ((int)machines["LanteVio Bike"].MeterID, machines["LanteVio Bike"].UUIDType, (int)machines["LanteVio Bike"].MaxLoad));
+        }
+
+        [Fact]
+        public void RemovingAMachineRemovesItAndItsScheduleItems()
+        {
+            using var app = new TestApp();
+            Machines.Open();
+            Machines.Register("RV Treadmill");
+            Machines.Register("T-SoX Bike");
+            foreach (var machine in App.Database.GetMachineModelsAsync())
+            {
+                App.Database.InsertScheduleItemAsync(new ScheduleItem { FittvpID = machine.MachineName, MemberID = "m1", Machine = machine.MachineName, MachineGuid = machine.MachineGuid }).Wait();
+            }
+
+            Machines.Options("RV Treadmill");
+            Assert.True(Phone.Tap("Delete machine"));
+            Phone.WaitFor(() => !Phone.Render().Contains("RV Treadmill"), what: "the card to go");
+
+            Assert.Contains("[Alert] Confirm: Delete this machine?", Phone.Log.ToString());
+            Assert.Contains("T-SoX Bike", Phone.Screen);
+            Assert.Equal(new[] { "T-SoX Bike" }, App.Database.GetMachineModelsAsync().Select(m => m.MachineName));
+            Assert.Equal(new[] { "T-SoX Bike" }, App.Database.GetScheduleItemsAsync("m1").Select(s => s.Machine));
+        }
+    
+        [Fact]
+        public void MachineInfoShowsDeviceInformationSetsTheWheelAndLaunchesTheUpdaterOnAndroid()
+        {
+            using var app = new TestApp();
+            Machines.Open();
+            Machines.Register("T-SoX Bike");
+            Machines.Options("T-SoX Bike");
+            Assert.True(Phone.Tap("Machine details"));
+            Phone.WaitForText("Wheel circumference (mm)");
+
+            var screen = Phone.Screen;
+            foreach (var value in new[] { "Simulated Fitness", "T-SoX", "SN-000002", "1.A", "2097mm", "[SpinDown]" })
+            {
+                Assert.Contains(value, screen);
+            }
+            // The server stand-in knows a newer release of the family 1A than 1A00000210: the firmware row is marked.
+            Phone.WaitForText("Firmware version\n  icon F06A\n  00000210");
+
+            Phone.Answers.Enqueue("2100");
+            Assert.True(Phone.Tap("Wheel circumference (mm)"));
+            Phone.WaitForText("2100mm");
+            Assert.Equal(2100, Xamarin.Essentials.Preferences.Get("WheelCircumference", 0));
+
+            Assert.True(Phone.Tap("Firmware version"));
+            Phone.WaitFor(() => !Phone.Render().Contains("Wheel circumference"), what: "the dialog to close");
+            Assert.Contains("[Platform] launch app com.valvinor.tsoxdfu", Phone.Log.ToString());
+            Assert.Empty(Plugin.BLE.CrossBluetoothLE.Current.Adapter.ConnectedDevices);
         }
     }
 }

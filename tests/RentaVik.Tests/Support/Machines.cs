@@ -5,6 +5,8 @@ using RentaVik.Models;
 using RentaVik.Models.HealthCloudNet;
 using RentaVik.ViewModels;
 using RentaVik.Views;
+using RentaVik.Models.Machine;
+using Xamarin.Forms;
 
 namespace RentaVik.Tests
 {
@@ -27,6 +29,14 @@ namespace RentaVik.Tests
             Phone.WaitForText(name);
             Phone.WaitFor(() => Phone.Tap(name), what: name);
             Phone.WaitFor(() => !Phone.Elements().OfType<DeviceListDialog>().Any() && Phone.Render().Contains(name), 15, $"the card of {name}");
+        }
+
+        /// <summary>The "..." button on a machine's card: its options.</summary>
+        public static void Options(string name)
+        {
+            var more = TestApp.Find<Button>(b => b.CommandParameter is MachineModel m && m.MachineName == name);
+            Phone.Loop.Invoke(() => ((IButtonController)more).SendClicked());
+            Phone.WaitFor(() => Phone.Elements().OfType<OptionDialog>().Any(), what: "the machine options");
         }
     }
 }

@@ -192,12 +192,12 @@ namespace RentaVik.Dialogs.ViewModels
                         // to the local file name after the request.
                         if (string.IsNullOrEmpty(updateType))
                         {
-                            httpHeaderUrl = "https://api.vendor-updates.example/v2/firmware/download/";
+                            httpHeaderUrl = (Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://api.vendor-updates.example") + "/v2/firmware/download/";
                             newVerStr += ".zip";
                         }
                         else
                         {
-                            httpHeaderUrl = "https://app.partner-portal.example/firmware/rentavik/";
+                            httpHeaderUrl = (Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://app.partner-portal.example") + "/firmware/rentavik/";
                             httpClient.DefaultRequestHeaders.Authorization =
                                 new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", Xamarin.Essentials.Preferences.Get("Token", ""));
                         }
