@@ -1,6 +1,10 @@
 using System.Linq;
+using RentaVik.Consts;
 using RentaVik.Host;
+using RentaVik.Host.Peripherals;
+using RentaVik.Views;
 using RentaVik.Models.Schedule;
+using Xamarin.Forms;
 using Xunit;
 
 namespace RentaVik.Tests.Jobs
@@ -75,6 +79,51 @@ namespace RentaVik.Tests.Jobs
             Phone.WaitFor(() => !Phone.Render().Contains("Wheel circumference"), what: "the dialog to close");
             Assert.Contains("[Platform] launch app com.valvinor.tsoxdfu", Phone.Log.ToString());
             Assert.Empty(Plugin.BLE.CrossBluetoothLE.Current.Adapter.ConnectedDevices);
+        }
+    
+        [Fact]
+        public void IntensityZonesAreKeptRisingAndSaved()
+        {
+            using var app = new TestApp();
+            Machines.Open();
+            Machines.Register("T-SoX Bike");
+            Machines.Options("T-SoX Bike");
+            Assert.True(Phone.Tap("Interval intensity"));
+            Phone.WaitFor(() => Phone.Elements().OfType<Slider>().Count() == 4, what: "the sliders");
+
+            Phone.Loop.Invoke(() =>
+            {
+                var load = Phone.Elements().OfType<Slider>().Take(4).ToList();
+                // Warm-up 6, low dragged below it, medium 12, high 20.
+                load[0].Value = 6;
+                load[1].Value = 3;
+                load[2].Value = 12;
+                load[3].Value = 20;
+                ((ISliderController)load[1]).SendDragCompleted();
+            });
+            Assert.True(Phone.Tap("Save"));
+            Phone.WaitFor(() => App.Database.GetMachineModelsAsync()[0].Load == "6,7,12,20", what: "the saved zones");
+        }
+    
+        [Fact]
+        public void SpinDownOfTheIndoorBikeReachesSuccess()
+        {
+            using var app = new TestApp();
+            Machines.Open();
+            Machines.Register("T-SoX Bike");
+            Machines.Select(app.App, DeviceType.Machine, "T-SoX Bike");
+            Machines.Options("T-SoX Bike");
+            Assert.True(Phone.Tap("Machine details"));
+            Phone.WaitFor(() => Phone.Tap("SpinDown"), what: "the spin-down button");
+            Phone.WaitForText("Start pedalling");
+
+            Peripherals.IndoorBike.Pedal(40);
+            Peripherals.Advance(1);
+            Phone.WaitForText("Stop pedalling");
+            Peripherals.IndoorBike.Pedal(0);
+            Peripherals.Advance(12);
+            Phone.WaitForText("Spin-down complete");
+            Assert.IsType<SpinDownPage>(Phone.TopPage);
         }
     }
 }

@@ -1,12 +1,17 @@
 using System.Linq;
 using RentaVik.Dialogs.Views;
 using RentaVik.Host;
+using RentaVik.Host.Peripherals;
 using RentaVik.Models;
 using RentaVik.Models.HealthCloudNet;
 using RentaVik.ViewModels;
 using RentaVik.Views;
 using RentaVik.Models.Machine;
 using Xamarin.Forms;
+using Prism.Ioc;
+using Prism.Services.Dialogs;
+using RentaVik.Consts;
+using Xunit;
 
 namespace RentaVik.Tests
 {
@@ -29,6 +34,17 @@ namespace RentaVik.Tests
             Phone.WaitForText(name);
             Phone.WaitFor(() => Phone.Tap(name), what: name);
             Phone.WaitFor(() => !Phone.Elements().OfType<DeviceListDialog>().Any() && Phone.Render().Contains(name), 15, $"the card of {name}");
+        }
+
+        /// <summary>The device list a workout page opens (DeviceListDialog of this type); the person taps the device and confirms.</summary>
+        public static void Select(App app, DeviceType type, string name)
+        {
+            Phone.Loop.Invoke(() => app.Container.Resolve<IDialogService>().ShowDialog("DeviceListDialog", new DialogParameters { { "deviceType", type } }, null));
+            // The row is tapped on the device's id, which only the list shows.
+            var id = Peripherals.All.First(d => d.Peripheral.Name == name).Peripheral.Id.ToString();
+            Phone.WaitForText(id);
+            Assert.True(Phone.Tap(id));
+            Phone.WaitFor(() => !Phone.Elements().OfType<DeviceListDialog>().Any(), what: "the device list to close");
         }
 
         /// <summary>The "..." button on a machine's card: its options.</summary>
