@@ -27,7 +27,7 @@ namespace RentaVik.Host
 
         public bool IsInvokeRequired => Thread.CurrentThread != loop.Thread;
 
-        public string RuntimePlatform { get; }
+        public string RuntimePlatform { get; set; }
 
         public OSAppTheme RequestedTheme => OSAppTheme.Light;
 

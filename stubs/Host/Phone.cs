@@ -17,6 +17,14 @@ namespace RentaVik.Host
     public static class Phone
     {
         static string lastScreen = "";
+        static FormsPlatform forms;
+
+        /// <summary>The phone's platform (Device.RuntimePlatform): "Android" or "iOS"; a test may take the other phone.</summary>
+        public static string Platform
+        {
+            get => forms.RuntimePlatform;
+            set => forms.RuntimePlatform = value;
+        }
 
         public static MainLoop Loop { get; private set; }
 
@@ -44,7 +52,7 @@ namespace RentaVik.Host
             }
             Loop = new MainLoop();
             var platform = Environment.GetEnvironmentVariable("RENTAVIK_PLATFORM");
-            Device.PlatformServices = new FormsPlatform(Loop, string.IsNullOrEmpty(platform) ? Device.Android : platform);
+            Device.PlatformServices = forms = new FormsPlatform(Loop, string.IsNullOrEmpty(platform) ? Device.Android : platform);
             Device.Info = new PhoneInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();

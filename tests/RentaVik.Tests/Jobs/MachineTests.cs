@@ -125,5 +125,33 @@ namespace RentaVik.Tests.Jobs
             Phone.WaitForText("Spin-down complete");
             Assert.IsType<SpinDownPage>(Phone.TopPage);
         }
+    
+        [Fact]
+        public void FirmwareUpdateOnIPhoneRunsThroughTheDfuDialogToDone()
+        {
+            using var app = new TestApp();
+            Phone.Platform = "iOS";
+            try
+            {
+                Machines.Open();
+                Machines.Register("T-SoX Bike");
+                Machines.Options("T-SoX Bike");
+                Assert.True(Phone.Tap("Machine details"));
+                Phone.WaitForText("Firmware version\n  icon F06A");
+                Assert.True(Phone.Tap("Firmware version"));
+                Phone.WaitForText("1A00000211: steadier resistance control.");
+                Assert.Contains("New firmware available\nVersion：1A00000211", Phone.Screen);
+
+                Assert.True(Phone.Tap("Download and Update"));
+                Phone.WaitForText("Updated.", 20);
+                Assert.Contains("[Done]", Phone.Screen);
+                Assert.Contains("Progress = 100", Phone.Screen);
+                Assert.Equal(8192, Peripherals.IndoorBike.Update.Installed.Length);
+            }
+            finally
+            {
+                Phone.Platform = "Android";
+            }
+        }
     }
 }
