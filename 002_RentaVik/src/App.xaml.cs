@@ -92,7 +92,15 @@ namespace RentaVik
 
             // Pages registered without a ViewModel get one matched by Prism's naming convention.
             containerRegistry.RegisterForNavigation<FieldPage>();
+            containerRegistry.RegisterForNavigation<SignupPage>();
+            containerRegistry.RegisterForNavigation<MemberUpdatePage>();
+            containerRegistry.RegisterForNavigation<QRScanPage>();
             containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.LoginDialog, RentaVik.Dialogs.ViewModels.LoginDialogViewModel>();
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.ImageUploadDialog, RentaVik.Dialogs.ViewModels.ImageUploadDialogViewModel>();
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.ResetPwDialog, RentaVik.Dialogs.ViewModels.ResetPwDialogViewModel>();
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.MigrateDialog, RentaVik.Dialogs.ViewModels.MigrateDialogViewModel>();
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.ReSignupDialog, RentaVik.Dialogs.ViewModels.ReSignupDialogViewModel>();
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.OptionDialog, RentaVik.Dialogs.ViewModels.OptionDialogViewModel>();
         }
     }
 }

@@ -147,6 +147,14 @@ namespace RentaVik.Host
                 yield break;
             }
             yield return root;
+            if (root is Page page)
+            {
+                // The toolbar the navigation bar shows for this page.
+                foreach (var item in page.ToolbarItems.ToList())
+                {
+                    yield return item;
+                }
+            }
             IEnumerable<Element> children = root is ListView list
                 ? Enumerable.Range(0, list.TemplatedItems.Count).Select(i => (Element)list.TemplatedItems[i])
                 : ((IElementController)root).LogicalChildren;
@@ -174,6 +182,7 @@ namespace RentaVik.Host
             switch (element)
             {
                 case Button button: return Clean(button.Text) is string b ? $"[{b}]" : null;
+                case ToolbarItem item: return Clean(item.Text) is string t ? $"[{t}]" : item.IconImageSource is FileImageSource file ? $"[icon {file.File}]" : null;
                 case Label label: return Clean(label.Text ?? label.FormattedText?.ToString());
                 case Entry entry: return $"<{entry.Placeholder}: {(entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? "***" : entry.Text)}>";
                 case Editor editor: return $"<{editor.Placeholder}: {editor.Text}>";
@@ -211,6 +220,11 @@ namespace RentaVik.Host
             if (elements.OfType<Button>().FirstOrDefault(b => Clean(b.Text) == text || $"[{Clean(b.Text)}]" == text) is Button button)
             {
                 ((IButtonController)button).SendClicked();
+                return true;
+            }
+            if (elements.OfType<ToolbarItem>().FirstOrDefault(t => Describe(t) == $"[{text}]" || Describe(t) == text) is ToolbarItem item)
+            {
+                ((IMenuItemController)item).Activate();
                 return true;
             }
             foreach (var label in elements.Where(e => Describe(e) == text))

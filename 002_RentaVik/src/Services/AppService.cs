@@ -464,7 +464,7 @@ namespace RentaVik.Services {
             _client = new HttpClient() { Timeout = TimeSpan.FromSeconds(10) };
             _client.DefaultRequestHeaders.Authorization =
                 new AuthenticationHeaderValue("Renew", Preferences.Get("RenewToken", ""));
-            uri = new Uri("https://api.jaltenex.plus/v2/qr/login/" + qrId);
+            uri = new Uri((Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://api.jaltenex.plus") + "/v2/qr/login/" + qrId);
             HttpResponseMessage response = await _client.GetAsync(uri);
             return response;
         }
@@ -483,7 +483,7 @@ namespace RentaVik.Services {
             _client.DefaultRequestHeaders.Add("Secret", "<JALTENEX_SECRET>");
             // The hl parameter takes the short code from GetLanguage, so the reset mail follows
             // the device culture at the moment of the call.
-            uri = new Uri("https://api.jaltenex.plus/v2/user/reset?hl=" + GetLanguage());
+            uri = new Uri((Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://api.jaltenex.plus") + "/v2/user/reset?hl=" + GetLanguage());
             HttpResponseMessage response = await _client.GetAsync(uri);
             return response;
         }

@@ -1,7 +1,5 @@
 using Acr.UserDialogs;
-using LanteVio.Core.DataBase;
 using LanteVio.Core.Models;
-using LanteVio.Core.Parameters;
 using FFImageLoading.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -423,7 +421,7 @@ namespace RentaVik.ViewModels
                             Authorization = new AuthenticationHeaderValue("Bearer", Preferences.Get("Token", "")),
                         }
                 };
-                var response = await httpClient.PostAsync("https://app.example/api/profile/UploadImage", ManInfofilesDataContent);
+                var response = await httpClient.PostAsync((Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://app.example") + "/api/profile/UploadImage", ManInfofilesDataContent);
                 if (response.IsSuccessStatusCode)
                 {
                     UserDialogs.Instance.Toast(AppResources.SuccessUpdateHeadshot);
@@ -591,7 +589,7 @@ namespace RentaVik.ViewModels
                             Authorization = new AuthenticationHeaderValue("Bearer", Preferences.Get("Token", "")),
                         }
                     };
-                    var httpResponseMessage = await httpClient.PostAsync("https://app.example/api/v4/user/upload/face", multipartContent);
+                    var httpResponseMessage = await httpClient.PostAsync((Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://app.example") + "/api/v4/user/upload/face", multipartContent);
 
                     if (httpResponseMessage.IsSuccessStatusCode)
                         UserDialogs.Instance.Toast(AppResources.SuccessUpload);

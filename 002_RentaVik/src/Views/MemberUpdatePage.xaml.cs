@@ -1,6 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using RentaVik.Resources;
 
 namespace RentaVik.Views
 {
@@ -24,29 +25,25 @@ namespace RentaVik.Views
             // All binding paths in this method are strings resolved against the page's
             // BindingContext. Renaming a view-model property is not caught at compile time, and
             // the control just stops updating.
-            SetBinding(TitleProperty, "Title");
+            this.SetBinding(TitleProperty, "Title");
 
-            var optionsItem = new ToolbarItem();
+            var optionsItem = new ToolbarItem { IconImageSource = "menu" };
             optionsItem.SetBinding(MenuItem.CommandProperty, "ShowMemberOptionListCmd");
             ToolbarItems.Add(optionsItem);
 
-            var updateButton = new Button();
-            // The button can be tapped only when Available and IsMemberUpdate are both true.
-            // Available controls whether it is enabled, and IsMemberUpdate controls whether it is
-            // shown.
+            var updateButton = new Button { Text = AppResources.Save };
+            // The button saves both a new profile (IsMemberUpdate false) and an edited one;
+            // Available controls whether it is enabled.
             updateButton.SetBinding(IsEnabledProperty, "Available");
-            updateButton.SetBinding(IsVisibleProperty, "IsMemberUpdate");
             updateButton.SetBinding(Button.CommandProperty, "UpdateMemberCommand");
 
             var form = new StackLayout();
             // Setting IsEnabled on the layout also disables every child, so the entries below
             // cannot be edited while Available is false.
             form.SetBinding(IsEnabledProperty, "Available");
-            form.SetBinding(IsVisibleProperty, "IsMemberUpdate");
 
-            var entryName = new Entry();
+            var entryName = new Entry { Placeholder = AppResources.Name };
             entryName.SetBinding(Entry.TextProperty, "Member.Name");
-            entryName.SetBinding(IsEnabledProperty, "IsMemberUpdate");
 
             var entryMemberId = new Entry();
             entryMemberId.SetBinding(Entry.TextProperty, "Member.MemberID");
@@ -55,18 +52,23 @@ namespace RentaVik.Views
             var birthPicker = new DatePicker();
             birthPicker.SetBinding(DatePicker.DateProperty, "Member.Birth");
 
-            var genderPicker = new Picker();
+            var genderPicker = new Picker { Title = AppResources.Gender, ItemDisplayBinding = new Binding("Name") };
             genderPicker.SetBinding(Picker.ItemsSourceProperty, "GenderList");
             genderPicker.SetBinding(Picker.SelectedItemProperty, "SelectedGender");
             genderPicker.SetBinding(Picker.SelectedIndexProperty, "GenderIndex");
 
+            var exTypePicker = new Picker { Title = AppResources.ExType, ItemDisplayBinding = new Binding("Name") };
+            exTypePicker.SetBinding(Picker.ItemsSourceProperty, "EXTypeList");
+            exTypePicker.SetBinding(Picker.SelectedItemProperty, "SelectedEXType");
+            exTypePicker.SetBinding(Picker.SelectedIndexProperty, "EXTypeIndex");
+
             // The numeric keyboard only changes the on-screen keys. Text still reaches
             // Member.Height through the binding's conversion, and text that will not convert does
             // not update the source.
-            entryHeight = new Entry { Keyboard = Keyboard.Numeric };
+            entryHeight = new Entry { Keyboard = Keyboard.Numeric, Placeholder = AppResources.Height };
             entryHeight.SetBinding(Entry.TextProperty, "Member.Height");
 
-            entryWeight = new Entry { Keyboard = Keyboard.Numeric };
+            entryWeight = new Entry { Keyboard = Keyboard.Numeric, Placeholder = AppResources.Weight };
             entryWeight.SetBinding(Entry.TextProperty, "Member.Weight");
 
             var idNumberRow = new StackLayout();
@@ -104,6 +106,11 @@ namespace RentaVik.Views
             var entryWeekMets = new Entry { Keyboard = Keyboard.Numeric };
             entryWeekMets.SetBinding(Entry.TextProperty, "Member.WeekMets");
             weekMetsInner.Children.Add(entryWeekMets);
+            var perDatePicker = new Picker { Title = AppResources.METsResetDate, ItemDisplayBinding = new Binding("Name") };
+            perDatePicker.SetBinding(Picker.ItemsSourceProperty, "PerDateList");
+            perDatePicker.SetBinding(Picker.SelectedItemProperty, "SelectedPerDate");
+            perDatePicker.SetBinding(Picker.SelectedIndexProperty, "PerDateIndex");
+            weekMetsInner.Children.Add(perDatePicker);
             weekMetsMiddle.Children.Add(weekMetsInner);
             weekMetsRow.Children.Add(weekMetsMiddle);
 
@@ -118,6 +125,7 @@ namespace RentaVik.Views
             form.Children.Add(entryMemberId);
             form.Children.Add(birthPicker);
             form.Children.Add(genderPicker);
+            form.Children.Add(exTypePicker);
             form.Children.Add(entryHeight);
             form.Children.Add(entryWeight);
             form.Children.Add(idNumberRow);

@@ -4,12 +4,14 @@ namespace RentaVik.Tests
 {
     /// <summary>
     /// Signs in through the screen as a person does: Home menu, the avatar, LoginDialog, e-mail and password, Sign in;
-    /// on the first sign-in the field page asks for a venue and "個人使用" (personal use) is chosen.
+    /// on the first sign-in the field page asks for a venue and "個人使用" (personal use) is chosen. Returns when the
+    /// home shows the signed-in tiles and its token refresh has ended.
     /// </summary>
     public static class SignInExtensions
     {
         public static void SignIn(this TestApp app, string email = "member@rentavik.test", string password = "Member1234")
         {
+            var mark = ConsoleLog.Mark();
             Phone.WaitForText("Quick start");
             Phone.Tap("icon F0C9");
             Phone.WaitForText("icon F007");
@@ -23,7 +25,11 @@ namespace RentaVik.Tests
                 Phone.Tap("個人使用");
                 Phone.WaitFor(SignedInHome, 20, "the signed-in home");
             }
+            // The token refresh that the home starts with has finished when every loading shown is hidden again.
+            Phone.WaitFor(() => Count(ConsoleLog.Since(mark), "[Loading] ") == 2 * Count(ConsoleLog.Since(mark), "[Loading] hidden"), 20, "the loading to end");
         }
+
+        static int Count(string text, string part) => (text.Length - text.Replace(part, "").Length) / part.Length;
 
         static bool SignedInHome() => Phone.TopPage?.GetType().Name == "MainPage" && Phone.Render().Contains("Smart exercise");
     }

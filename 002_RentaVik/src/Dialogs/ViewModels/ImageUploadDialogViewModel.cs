@@ -1,5 +1,4 @@
 using System;
-using LanteVio.Services.Store;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;

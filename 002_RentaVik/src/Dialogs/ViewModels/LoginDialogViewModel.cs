@@ -339,7 +339,7 @@ namespace RentaVik.Dialogs.ViewModels
                                 break;
                         }
 
-                        Uri authUrl = new Uri($"https://accounts.google.com/o/oauth2/v2/auth?client_id={clientId}&redirect_uri={redirectUrl}&scope=profile email&response_type=code");
+                        Uri authUrl = new Uri($"{Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://accounts.google.com"}/o/oauth2/v2/auth?client_id={clientId}&redirect_uri={redirectUrl}&scope=profile email&response_type=code");
                         // redirectUrl is null on platforms other than iOS and Android. The empty
                         // string then makes the Uri constructor throw, which the catch handles.
                         Uri callbackUrl = new Uri(redirectUrl ?? "");
@@ -362,7 +362,7 @@ namespace RentaVik.Dialogs.ViewModels
 
                     case "Facebook":
 
-                        Uri authUrl1 = new Uri("https://www.facebook.com/dialog/oauth?client_id=FACEBOOK-APP-ID" + $"&redirect_uri=fbFACEBOOK-APP-ID://authorize&scope=email&response_type=token");
+                        Uri authUrl1 = new Uri((Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://www.facebook.com") + "/dialog/oauth?client_id=FACEBOOK-APP-ID" + $"&redirect_uri=fbFACEBOOK-APP-ID://authorize&scope=email&response_type=token");
                         Uri callbackUrl1 = new Uri("fbFACEBOOK-APP-ID://authorize");
 
                         result = await WebAuthenticator.AuthenticateAsync(authUrl1, callbackUrl1);
@@ -433,7 +433,7 @@ namespace RentaVik.Dialogs.ViewModels
             // Without this, a stalled token request would use HttpClient's default timeout.
             myHttpClient.Timeout = TimeSpan.FromSeconds(10); //timeout after 10 sec
 
-            Uri authUri = new Uri("https://www.googleapis.com/oauth2/v4/token");
+            Uri authUri = new Uri((Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://www.googleapis.com") + "/oauth2/v4/token");
 
             // Fields are sent as multipart form data, one part per name.
             MultipartFormDataContent formUrlEncoded = new MultipartFormDataContent
