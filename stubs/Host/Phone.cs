@@ -244,6 +244,25 @@ namespace RentaVik.Host
             return true;
         });
 
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<ListView, Tuple<object, int>> scrolled =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<ListView, Tuple<object, int>>();
+
+        /// <summary>Scrolls the lists on screen down to their end: each row not yet seen comes into view (the platform's cell appearing).</summary>
+        public static void Scroll() => Loop.Invoke(() =>
+        {
+            foreach (var list in Elements().OfType<ListView>().ToList())
+            {
+                // A new items source starts again at the top.
+                int seen = scrolled.TryGetValue(list, out var last) && last.Item1 == list.ItemsSource ? last.Item2 : 0;
+                int count = list.TemplatedItems.Count;
+                scrolled.AddOrUpdate(list, Tuple.Create((object)list.ItemsSource, count));
+                for (int i = seen; i < count; i++)
+                {
+                    list.SendCellAppearing(list.TemplatedItems[i]);
+                }
+            }
+        });
+
         /// <summary>The hardware back button.</summary>
         public static void Back() => Loop.Invoke(() => TopPage?.SendBackButtonPressed());
 

@@ -23,7 +23,7 @@ namespace RentaVik.Host
 
         /// <summary>
         /// What a person does on the phone, one line each: "tap TEXT", "type PLACEHOLDER=TEXT", "answer TEXT"
-        /// (next dialog answer), "back", "screen", "wait SECONDS", "quit". End of input leaves the app running.
+        /// (next dialog answer), "back", "scroll" (lists on screen to their end), "screen", "wait SECONDS", "quit". End of input leaves the app running.
         /// </summary>
         static void ReadCommands(ManualResetEventSlim stop)
         {
@@ -43,11 +43,12 @@ namespace RentaVik.Host
                         break;
                     case "answer": Phone.Answers.Enqueue(arg); break;
                     case "back": Phone.Back(); break;
+                    case "scroll": Phone.Scroll(); break;
                     case "screen": Console.WriteLine(Phone.Screen); break;
                     case "wait": Thread.Sleep(TimeSpan.FromSeconds(double.Parse(arg))); break;
                     case "quit": stop.Set(); return;
                     case "": break;
-                    default: Console.WriteLine("commands: tap TEXT | type PLACEHOLDER=TEXT | answer TEXT | back | screen | wait SECONDS | quit"); break;
+                    default: Console.WriteLine("commands: tap TEXT | type PLACEHOLDER=TEXT | answer TEXT | back | scroll | screen | wait SECONDS | quit"); break;
                 }
             }
         }

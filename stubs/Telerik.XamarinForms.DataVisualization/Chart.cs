@@ -122,6 +122,15 @@ namespace Telerik.XamarinForms.Chart
         public PropertyNameDataPointBinding CategoryBinding { get; set; }
 
         public PropertyNameDataPointBinding ValueBinding { get; set; }
+
+        /// <summary>Stack: each point is drawn on top of the series before it.</summary>
+        public ChartSeriesCombineMode CombineMode { get; set; }
+    }
+
+    public enum ChartSeriesCombineMode
+    {
+        None,
+        Stack
     }
 
     public class LineSeries : CartesianSeries
@@ -129,6 +138,10 @@ namespace Telerik.XamarinForms.Chart
     }
 
     public class AreaSeries : CartesianSeries
+    {
+    }
+
+    public class BarSeries : CartesianSeries
     {
     }
 }

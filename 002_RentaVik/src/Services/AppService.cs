@@ -533,12 +533,14 @@ namespace RentaVik.Services {
         }
 
         //===Strava===
+        string StravaUrl = Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://www.strava.com";
+
         public async Task<HttpResponseMessage> PostStravaToken(string code) {
             _client = new HttpClient() { Timeout = TimeSpan.FromSeconds(10) };
             // This exchanges a Strava authorization code for tokens. All parameters travel in the
             // query string, and the POST has no body. Storing the returned tokens is left to the
             // caller.
-            uri = new Uri("https://www.strava.com/oauth/token?code=" + code +
+            uri = new Uri(StravaUrl + "/oauth/token?code=" + code +
                 "&client_id=<STRAVA_CLIENT_ID>" +
                 "&client_secret=<STRAVA_CLIENT_SECRET>" +
                 "&grant_type=authorization_code");
@@ -551,7 +553,7 @@ namespace RentaVik.Services {
             // Strava's refresh grant reads the refresh token saved under "Strava_Refresh". The
             // response carries the new access and refresh tokens for the caller to store.
             uri = new Uri(
-                "https://www.strava.com/api/v3/oauth/token?client_id=<STRAVA_CLIENT_ID>" + 
+                StravaUrl + "/api/v3/oauth/token?client_id=<STRAVA_CLIENT_ID>" + 
                 "&client_secret=<STRAVA_CLIENT_SECRET>" + 
                 "&grant_type=refresh_token" +
                 "&refresh_token=" + Preferences.Get("Strava_Refresh", "")
@@ -572,7 +574,7 @@ namespace RentaVik.Services {
             // meters. The activity name and type are fixed, and the Chinese description text goes
             // into the query unescaped, so Uri percent-encodes it.
             uri = new Uri(
-                "https://www.strava.com/api/v3/activities?"
+                StravaUrl + "/api/v3/activities?"
                 + String.Format("name=T-SoX&type=Workout&sport_type=Workout&start_date_local={0}&elapsed_time={1}&description=運動資料&distance={2}&", start_date_local, elapsed_time, distance)
                 + "trainer=false&commute=false");
             HttpResponseMessage response = await _client.PostAsync(uri, null);

@@ -104,7 +104,7 @@ namespace RentaVik.ViewModels
                             return;
                         case LoginStatus.NeedToRefresh:
                             var authResult = await WebAuthenticator.AuthenticateAsync(
-                             new Uri("https://www.strava.com/api/v3/oauth/authorize?client_id=YOUR_STRAVA_CLIENT_ID&redirect_uri=myapp://myapp.com&response_type=code&approval_prompt=auto&scope=activity:read,activity:write&"),
+                             new Uri((Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://www.strava.com") + "/api/v3/oauth/authorize?client_id=YOUR_STRAVA_CLIENT_ID&redirect_uri=myapp://myapp.com&response_type=code&approval_prompt=auto&scope=activity:read,activity:write&"),
                              new Uri("myapp://myapp.com"));
                             var response = await _service.PostStravaToken(authResult.Properties["code"]);
                             var token = JsonConvert.DeserializeObject<StravaToken>(await response.Content.ReadAsStringAsync());
@@ -366,10 +366,10 @@ namespace RentaVik.ViewModels
             // and an exact match means each threshold triggers once.
             if (index == (currentPage * 20))
             {
-                // currentPage is passed as it stands. AddExerciseLog raises it only after a
+                // The next page is requested. AddExerciseLog raises currentPage only after a
                 // successful response, so a failed request is retried the next time the same index
                 // appears.
-                AddExerciseLog(currentPage);
+                AddExerciseLog(currentPage + 1);
             }
         }
         /// <summary>

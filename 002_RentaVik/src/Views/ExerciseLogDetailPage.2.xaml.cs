@@ -1,5 +1,4 @@
 using Telerik.XamarinForms.Chart;
-using RentaVik.Models.ERGMetrics;
 using RentaVik.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -9,11 +8,6 @@ namespace RentaVik.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ExerciseLogDetailPage : ContentPage
     {
-        public ExerciseLogDetailPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the summary stack. Every binding path resolves against the page's inherited
         /// BindingContext, so the labels stay empty until that context exposes WorkoutModel and

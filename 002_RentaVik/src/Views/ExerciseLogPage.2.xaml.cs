@@ -14,13 +14,8 @@ namespace RentaVik.Views
 {
     public partial class ExerciseLogPage : ContentPage
     {
-        /// <summary>
-        /// Setting the view model to autowire lets Prism supply the bound commands and data.
-        /// </summary>
-        public ExerciseLogPage()
-        {
-            InitializeComponent();
-        }
+        Button BtnSwitch;
+        ListView list;
 
         /// <summary>
         /// Builds the page in code; the name scope must exist before BtnSwitch and list are
@@ -117,12 +112,7 @@ namespace RentaVik.Views
             list.Behaviors.Add(itemTappedBehavior);
 
             var itemTemplate = new DataTemplate();
-            var itemTemplateLoader = new ExerciseLogItemTemplate
-            {
-                parentValues = new object[] { itemTemplate, list, content, layout, this },
-                root = this
-            };
-            ((IDataTemplate)itemTemplate).LoadTemplate = itemTemplateLoader.LoadDataTemplate;
+            ((IDataTemplate)itemTemplate).LoadTemplate = CreateLogItemCell;
             list.ItemTemplate = itemTemplate;
             content.Children.Add(list);
 

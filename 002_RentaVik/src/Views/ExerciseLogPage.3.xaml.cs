@@ -10,17 +10,6 @@ namespace RentaVik.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ExerciseLogPage : ContentPage
     {
-        public ExerciseLogPage()
-        {
-            InitializeComponent();
-
-            // Each cell is built in code by CreateLogItemCell, which runs once per cell the list
-            // creates, so the converters are looked up at that time rather than once here.
-            list.ItemTemplate = new DataTemplate(CreateLogItemCell);
-
-            ((ExerciseLogPageViewModel)this.BindingContext).LoadData();
-        }
-
         /// <summary>
         /// Every idiom that is not Tablet, including desktop or TV, gets the phone value.
         /// </summary>

@@ -7,10 +7,7 @@ using RentaVik.ViewModels;
 using static Telerik.Data.Core.ChartData;
 using Telerik.XamarinForms.DataVisualization;
 using FFImageLoading.Forms;
-using RentaVik.Constants;
 using Acr.UserDialogs;
-using RentaVik.Utilities;
-using RentaVik.CustomRenderer;
 using Xamarin.Forms.Maps;
 using RentaVik.Models.ExerciseLog;
 using Lottie.Forms;
@@ -19,7 +16,6 @@ using Telerik.XamarinForms.DataGrid;
 
 namespace RentaVik.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ExerciseLogPage : ContentPage
     {
         /// <summary>
