@@ -31,8 +31,30 @@ namespace RentaVik.Host
 
         public static void Print(string text)
         {
-            lock (Log) { Log.AppendLine(text); }
             Console.WriteLine(text);
+        }
+
+        /// <summary>Standard output, copied into Log: the stand-ins print toasts, shares and notifications there.</summary>
+        sealed class LogWriter : System.IO.TextWriter
+        {
+            readonly System.IO.TextWriter screen;
+
+            public LogWriter(System.IO.TextWriter screen)
+            {
+                this.screen = screen;
+            }
+
+            public override Encoding Encoding => screen.Encoding;
+
+            public override void Write(char value)
+            {
+                lock (Log) { Log.Append(value); screen.Write(value); }
+            }
+
+            public override void Write(string value)
+            {
+                lock (Log) { Log.Append(value); screen.Write(value); }
+            }
         }
 
         /// <summary>Sets up the platform once per process: main loop, Forms services, device services, dialog answers.</summary>
@@ -43,6 +65,7 @@ namespace RentaVik.Host
                 return;
             }
             Loop = new MainLoop();
+            Console.SetOut(new LogWriter(Console.Out));
             var platform = Environment.GetEnvironmentVariable("RENTAVIK_PLATFORM");
             Device.PlatformServices = new FormsPlatform(Loop, string.IsNullOrEmpty(platform) ? Device.Android : platform);
             Device.Info = new PhoneInfo();
