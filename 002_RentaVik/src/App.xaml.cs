@@ -93,6 +93,8 @@ namespace RentaVik
             // Pages registered without a ViewModel get one matched by Prism's naming convention.
             containerRegistry.RegisterForNavigation<FieldPage>();
             containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.LoginDialog, RentaVik.Dialogs.ViewModels.LoginDialogViewModel>();
+            containerRegistry.RegisterForNavigation<ExerciseLogPage>();
+            containerRegistry.RegisterForNavigation<ExerciseLogDetailPage>();
         }
     }
 }
