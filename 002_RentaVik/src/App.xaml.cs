@@ -91,6 +91,9 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<MainPage, MainPageViewModel>();
 
             // Pages registered without a ViewModel get one matched by Prism's naming convention.
+            containerRegistry.RegisterForNavigation<HCSchedulePage>();
+            containerRegistry.RegisterForNavigation<HCScheduleAddPage>();
+            containerRegistry.RegisterForNavigation<ScheduleDetailPage>();
         }
     }
 }

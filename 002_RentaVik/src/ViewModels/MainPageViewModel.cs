@@ -783,13 +783,14 @@ namespace RentaVik.ViewModels
         }
 
         /// <summary>
-        /// The check-in shortcut is added before the network test, so it shows even when offline.
+        /// The check-in and group-schedule shortcuts are added before the network test, so they show even when offline.
         /// </summary>
         private async Task CheckHealthCircuitUser()
         {
             try
             {
                 ShortcutItems.Add(new PickerItem { Name = AppResources.HCCheckin, Value = (int)ShorcutItemEnum.HCCheckin, Icon = '\uF029'.ToString() });
+                ShortcutItems.Add(new PickerItem { Name = AppResources.SelectGroupInfo, Value = (int)ShorcutItemEnum.Field, Icon = '\uF073'.ToString() });
                 if (Connectivity.NetworkAccess != NetworkAccess.Internet)
                 {
                     UserDialogs.Instance.Toast(AppResources.NoInternetInfo);
