@@ -94,6 +94,8 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<HCSchedulePage>();
             containerRegistry.RegisterForNavigation<HCScheduleAddPage>();
             containerRegistry.RegisterForNavigation<ScheduleDetailPage>();
+            containerRegistry.RegisterForNavigation<FieldPage>();
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.LoginDialog, RentaVik.Dialogs.ViewModels.LoginDialogViewModel>();
         }
     }
 }
