@@ -91,6 +91,13 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<MainPage, MainPageViewModel>();
 
             // Pages registered without a ViewModel get one matched by Prism's naming convention.
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.ImageDialog, RentaVik.Dialogs.ViewModels.ImageDialogViewModel>();
+            containerRegistry.RegisterForNavigation<PurchasePage>();
+            containerRegistry.RegisterForNavigation<LessonsPage>();
+            containerRegistry.RegisterForNavigation<LessonsDetailPage>();
+            containerRegistry.RegisterForNavigation<AttendancePage>();
+            containerRegistry.RegisterForNavigation<SensorsInfoPage>();
+            containerRegistry.RegisterForNavigation<ReadMePage>();
         }
     }
 }

@@ -10,6 +10,7 @@ namespace RentaVik.Views
         public PurchasePage()
         {
             InitializeComponent();
+            list.ItemTemplate = new DataTemplate(CreatePurchaseCell);
         }
 
         protected override bool OnBackButtonPressed()

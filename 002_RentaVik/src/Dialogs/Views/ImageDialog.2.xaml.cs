@@ -7,18 +7,9 @@ using Xamarin.Forms.Xaml;
 
 namespace RentaVik.Dialogs.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ImageDialog : Frame
     {
         private Image qrCode;
-
-        public ImageDialog()
-        {
-            // Builds the whole view in code: converters first, then a grid that stacks the QR
-            // frame over the lesson list, then the message, points list, action buttons and close
-            // button.
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Every platform idiom other than a tablet, desktop included, takes the phone value.
@@ -49,7 +40,7 @@ namespace RentaVik.Dialogs.Views
             };
             qrCode.SetBinding(Image.SourceProperty, "ImageSource");
 
-            var nameScope = new NameScope();
+            INameScope nameScope = new NameScope();
             NameScope.SetNameScope(this, nameScope);
             nameScope.RegisterName("qrCode", qrCode);
             if (qrCode.StyleId == null)
@@ -85,7 +76,7 @@ namespace RentaVik.Dialogs.Views
             };
             itemTapped.SetBinding(EventToCommandBehavior.CommandProperty, "ItemTappedCommand");
             lessonList.Behaviors.Add(itemTapped);
-            lessonList.ItemTemplate = new DataTemplate(LoadLessonCacheItem);
+            lessonList.ItemTemplate = LoadDataTemplate();
 
             var imageGrid = new Grid();
             imageGrid.Children.Add(imageFrame);
@@ -110,7 +101,7 @@ namespace RentaVik.Dialogs.Views
             pointList.SetBinding(ListView.ItemsSourceProperty, "QRModel.Points");
             pointList.SetDynamicResource(BackgroundColorProperty, "WhiteDefault");
             pointList.SetBinding(IsVisibleProperty, "PointVisible");
-            pointList.ItemTemplate = new DataTemplate(LoadPointItem);
+            pointList.ItemTemplate = new DataTemplate(CreatePointCell);
 
             var employeeGrid = new Grid();
             employeeGrid.SetBinding(IsVisibleProperty, "QRModel.Employee");

@@ -6,13 +6,8 @@ using RentaVik.Resources;
 
 namespace RentaVik.Dialogs.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ImageDialog : Frame
     {
-		public ImageDialog()
-		{
-            InitializeComponent();
-        }
 
         DataTemplate LoadDataTemplate()
         {
