@@ -98,6 +98,13 @@ namespace RentaVik
             containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.LoginDialog, RentaVik.Dialogs.ViewModels.LoginDialogViewModel>();
             containerRegistry.RegisterForNavigation<ExerciseLogPage>();
             containerRegistry.RegisterForNavigation<ExerciseLogDetailPage>();
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.ImageDialog, RentaVik.Dialogs.ViewModels.ImageDialogViewModel>();
+            containerRegistry.RegisterForNavigation<PurchasePage>();
+            containerRegistry.RegisterForNavigation<LessonsPage>();
+            containerRegistry.RegisterForNavigation<LessonsDetailPage>();
+            containerRegistry.RegisterForNavigation<AttendancePage>();
+            containerRegistry.RegisterForNavigation<SensorsInfoPage>();
+            containerRegistry.RegisterForNavigation<ReadMePage>();
         }
     }
 }
