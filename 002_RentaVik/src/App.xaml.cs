@@ -10,6 +10,7 @@ using RentaVik.ViewModels;
 using RentaVik.Models;
 using RentaVik.Services;
 using RentaVik.Views;
+using RentaVik.TabbedPages.Views;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
@@ -91,6 +92,14 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<MainPage, MainPageViewModel>();
 
             // Pages registered without a ViewModel get one matched by Prism's naming convention.
+            containerRegistry.RegisterForNavigation<JalrorixPage>();
+            containerRegistry.RegisterForNavigation<JalrorixBPPage>();
+            containerRegistry.RegisterForNavigation<JalrorixGlucosePage>();
+            containerRegistry.RegisterForNavigation<JalrorixCholesterolPage>();
+            containerRegistry.RegisterForNavigation<JalrorixUricAcidPage>();
+            containerRegistry.RegisterForNavigation<JalrorixECGPage>();
+            containerRegistry.RegisterForNavigation<JalrorixS68Page>();
+            containerRegistry.RegisterForNavigation<JalrorixLifePage>();
         }
     }
 }

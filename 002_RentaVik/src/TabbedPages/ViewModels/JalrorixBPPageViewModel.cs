@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using RentaVik.Models;
 using RentaVik.Models.Jalrorix;
-using RentaVik.Models.TCXMeta;
 using RentaVik.ViewModels;
 using Prism.Commands;
 using Prism.Navigation;

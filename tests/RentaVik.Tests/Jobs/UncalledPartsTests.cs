@@ -1,0 +1,34 @@
+using System.Linq;
+using Prism.Navigation;
+using RentaVik.Host;
+using RentaVik.TabbedPages.Views;
+using Xamarin.Forms;
+using Xunit;
+
+namespace RentaVik.Tests.Jobs
+{
+    /// <summary>Parts of the app that nothing in its code reaches, run as their callers would call them.</summary>
+    public class UncalledPartsTests
+    {
+        static void Navigate(TestApp app, string uri, INavigationParameters parameters = null)
+        {
+            var result = Phone.Loop.Invoke(() => app.App.Container.Resolve<INavigationService>().NavigateAsync(uri, parameters)).GetAwaiter().GetResult();
+            Assert.True(result.Success, result.Exception?.ToString());
+        }
+
+        [Fact]
+        public void HealthTabsOpenOnBloodPressureAndSwitchTabs()
+        {
+            using var app = new TestApp();
+            Phone.WaitForText("Quick start");
+            Navigate(app, "JalrorixPage");
+            Phone.WaitFor(() => Phone.TopPage is JalrorixBPPage, what: "the blood pressure tab");
+            var tabs = Phone.Loop.Invoke(() => (TabbedPage)Phone.TopPage.Parent);
+            Assert.Equal(7, Phone.Loop.Invoke(() => tabs.Children.Count));
+            Assert.Equal(2, Phone.Screen.Split('\n').Count(l => l.Trim() == "132"));
+
+            Phone.Loop.Invoke(() => tabs.CurrentPage = tabs.Children[1]);
+            Phone.WaitForText("Welcome to 血糖!");
+        }
+    }
+}
