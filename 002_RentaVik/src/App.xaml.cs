@@ -100,6 +100,7 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<JalrorixECGPage>();
             containerRegistry.RegisterForNavigation<JalrorixS68Page>();
             containerRegistry.RegisterForNavigation<JalrorixLifePage>();
+            containerRegistry.RegisterForNavigation<ExerciseSummaryPage>();
         }
     }
 }

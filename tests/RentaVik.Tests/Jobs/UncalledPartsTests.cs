@@ -1,6 +1,7 @@
 using System.Linq;
 using Prism.Navigation;
 using RentaVik.Host;
+using RentaVik.Models.Exercise;
 using RentaVik.TabbedPages.Views;
 using Xamarin.Forms;
 using Xunit;
@@ -29,6 +30,24 @@ namespace RentaVik.Tests.Jobs
 
             Phone.Loop.Invoke(() => tabs.CurrentPage = tabs.Children[1]);
             Phone.WaitForText("Welcome to 血糖!");
+        }
+
+        [Fact]
+        public void ExerciseSummaryShowsTheTotalsOfTheGivenLog()
+        {
+            using var app = new TestApp();
+            Phone.WaitForText("Quick start");
+            App.Database.InsertExerciseDataAsync(new ExerciseData { LogSeq = 5, Statusseconds = 60, Heartrate = 100, Distance = 300 }).Wait();
+            App.Database.InsertExerciseDataAsync(new ExerciseData { LogSeq = 5, Statusseconds = 125, Heartrate = 120, Distance = 640, Calories = 30 }).Wait();
+            App.Database.InsertExerciseDataAsync(new ExerciseData { LogSeq = 6, Statusseconds = 900, Heartrate = 60, Distance = 9000 }).Wait();
+
+            Navigate(app, "ExerciseSummaryPage", new NavigationParameters { { "LogSeq", 5 } });
+            Phone.WaitForText("平均心率");
+            var screen = Phone.Screen;
+            Assert.Contains("02:05", screen);
+            Assert.Contains("640 m", screen);
+            Assert.Contains("30 kcal", screen);
+            Assert.Contains("110 bpm", screen);
         }
     }
 }
