@@ -10,6 +10,7 @@ using RentaVik.ViewModels;
 using RentaVik.Models;
 using RentaVik.Services;
 using RentaVik.Views;
+using RentaVik.TabbedPages.Views;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
@@ -105,6 +106,15 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<AttendancePage>();
             containerRegistry.RegisterForNavigation<SensorsInfoPage>();
             containerRegistry.RegisterForNavigation<ReadMePage>();
+            containerRegistry.RegisterForNavigation<JalrorixPage>();
+            containerRegistry.RegisterForNavigation<JalrorixBPPage>();
+            containerRegistry.RegisterForNavigation<JalrorixGlucosePage>();
+            containerRegistry.RegisterForNavigation<JalrorixCholesterolPage>();
+            containerRegistry.RegisterForNavigation<JalrorixUricAcidPage>();
+            containerRegistry.RegisterForNavigation<JalrorixECGPage>();
+            containerRegistry.RegisterForNavigation<JalrorixS68Page>();
+            containerRegistry.RegisterForNavigation<JalrorixLifePage>();
+            containerRegistry.RegisterForNavigation<ExerciseSummaryPage>();
         }
     }
 }
