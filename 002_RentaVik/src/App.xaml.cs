@@ -91,6 +91,8 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<MainPage, MainPageViewModel>();
 
             // Pages registered without a ViewModel get one matched by Prism's naming convention.
+            containerRegistry.RegisterForNavigation<IntroPage>();
+            containerRegistry.RegisterDialog<Dialogs.Views.UploadExDialog, Dialogs.ViewModels.UploadExDialogViewModel>();
         }
     }
 }

@@ -344,19 +344,19 @@ namespace RentaVik.ViewModels
                     switch (SelectedMachine.MeterID)
                     {
                         case 0xD2:
-                            fitnessType = FitnessTypes.TTreadmill;
+                            fitnessType = FitnessTypes.Treadmill;
                             break;
                         case 0x20:
-                            fitnessType = FitnessTypes.TBike;
+                            fitnessType = FitnessTypes.Elliptical;
                             break;
                         case 0xE6:
-                            fitnessType = FitnessTypes.TRower;
+                            fitnessType = FitnessTypes.Rower;
                             break;
                         case 0x40:
-                            fitnessType = FitnessTypes.CsafeBike;
+                            fitnessType = FitnessTypes.Recumbent;
                             break;
                         default:
-                            fitnessType = FitnessTypes.Unknow;
+                            fitnessType = FitnessTypes.Bike;
                             break;
                     }
                     // A metered treadmill inside a schedule gets the whole program and total
@@ -636,8 +636,8 @@ namespace RentaVik.ViewModels
                         // that its countdown has started.
                         await BLEHelper.WriteLanteVioA2(ServiceMachine, SelectedMachine);
                         NeedCountdown = true;
-                        if (FitnessData.CountdownStatus == FitnessCountdownStatus.CdWait) await BLEHelper.WriteLanteVioA5(ServiceMachine, SelectedMachine, FitnessStartCommand.Start);
-                        if (FitnessData.CountdownStatus == FitnessCountdownStatus.CdStart) IsCountdown = true;
+                        if (FitnessData.CountdownStatus == FitnessCountdownStatus.None) await BLEHelper.WriteLanteVioA5(ServiceMachine, SelectedMachine, FitnessStartCommand.Start);
+                        if (FitnessData.CountdownStatus == FitnessCountdownStatus.Countdown) IsCountdown = true;
                         if (IsCountdown)
                         {
                             NeedCountdown = false;

@@ -30,7 +30,7 @@ namespace RentaVik.Views
             if (BtnAutoConn.Text.Equals("\uF0C1"))
             {
                 // If the user cancels, both the glyph and the saved preference stay unchanged.
-                if(await DisplayAlert(Resources.AppResources.ConfirmWindow, Resources.AppResources.AutoConnectMsgCancel, Resources.AppResources.Confirm, Resources.AppResources.Cancel))
+                if(await DisplayAlert(RentaVik.Resources.AppResources.ConfirmWindow, RentaVik.Resources.AppResources.AutoConnectMsgCancel, RentaVik.Resources.AppResources.Confirm, RentaVik.Resources.AppResources.Cancel))
                 {
                     BtnAutoConn.Text = "\uF127";
                     Preferences.Set("AutoConnect", false);
@@ -38,7 +38,7 @@ namespace RentaVik.Views
             }
             else
             {
-                if(await DisplayAlert(Resources.AppResources.ConfirmWindow, Resources.AppResources.AutoConnectMsgActivate, Resources.AppResources.Confirm, Resources.AppResources.Cancel))
+                if(await DisplayAlert(RentaVik.Resources.AppResources.ConfirmWindow, RentaVik.Resources.AppResources.AutoConnectMsgActivate, RentaVik.Resources.AppResources.Confirm, RentaVik.Resources.AppResources.Cancel))
                 {
                     BtnAutoConn.Text = "\uF0C1";
                     Preferences.Set("AutoConnect", true);

@@ -4,11 +4,6 @@ namespace RentaVik.Views
 {
     public partial class ExercisePage : ContentPage
     {
-        public ExercisePage()
-        {
-            this.InitializeComponent();
-        }
-
         protected override void OnAppearing()
         {
             base.OnAppearing();

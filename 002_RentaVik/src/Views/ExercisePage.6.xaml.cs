@@ -3,12 +3,9 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using RentaVik.Models.Exercise;
-using RentaVik.Models.SQLite;
-using RentaVik.ModuleBLE.RD4EP;
 
 namespace RentaVik.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ExercisePage : ContentPage
     {
         #region Timmer

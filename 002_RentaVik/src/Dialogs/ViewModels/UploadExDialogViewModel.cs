@@ -12,7 +12,6 @@ using RentaVik.Helpers;
 using RentaVik.Models.Exercise;
 using RentaVik.Models.jalteNex;
 using RentaVik.Models.Member;
-using RentaVik.Models.SQLite;
 using RentaVik.Resources;
 using RentaVik.Services;
 using RentaVik.ViewModels;
