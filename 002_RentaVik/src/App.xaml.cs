@@ -93,6 +93,8 @@ namespace RentaVik
             // Pages registered without a ViewModel get one matched by Prism's naming convention.
             containerRegistry.RegisterForNavigation<IntroPage>();
             containerRegistry.RegisterDialog<Dialogs.Views.UploadExDialog, Dialogs.ViewModels.UploadExDialogViewModel>();
+            containerRegistry.RegisterForNavigation<FieldPage>();
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.LoginDialog, RentaVik.Dialogs.ViewModels.LoginDialogViewModel>();
         }
     }
 }

@@ -1,11 +1,10 @@
 namespace RentaVik.Consts
 {
-    /// <summary>
-    /// Result codes shared by the helpers. ERROR_TPYE holds the results of
-    /// CommonHelper.RefreshTokenAsync: NONE (2) means the token can be used.
-    /// </summary>
     public static class CommonConsts
     {
+        /// <summary>
+        /// Results of CommonHelper.RefreshTokenAsync; NONE (no error) is its 2, the token can be used.
+        /// </summary>
         public static class ERROR_TPYE
         {
             public const int NONE = 2;
