@@ -95,6 +95,8 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<HCSchedulePage>();
             containerRegistry.RegisterForNavigation<HCScheduleAddPage>();
             containerRegistry.RegisterForNavigation<ScheduleDetailPage>();
+            containerRegistry.RegisterForNavigation<IntroPage>();
+            containerRegistry.RegisterDialog<Dialogs.Views.UploadExDialog, Dialogs.ViewModels.UploadExDialogViewModel>();
             containerRegistry.RegisterForNavigation<FieldPage>();
             containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.LoginDialog, RentaVik.Dialogs.ViewModels.LoginDialogViewModel>();
             containerRegistry.RegisterForNavigation<ExerciseLogPage>();
