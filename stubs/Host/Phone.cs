@@ -31,8 +31,30 @@ namespace RentaVik.Host
 
         public static void Print(string text)
         {
-            lock (Log) { Log.AppendLine(text); }
             Console.WriteLine(text);
+        }
+
+        /// <summary>Standard output, copied into Log: the stand-ins print toasts, shares and notifications there.</summary>
+        sealed class LogWriter : System.IO.TextWriter
+        {
+            readonly System.IO.TextWriter screen;
+
+            public LogWriter(System.IO.TextWriter screen)
+            {
+                this.screen = screen;
+            }
+
+            public override Encoding Encoding => screen.Encoding;
+
+            public override void Write(char value)
+            {
+                lock (Log) { Log.Append(value); screen.Write(value); }
+            }
+
+            public override void Write(string value)
+            {
+                lock (Log) { Log.Append(value); screen.Write(value); }
+            }
         }
 
         /// <summary>Sets up the platform once per process: main loop, Forms services, device services, dialog answers.</summary>
@@ -43,6 +65,7 @@ namespace RentaVik.Host
                 return;
             }
             Loop = new MainLoop();
+            Console.SetOut(new LogWriter(Console.Out));
             var platform = Environment.GetEnvironmentVariable("RENTAVIK_PLATFORM");
             Device.PlatformServices = new FormsPlatform(Loop, string.IsNullOrEmpty(platform) ? Device.Android : platform);
             Device.Info = new PhoneInfo();
@@ -256,6 +279,25 @@ namespace RentaVik.Host
             }
             input.Text = text;
             return true;
+        });
+
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<ListView, Tuple<object, int>> scrolled =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<ListView, Tuple<object, int>>();
+
+        /// <summary>Scrolls the lists on screen down to their end: each row not yet seen comes into view (the platform's cell appearing).</summary>
+        public static void Scroll() => Loop.Invoke(() =>
+        {
+            foreach (var list in Elements().OfType<ListView>().ToList())
+            {
+                // A new items source starts again at the top.
+                int seen = scrolled.TryGetValue(list, out var last) && last.Item1 == list.ItemsSource ? last.Item2 : 0;
+                int count = list.TemplatedItems.Count;
+                scrolled.AddOrUpdate(list, Tuple.Create((object)list.ItemsSource, count));
+                for (int i = seen; i < count; i++)
+                {
+                    list.SendCellAppearing(list.TemplatedItems[i]);
+                }
+            }
         });
 
         /// <summary>The hardware back button.</summary>
