@@ -11,6 +11,8 @@ using RentaVik.Models;
 using RentaVik.Services;
 using RentaVik.Views;
 using RentaVik.TabbedPages.Views;
+using RentaVik.Dialogs.Views;
+using RentaVik.Dialogs.ViewModels;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
@@ -125,6 +127,13 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<JalrorixS68Page>();
             containerRegistry.RegisterForNavigation<JalrorixLifePage>();
             containerRegistry.RegisterForNavigation<ExerciseSummaryPage>();
+            containerRegistry.RegisterForNavigation<MachinesPage>();
+            containerRegistry.RegisterForNavigation<SpinDownPage>();
+            containerRegistry.RegisterDialog<DeviceListDialog, DeviceListDialogViewModels>();
+            containerRegistry.RegisterDialog<OptionDialog, OptionDialogViewModel>();
+            containerRegistry.RegisterDialog<MachineInfoDialog, MachineInfoDialogViewModel>();
+            containerRegistry.RegisterDialog<IntensityDialog, IntensityDialogViewModel>();
+            containerRegistry.RegisterDialog<DFUDialog, DFUDialogViewModel>();
         }
     }
 }
