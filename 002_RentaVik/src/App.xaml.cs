@@ -10,6 +10,8 @@ using RentaVik.ViewModels;
 using RentaVik.Models;
 using RentaVik.Services;
 using RentaVik.Views;
+using RentaVik.Dialogs.Views;
+using RentaVik.Dialogs.ViewModels;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
@@ -95,6 +97,13 @@ namespace RentaVik
             containerRegistry.RegisterDialog<Dialogs.Views.UploadExDialog, Dialogs.ViewModels.UploadExDialogViewModel>();
             containerRegistry.RegisterForNavigation<FieldPage>();
             containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.LoginDialog, RentaVik.Dialogs.ViewModels.LoginDialogViewModel>();
+            containerRegistry.RegisterForNavigation<MachinesPage>();
+            containerRegistry.RegisterForNavigation<SpinDownPage>();
+            containerRegistry.RegisterDialog<DeviceListDialog, DeviceListDialogViewModels>();
+            containerRegistry.RegisterDialog<OptionDialog, OptionDialogViewModel>();
+            containerRegistry.RegisterDialog<MachineInfoDialog, MachineInfoDialogViewModel>();
+            containerRegistry.RegisterDialog<IntensityDialog, IntensityDialogViewModel>();
+            containerRegistry.RegisterDialog<DFUDialog, DFUDialogViewModel>();
         }
     }
 }
