@@ -127,6 +127,10 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<JalrorixS68Page>();
             containerRegistry.RegisterForNavigation<JalrorixLifePage>();
             containerRegistry.RegisterForNavigation<ExerciseSummaryPage>();
+            containerRegistry.RegisterForNavigation<IntroPage>();
+            containerRegistry.RegisterDialog<Dialogs.Views.UploadExDialog, Dialogs.ViewModels.UploadExDialogViewModel>();
+            containerRegistry.RegisterForNavigation<FieldPage>();
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.LoginDialog, RentaVik.Dialogs.ViewModels.LoginDialogViewModel>();
             containerRegistry.RegisterForNavigation<MachinesPage>();
             containerRegistry.RegisterForNavigation<SpinDownPage>();
             containerRegistry.RegisterDialog<DeviceListDialog, DeviceListDialogViewModels>();
