@@ -19,7 +19,7 @@ namespace RentaVik.Tests
             var member = App.Database.GetMemberAsync();
             return Enumerable.Range(1, seconds).Select(s => new ExerciseData
             {
-                LogTime = start.AddSeconds(s),
+                LogTime = start.AddSeconds(s - 1),
                 LogSeq = 1,
                 MemberID = member.MemberID,
                 Loads = 5,
@@ -35,7 +35,7 @@ namespace RentaVik.Tests
                 Calories = s / 10,
                 MachineName = machine,
                 Status = "Running",
-                Lastsynctime = start.AddSeconds(s)
+                Lastsynctime = start.AddSeconds(s - 1)
             }).ToList();
         }
 
