@@ -1,8 +1,8 @@
 namespace RentaVik.Helpers
 {
     /// <summary>
-    /// The results of CommonHelper.RefreshTokenAsync and RefreshTokenAsync_Strava: 0 = sign in again (for the
-    /// activity service: never linked), 1 = failed, 2 = usable. CanUse is no result of either helper.
+    /// Results of CommonHelper.RefreshTokenAsync and RefreshTokenAsync_Strava: 0 = sign in again
+    /// (Strava: never linked), 1 = failed, 2 = the token can be used. CanUse is no result of them.
     /// </summary>
     public static class LoginStatus
     {
