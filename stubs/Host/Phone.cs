@@ -9,6 +9,8 @@ using System.Threading;
 using Prism;
 using Prism.Ioc;
 using RentaVik.ViewModels;
+using Telerik.XamarinForms.DataControls;
+using Telerik.XamarinForms.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -215,6 +217,13 @@ namespace RentaVik.Host
             }
             foreach (var label in elements.Where(e => Describe(e) == text))
             {
+                // A button laid over the text in the same grid cell (drawn on top of it) takes the tap.
+                if (label is View shown && shown.Parent is Grid grid && grid.Children.Skip(grid.Children.IndexOf(shown) + 1).OfType<Button>()
+                    .LastOrDefault(b => b.IsVisible && Grid.GetRow(b) == Grid.GetRow(shown) && Grid.GetColumn(b) == Grid.GetColumn(shown)) is Button over)
+                {
+                    ((IButtonController)over).SendClicked();
+                    return true;
+                }
                 for (Element e = label; e != null; e = e.Parent)
                 {
                     if (e is Cell cell && cell.Parent is ListView list)
@@ -230,6 +239,56 @@ namespace RentaVik.Host
                 }
             }
             return false;
+        });
+
+        /// <summary>The Telerik list and the item of the row that shows this text.</summary>
+        static bool RowOf(string text, out RadListView list, out object item)
+        {
+            foreach (var shown in Elements().Where(e => Describe(e) == text))
+            {
+                for (Element e = shown; e?.Parent != null; e = e.Parent)
+                {
+                    if (e.Parent is RadListView rad)
+                    {
+                        list = rad;
+                        item = e.BindingContext;
+                        return true;
+                    }
+                }
+            }
+            list = null;
+            item = null;
+            return false;
+        }
+
+        /// <summary>Swipes the list row that shows this text, opening its swipe buttons.</summary>
+        public static bool Swipe(string text) => Loop.Invoke(() =>
+        {
+            if (!RowOf(text, out var list, out var item))
+            {
+                return false;
+            }
+            list.SwipeItem(item);
+            return true;
+        });
+
+        /// <summary>Drags the list row that shows this text onto the row that shows the other text.</summary>
+        public static bool Drag(string text, string onto) => Loop.Invoke(() =>
+        {
+            if (!RowOf(text, out var list, out var item) || !RowOf(onto, out var other, out var destination) || other != list)
+            {
+                return false;
+            }
+            list.RaiseReorderEnded(item, destination);
+            return true;
+        });
+
+        /// <summary>Taps this day on the calendar on screen.</summary>
+        public static bool PickDate(DateTime date) => Loop.Invoke(() =>
+        {
+            var calendar = Elements().OfType<RadCalendar>().FirstOrDefault();
+            calendar?.SelectDate(date);
+            return calendar != null;
         });
 
         /// <summary>Types into the entry or editor with this placeholder.</summary>

@@ -23,7 +23,8 @@ namespace RentaVik.Host
 
         /// <summary>
         /// What a person does on the phone, one line each: "tap TEXT", "type PLACEHOLDER=TEXT", "answer TEXT"
-        /// (next dialog answer), "back", "screen", "wait SECONDS", "quit". End of input leaves the app running.
+        /// (next dialog answer), "back", "screen", "wait SECONDS", "swipe TEXT" (the list row
+        /// showing TEXT), "drag TEXT onto TEXT" (list rows), "date yyyy-MM-dd" (the calendar's day), "quit". End of input leaves the app running.
         /// </summary>
         static void ReadCommands(ManualResetEventSlim stop)
         {
@@ -43,11 +44,17 @@ namespace RentaVik.Host
                         break;
                     case "answer": Phone.Answers.Enqueue(arg); break;
                     case "back": Phone.Back(); break;
+                    case "swipe": Phone.Print($"> swipe {arg}: {(Phone.Swipe(arg) ? "ok" : "not on screen")}"); break;
+                    case "drag":
+                        var rows = arg.Split(" onto ", 2);
+                        Phone.Print($"> drag {arg}: {(rows.Length == 2 && Phone.Drag(rows[0], rows[1]) ? "ok" : "not on screen")}");
+                        break;
+                    case "date": Phone.Print($"> date {arg}: {(Phone.PickDate(DateTime.Parse(arg)) ? "ok" : "no calendar on screen")}"); break;
                     case "screen": Console.WriteLine(Phone.Screen); break;
                     case "wait": Thread.Sleep(TimeSpan.FromSeconds(double.Parse(arg))); break;
                     case "quit": stop.Set(); return;
                     case "": break;
-                    default: Console.WriteLine("commands: tap TEXT | type PLACEHOLDER=TEXT | answer TEXT | back | screen | wait SECONDS | quit"); break;
+                    default: Console.WriteLine("commands: tap TEXT | type PLACEHOLDER=TEXT | answer TEXT | back | screen | wait SECONDS | swipe TEXT | drag TEXT onto TEXT | date yyyy-MM-dd | quit"); break;
                 }
             }
         }

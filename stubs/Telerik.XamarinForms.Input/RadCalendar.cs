@@ -1,5 +1,6 @@
 // Stand-in for the Telerik calendar: a Xamarin.Forms view holding the selected date and raising
-// SelectionChanged when it changes. Nothing is drawn; a host selects a date with SelectDate.
+// SelectionChanged when it changes, and once more when its native view is built (as the phone's
+// calendar reports its selection when shown). Nothing is drawn; a host selects a date with SelectDate.
 using System;
 using Telerik.XamarinForms.Input.Calendar;
 using Xamarin.Forms;
@@ -13,6 +14,8 @@ namespace Telerik.XamarinForms.Input
 
         private CalendarVisualStyle visualStyle;
 
+        private bool built;
+
         public event EventHandler<CalendarSelectionChangedEventArgs<object>> SelectionChanged;
 
         public DateTime? SelectedDate
@@ -24,6 +27,18 @@ namespace Telerik.XamarinForms.Input
         public void ApplyVisualStyle(CalendarVisualStyle style)
         {
             visualStyle = style;
+        }
+
+        /// <summary>The native view is built after the page that holds the calendar is made; it then
+        /// reports the selection it shows.</summary>
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            if (!built && Parent != null)
+            {
+                built = true;
+                Device.BeginInvokeOnMainThread(() => SelectionChanged?.Invoke(this, new CalendarSelectionChangedEventArgs<object>(SelectedDate, SelectedDate)));
+            }
         }
 
         /// <summary>A tap on a day cell.</summary>

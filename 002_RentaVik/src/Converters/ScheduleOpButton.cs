@@ -20,8 +20,8 @@ namespace RentaVik.Converters
         static Button OpButton(string icon, string command, LayoutOptions options)
         {
             var button = new Button { Text = icon, FontFamily = "FontAwesome5Pro_Solid", HorizontalOptions = options };
-            button.SetBinding(Button.CommandProperty, new Binding(command,
-                source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(RadListView))));
+            button.SetBinding(Button.CommandProperty, new Binding("BindingContext." + command,
+                source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(RadListView))));
             button.SetBinding(Button.CommandParameterProperty, new Binding("."));
             return button;
         }
