@@ -1,0 +1,54 @@
+using System;
+using System.Linq;
+using RentaVik.Host;
+using Xunit;
+
+namespace RentaVik.Tests.Rules
+{
+    public class GroupScheduleTests
+    {
+        static readonly DateTime Today = DateTime.Today;
+
+        [Fact]
+        public void TheDaysCurrentMetsAddPlannedItemsOnlyAndDeletionsTakeTheirMetsOff()
+        {
+            using var app = new TestApp();
+            app.SignIn();
+            GroupSchedule.Plan(Today, (0x00, 19.5), (0x40, 10.25));
+            GroupSchedule.Workout("Rower", 120);
+            GroupSchedule.Open();
+            Phone.WaitForText("Rower");
+            Assert.Contains("Weekly target: 300 METs", Phone.Screen);
+            Assert.Contains("Current: 29.8 METs", Phone.Screen);
+
+            Phone.Swipe("Recumbent bike");
+            Phone.Tap("icon F2ED");
+            Phone.WaitForText("Current: 19.5 METs");
+            // A logged workout is not counted in the day's METs, yet deleting it takes its 2 METs off.
+            Phone.Swipe("Rower");
+            Phone.Tap("icon F2ED");
+            Phone.WaitForText("Current: 17.5 METs");
+        }
+
+        [Fact]
+        public void SavedOrderIsEachPlannedRowsPlaceAndLeavesLoggedWorkoutsOut()
+        {
+            using var app = new TestApp();
+            app.SignIn();
+            GroupSchedule.Plan(Today, (0x00, 19.5), (0x40, 10), (0x20, 8));
+            GroupSchedule.Workout("Rower", 60);
+            GroupSchedule.Open();
+            Phone.WaitForText("Rower");
+            Phone.Drag("Cross trainer", "Indoor bike");
+            Phone.Tap("Save order");
+            var day = GroupSchedule.WaitForDay(Today, rows => rows[0].DeviceType == 0x20);
+            Assert.Equal(new[] { (0x20, 0), (0x00, 1), (0x40, 2) }, day.Select(f => (f.DeviceType, (int)f.Order)));
+
+            // A logged workout dragged to the top takes place 0 and is not sent; the planned rows keep their places.
+            Phone.Drag("Rower", "Cross trainer");
+            Phone.Tap("Save order");
+            day = GroupSchedule.WaitForDay(Today, rows => rows[0].Order == 1);
+            Assert.Equal(new[] { (0x20, 1), (0x00, 2), (0x40, 3) }, day.Select(f => (f.DeviceType, (int)f.Order)));
+        }
+    }
+}
