@@ -11,6 +11,8 @@ using RentaVik.Models;
 using RentaVik.Services;
 using RentaVik.Views;
 using RentaVik.TabbedPages.Views;
+using RentaVik.Dialogs.Views;
+using RentaVik.Dialogs.ViewModels;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
@@ -101,6 +103,7 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<JalrorixS68Page>();
             containerRegistry.RegisterForNavigation<JalrorixLifePage>();
             containerRegistry.RegisterForNavigation<ExerciseSummaryPage>();
+            containerRegistry.RegisterDialog<AccountSeDialog, AccountSeDialogViewModel>();
         }
     }
 }

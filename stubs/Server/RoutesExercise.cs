@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -40,6 +41,33 @@ namespace RentaVik.Server
                         return Web.Error(400, "No percentile");
                     }
                     return Save(s, ctx, rows, true, strength, int.Parse(percentile.Groups[1].Value));
+                }
+            });
+
+            // X8/X9: a workout for the partner service, authorised by the partner JWT sent as Bearer and again in the
+            // jaltenex-jwt header (this stand-in takes the member's access token as that JWT). Kept as sent; the
+            // answer is the kept workout with its id.
+            app.MapPost("/api/Exercise/Workout/{kind}", async (HttpContext ctx, string kind) =>
+            {
+                var b = await Web.Body(ctx) as JsonObject;
+                lock (s)
+                {
+                    var a = s.User(ctx);
+                    if (a == null || ctx.Request.Headers["jaltenex-jwt"].ToString() != Web.Credential(ctx, "Bearer"))
+                    {
+                        return Web.Unauthorized();
+                    }
+                    var data = b?["workout_data"] as JsonObject;
+                    bool treadmill = data?["available_max_incline"] != null;
+                    if ((kind == "treadmill") != treadmill || (kind != "treadmill" && kind != "fitness")
+                        || !(data?["sampling"]?["sampling_data"] is JsonArray samples) || samples.Count == 0)
+                    {
+                        return Web.Error(400, "Invalid workout");
+                    }
+                    b["id"] = s.PartnerWorkouts.Count + 1;
+                    b["member_id"] = a.Id;
+                    s.PartnerWorkouts.Add(b);
+                    return Results.Json(b);
                 }
             });
 

@@ -188,6 +188,7 @@ namespace RentaVik.Server
         internal readonly Dictionary<string, string> MemberCodes = new Dictionary<string, string>();
         internal readonly List<AttendanceEntry> Attendance = new List<AttendanceEntry>();
         internal readonly Dictionary<int, Workout> Workouts = new Dictionary<int, Workout>();
+        internal readonly List<System.Text.Json.Nodes.JsonObject> PartnerWorkouts = new List<System.Text.Json.Nodes.JsonObject>();
         internal readonly Dictionary<string, List<Fittvp>> Fittvps = new Dictionary<string, List<Fittvp>>();
         internal readonly Dictionary<string, (string Type, byte[] Data)> Headshots = new Dictionary<string, (string, byte[])>();
         internal readonly Dictionary<string, byte[]> Faces = new Dictionary<string, byte[]>();

@@ -1,8 +1,11 @@
+using System;
 using System.Linq;
+using Plugin.LocalNotification;
 using Prism.Navigation;
 using RentaVik.Host;
 using RentaVik.Models.Exercise;
 using RentaVik.TabbedPages.Views;
+using RentaVik.ViewModels;
 using Xamarin.Forms;
 using Xunit;
 
@@ -48,6 +51,36 @@ namespace RentaVik.Tests.Jobs
             Assert.Contains("640 m", screen);
             Assert.Contains("30 kcal", screen);
             Assert.Contains("110 bpm", screen);
+        }
+
+        static MainPageViewModel Home() => Phone.Loop.Invoke(() => (MainPageViewModel)Phone.TopPage.BindingContext);
+
+        [Fact]
+        public void DatabaseMenuDeletesAllExerciseData()
+        {
+            using var app = new TestApp();
+            Phone.WaitForText("Quick start");
+            App.Database.InsertExerciseDataAsync(new ExerciseData { LogSeq = 1, Statusseconds = 1 }).Wait();
+            App.Database.InsertExerciseDataAsync(new ExerciseData { LogSeq = 2, Statusseconds = 1 }).Wait();
+
+            Phone.Answers.Enqueue("刪除ExerciseData全部資料");
+            Phone.Loop.Invoke(() => Home().ShowDatabaseCtrlCmd.Execute(null));
+            Phone.WaitFor(() => App.Database.GetLastestExLogSeq() == -1, what: "the exercise data deleted");
+        }
+
+        [Fact]
+        public void DailyReminderIsScheduledOnceAtTheGivenTime()
+        {
+            using var app = new TestApp();
+            Phone.WaitForText("Quick start");
+            var at = DateTime.Today.AddDays(1).AddHours(7);
+            Home().SetNotification(at.AddHours(-1));
+            Home().SetNotification(at);
+
+            var reminder = Assert.Single(NotificationCenter.Current.Scheduled, n => n.NotificationId == 100);
+            Assert.Equal(at, reminder.Schedule.NotifyTime);
+            Assert.Equal(NotificationRepeat.Daily, reminder.Schedule.RepeatType);
+            Assert.Equal("運動通知", reminder.Title);
         }
     }
 }

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 namespace RentaVik.Dialogs.Views
 {
 	[XamlFilePath("Dialogs\\Views\\AccountSeDialog.xaml")]
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AccountSeDialog : Frame
 	{
 		/// <summary>
