@@ -94,6 +94,22 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<MainPage, MainPageViewModel>();
 
             // Pages registered without a ViewModel get one matched by Prism's naming convention.
+            containerRegistry.RegisterForNavigation<HCSchedulePage>();
+            containerRegistry.RegisterForNavigation<HCScheduleAddPage>();
+            containerRegistry.RegisterForNavigation<ScheduleDetailPage>();
+            containerRegistry.RegisterForNavigation<IntroPage>();
+            containerRegistry.RegisterDialog<Dialogs.Views.UploadExDialog, Dialogs.ViewModels.UploadExDialogViewModel>();
+            containerRegistry.RegisterForNavigation<FieldPage>();
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.LoginDialog, RentaVik.Dialogs.ViewModels.LoginDialogViewModel>();
+            containerRegistry.RegisterForNavigation<ExerciseLogPage>();
+            containerRegistry.RegisterForNavigation<ExerciseLogDetailPage>();
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.ImageDialog, RentaVik.Dialogs.ViewModels.ImageDialogViewModel>();
+            containerRegistry.RegisterForNavigation<PurchasePage>();
+            containerRegistry.RegisterForNavigation<LessonsPage>();
+            containerRegistry.RegisterForNavigation<LessonsDetailPage>();
+            containerRegistry.RegisterForNavigation<AttendancePage>();
+            containerRegistry.RegisterForNavigation<SensorsInfoPage>();
+            containerRegistry.RegisterForNavigation<ReadMePage>();
             containerRegistry.RegisterForNavigation<JalrorixPage>();
             containerRegistry.RegisterForNavigation<JalrorixBPPage>();
             containerRegistry.RegisterForNavigation<JalrorixGlucosePage>();
