@@ -1,9 +1,14 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Plugin.LocalNotification;
 using Prism.Navigation;
+using Prism.Services.Dialogs;
+using RentaVik.Dialogs.Views;
 using RentaVik.Host;
 using RentaVik.Models.Exercise;
+using RentaVik.Models.Member;
+using RentaVik.Services;
 using RentaVik.TabbedPages.Views;
 using RentaVik.ViewModels;
 using Xamarin.Forms;
@@ -19,6 +24,9 @@ namespace RentaVik.Tests.Jobs
             var result = Phone.Loop.Invoke(() => app.App.Container.Resolve<INavigationService>().NavigateAsync(uri, parameters)).GetAwaiter().GetResult();
             Assert.True(result.Success, result.Exception?.ToString());
         }
+
+        static void ShowDialog(TestApp app, string name, IDialogParameters parameters) =>
+            Phone.Loop.Invoke(() => app.App.Container.Resolve<IDialogService>().ShowDialog(name, parameters, null));
 
         [Fact]
         public void HealthTabsOpenOnBloodPressureAndSwitchTabs()
@@ -81,6 +89,44 @@ namespace RentaVik.Tests.Jobs
             Assert.Equal(at, reminder.Schedule.NotifyTime);
             Assert.Equal(NotificationRepeat.Daily, reminder.Schedule.RepeatType);
             Assert.Equal("運動通知", reminder.Title);
+        }
+
+        [Fact]
+        public void AccountDialogChangesThePassword()
+        {
+            using var app = new TestApp();
+            app.SignIn();
+            ShowDialog(app, "AccountSeDialog", new DialogParameters { { "isCPW", true } });
+            Phone.WaitFor(() => Phone.Type("Enter your current password", "Member1234"), what: "the account dialog");
+            Assert.DoesNotContain("Send code", Phone.Screen);
+            Phone.Type("At least 8 characters with letters and a number", "newpass99");
+            Phone.Type("Enter the password again", "newpass99");
+            Phone.Tap("Change password");
+            Phone.WaitFor(() => TestApp.Find<AccountSeDialog>() == null, what: "the dialog to close");
+
+            var login = new AppService().PostLoginAsync(new LoginItem { Account = "member@rentavik.test", Password = "newpass99" });
+            Assert.True(login.GetAwaiter().GetResult().IsSuccessStatusCode);
+        }
+
+        [Fact]
+        public void AccountDialogChangesTheEmailWithTheMailedCode()
+        {
+            using var app = new TestApp();
+            app.SignIn();
+            ShowDialog(app, "AccountSeDialog", new DialogParameters());
+            Phone.WaitFor(() => Phone.Type("sample@email.com", "moved@rentavik.test"), what: "the account dialog");
+            Assert.DoesNotContain("Change password", Phone.Screen);
+            Phone.Tap("Send code");
+            var mail = new Regex(@"to moved@rentavik\.test: Verification code: Your verification code is (\d{6})");
+            Phone.WaitFor(() => { lock (Phone.Log) return mail.IsMatch(Phone.Log.ToString()); }, what: "the code mail");
+            string code;
+            lock (Phone.Log) code = mail.Matches(Phone.Log.ToString()).Last().Groups[1].Value;
+            Phone.Type("Enter the verification code", code);
+            Phone.Tap("Change email");
+            Phone.WaitFor(() => TestApp.Find<AccountSeDialog>() == null, what: "the dialog to close");
+
+            var login = new AppService().PostLoginAsync(new LoginItem { Account = "moved@rentavik.test", Password = "Member1234" });
+            Assert.True(login.GetAwaiter().GetResult().IsSuccessStatusCode);
         }
     }
 }
