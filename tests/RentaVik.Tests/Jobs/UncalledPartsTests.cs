@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
 using Plugin.LocalNotification;
 using Prism.Navigation;
 using Prism.Services.Dialogs;
@@ -127,6 +128,21 @@ namespace RentaVik.Tests.Jobs
 
             var login = new AppService().PostLoginAsync(new LoginItem { Account = "moved@rentavik.test", Password = "Member1234" });
             Assert.True(login.GetAwaiter().GetResult().IsSuccessStatusCode);
+        }
+
+        [Fact]
+        public void PartnerUploadSendsABikeSessionWithItsSamples()
+        {
+            using var app = new TestApp();
+            app.SignIn();
+            var (kind, kept) = PartnerUpload.Post(app, PartnerUpload.Rows(0x0305, "QuickStart", 30));
+
+            Assert.Equal("fitness", kind);
+            Assert.Equal(5, (int)kept["meter_id"]);
+            Assert.Equal("RV000005", (string)kept["member_id"]);
+            Assert.Equal(30, ((JArray)kept["workout_data"]["sampling"]["sampling_data"]).Count);
+            Assert.Equal(90, (int)kept["workout_data"]["high_intensity_target_rpm"]);
+            Assert.Equal(0.09, (double)kept["workout_data"]["distance_in_km"], 3);
         }
     }
 }

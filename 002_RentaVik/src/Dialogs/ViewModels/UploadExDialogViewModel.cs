@@ -366,7 +366,7 @@ namespace RentaVik.Dialogs.ViewModels
                     workout_type = workoutType,
                     duration_in_seconds = datas[0].Targetseconds -
                             datas[0].Statusseconds,
-                    distance_in_km = datas[datas.Count - 1].Distance / 1000,
+                    distance_in_km = datas[datas.Count - 1].Distance / 1000.0,
                     calories_source = 2,
                     calories = datas[datas.Count - 1].Calories,
                     bai = (int)(datas[datas.Count - 1].TotalMets / 100f * 100),
