@@ -138,6 +138,7 @@ namespace RentaVik
             containerRegistry.RegisterDialog<MachineInfoDialog, MachineInfoDialogViewModel>();
             containerRegistry.RegisterDialog<IntensityDialog, IntensityDialogViewModel>();
             containerRegistry.RegisterDialog<DFUDialog, DFUDialogViewModel>();
+            containerRegistry.RegisterDialog<AccountSeDialog, AccountSeDialogViewModel>();
         }
     }
 }
