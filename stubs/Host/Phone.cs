@@ -9,6 +9,8 @@ using System.Threading;
 using Prism;
 using Prism.Ioc;
 using RentaVik.ViewModels;
+using Telerik.XamarinForms.DataControls;
+using Telerik.XamarinForms.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -39,8 +41,30 @@ namespace RentaVik.Host
 
         public static void Print(string text)
         {
-            lock (Log) { Log.AppendLine(text); }
             Console.WriteLine(text);
+        }
+
+        /// <summary>Standard output, copied into Log: the stand-ins print toasts, shares and notifications there.</summary>
+        sealed class LogWriter : System.IO.TextWriter
+        {
+            readonly System.IO.TextWriter screen;
+
+            public LogWriter(System.IO.TextWriter screen)
+            {
+                this.screen = screen;
+            }
+
+            public override Encoding Encoding => screen.Encoding;
+
+            public override void Write(char value)
+            {
+                lock (Log) { Log.Append(value); screen.Write(value); }
+            }
+
+            public override void Write(string value)
+            {
+                lock (Log) { Log.Append(value); screen.Write(value); }
+            }
         }
 
         /// <summary>Sets up the platform once per process: main loop, Forms services, device services, dialog answers.</summary>
@@ -51,6 +75,7 @@ namespace RentaVik.Host
                 return;
             }
             Loop = new MainLoop();
+            Console.SetOut(new LogWriter(Console.Out));
             var platform = Environment.GetEnvironmentVariable("RENTAVIK_PLATFORM");
             Device.PlatformServices = forms = new FormsPlatform(Loop, string.IsNullOrEmpty(platform) ? Device.Android : platform);
             Device.Info = new PhoneInfo();
@@ -155,6 +180,14 @@ namespace RentaVik.Host
                 yield break;
             }
             yield return root;
+            if (root is Page page)
+            {
+                // The toolbar the navigation bar shows for this page.
+                foreach (var item in page.ToolbarItems.ToList())
+                {
+                    yield return item;
+                }
+            }
             IEnumerable<Element> children = root is ListView list
                 ? Enumerable.Range(0, list.TemplatedItems.Count).Select(i => (Element)list.TemplatedItems[i])
                 : ((IElementController)root).LogicalChildren;
@@ -182,6 +215,7 @@ namespace RentaVik.Host
             switch (element)
             {
                 case Button button: return Clean(button.Text) is string b ? $"[{b}]" : null;
+                case ToolbarItem item: return Clean(item.Text) is string t ? $"[{t}]" : item.IconImageSource is FileImageSource file ? $"[icon {file.File}]" : null;
                 case Label label: return Clean(label.Text ?? label.FormattedText?.ToString());
                 case Entry entry: return $"<{entry.Placeholder}: {(entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? "***" : entry.Text)}>";
                 case Editor editor: return $"<{editor.Placeholder}: {editor.Text}>";
@@ -221,8 +255,20 @@ namespace RentaVik.Host
                 ((IButtonController)button).SendClicked();
                 return true;
             }
+            if (elements.OfType<ToolbarItem>().FirstOrDefault(t => Describe(t) == $"[{text}]" || Describe(t) == text) is ToolbarItem item)
+            {
+                ((IMenuItemController)item).Activate();
+                return true;
+            }
             foreach (var label in elements.Where(e => Describe(e) == text))
             {
+                // A button laid over the text in the same grid cell (drawn on top of it) takes the tap.
+                if (label is View shown && shown.Parent is Grid grid && grid.Children.Skip(grid.Children.IndexOf(shown) + 1).OfType<Button>()
+                    .LastOrDefault(b => b.IsVisible && Grid.GetRow(b) == Grid.GetRow(shown) && Grid.GetColumn(b) == Grid.GetColumn(shown)) is Button over)
+                {
+                    ((IButtonController)over).SendClicked();
+                    return true;
+                }
                 for (Element e = label; e != null; e = e.Parent)
                 {
                     if (e is Cell cell && cell.Parent is ListView list)
@@ -240,6 +286,56 @@ namespace RentaVik.Host
             return false;
         });
 
+        /// <summary>The Telerik list and the item of the row that shows this text.</summary>
+        static bool RowOf(string text, out RadListView list, out object item)
+        {
+            foreach (var shown in Elements().Where(e => Describe(e) == text))
+            {
+                for (Element e = shown; e?.Parent != null; e = e.Parent)
+                {
+                    if (e.Parent is RadListView rad)
+                    {
+                        list = rad;
+                        item = e.BindingContext;
+                        return true;
+                    }
+                }
+            }
+            list = null;
+            item = null;
+            return false;
+        }
+
+        /// <summary>Swipes the list row that shows this text, opening its swipe buttons.</summary>
+        public static bool Swipe(string text) => Loop.Invoke(() =>
+        {
+            if (!RowOf(text, out var list, out var item))
+            {
+                return false;
+            }
+            list.SwipeItem(item);
+            return true;
+        });
+
+        /// <summary>Drags the list row that shows this text onto the row that shows the other text.</summary>
+        public static bool Drag(string text, string onto) => Loop.Invoke(() =>
+        {
+            if (!RowOf(text, out var list, out var item) || !RowOf(onto, out var other, out var destination) || other != list)
+            {
+                return false;
+            }
+            list.RaiseReorderEnded(item, destination);
+            return true;
+        });
+
+        /// <summary>Taps this day on the calendar on screen.</summary>
+        public static bool PickDate(DateTime date) => Loop.Invoke(() =>
+        {
+            var calendar = Elements().OfType<RadCalendar>().FirstOrDefault();
+            calendar?.SelectDate(date);
+            return calendar != null;
+        });
+
         /// <summary>Types into the entry or editor with this placeholder.</summary>
         public static bool Type(string placeholder, string text) => Loop.Invoke(() =>
         {
@@ -250,6 +346,25 @@ namespace RentaVik.Host
             }
             input.Text = text;
             return true;
+        });
+
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<ListView, Tuple<object, int>> scrolled =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<ListView, Tuple<object, int>>();
+
+        /// <summary>Scrolls the lists on screen down to their end: each row not yet seen comes into view (the platform's cell appearing).</summary>
+        public static void Scroll() => Loop.Invoke(() =>
+        {
+            foreach (var list in Elements().OfType<ListView>().ToList())
+            {
+                // A new items source starts again at the top.
+                int seen = scrolled.TryGetValue(list, out var last) && last.Item1 == list.ItemsSource ? last.Item2 : 0;
+                int count = list.TemplatedItems.Count;
+                scrolled.AddOrUpdate(list, Tuple.Create((object)list.ItemsSource, count));
+                for (int i = seen; i < count; i++)
+                {
+                    list.SendCellAppearing(list.TemplatedItems[i]);
+                }
+            }
         });
 
         /// <summary>The hardware back button.</summary>
