@@ -32,7 +32,7 @@ namespace RentaVik.Tests.Jobs
         public void WithBluetoothOffTheListTellsToTurnItOn()
         {
             using var app = new TestApp();
-            using var console = new ConsoleText();
+            var mark = ConsoleLog.Mark();
             Phone.WaitForText("Quick start");
             Phone.Loop.Invoke(() => app.App.Container.Resolve<Prism.Services.Dialogs.IDialogService>().ShowDialog("DeviceListDialog",
                 new Prism.Services.Dialogs.DialogParameters { { "deviceType", DeviceType.HeartRate } }, null));
@@ -43,7 +43,7 @@ namespace RentaVik.Tests.Jobs
             {
                 SimulatedRadio.IsOn = false;
                 Assert.True(Phone.Tap(strap));
-                Phone.WaitFor(() => console.ToString().Contains("[Toast] Bluetooth is off. Please turn on Bluetooth."), what: "the message");
+                Phone.WaitFor(() => ConsoleLog.Since(mark).Contains("[Toast] Bluetooth is off. Please turn on Bluetooth."), what: "the message");
                 Assert.Empty(CrossBluetoothLE.Current.Adapter.ConnectedDevices);
             }
             finally

@@ -15,7 +15,7 @@ namespace RentaVik.Tests.Jobs
         public void RegisteredMachinesShowTheirNameTypeAndRangesReadFromTheDevice()
         {
             using var app = new TestApp();
-            Machines.Open();
+            Machines.Open(app);
             Machines.Register("RV Treadmill");
             Machines.Register("T-SoX Bike");
             Machines.Register("LanteVio Bike");
@@ -34,7 +34,7 @@ namespace RentaVik.Tests.Jobs
         public void RemovingAMachineRemovesItAndItsScheduleItems()
         {
             using var app = new TestApp();
-            Machines.Open();
+            Machines.Open(app);
             Machines.Register("RV Treadmill");
             Machines.Register("T-SoX Bike");
             foreach (var machine in App.Database.GetMachineModelsAsync())
@@ -56,7 +56,7 @@ namespace RentaVik.Tests.Jobs
         public void MachineInfoShowsDeviceInformationSetsTheWheelAndLaunchesTheUpdaterOnAndroid()
         {
             using var app = new TestApp();
-            Machines.Open();
+            Machines.Open(app);
             Machines.Register("T-SoX Bike");
             Machines.Options("T-SoX Bike");
             Assert.True(Phone.Tap("Machine details"));
@@ -85,7 +85,7 @@ namespace RentaVik.Tests.Jobs
         public void IntensityZonesAreKeptRisingAndSaved()
         {
             using var app = new TestApp();
-            Machines.Open();
+            Machines.Open(app);
             Machines.Register("T-SoX Bike");
             Machines.Options("T-SoX Bike");
             Assert.True(Phone.Tap("Interval intensity"));
@@ -109,7 +109,7 @@ namespace RentaVik.Tests.Jobs
         public void SpinDownOfTheIndoorBikeReachesSuccess()
         {
             using var app = new TestApp();
-            Machines.Open();
+            Machines.Open(app);
             Machines.Register("T-SoX Bike");
             Machines.Select(app.App, DeviceType.Machine, "T-SoX Bike");
             Machines.Options("T-SoX Bike");
@@ -133,7 +133,7 @@ namespace RentaVik.Tests.Jobs
             Phone.Platform = "iOS";
             try
             {
-                Machines.Open();
+                Machines.Open(app);
                 Machines.Register("T-SoX Bike");
                 Machines.Options("T-SoX Bike");
                 Assert.True(Phone.Tap("Machine details"));

@@ -1,16 +1,13 @@
 using System.Linq;
-using RentaVik.Dialogs.Views;
-using RentaVik.Host;
-using RentaVik.Host.Peripherals;
-using RentaVik.Models;
-using RentaVik.Models.HealthCloudNet;
-using RentaVik.ViewModels;
-using RentaVik.Views;
-using RentaVik.Models.Machine;
-using Xamarin.Forms;
 using Prism.Ioc;
 using Prism.Services.Dialogs;
 using RentaVik.Consts;
+using RentaVik.Dialogs.Views;
+using RentaVik.Host;
+using RentaVik.Host.Peripherals;
+using RentaVik.Models.Machine;
+using RentaVik.Views;
+using Xamarin.Forms;
 using Xunit;
 
 namespace RentaVik.Tests
@@ -18,12 +15,12 @@ namespace RentaVik.Tests
     /// <summary>Machine management as a person reaches it, and registering a machine in range.</summary>
     public static class Machines
     {
-        /// <summary>Home drawer -> Machine management.</summary>
-        public static void Open()
+        /// <summary>Signed in, Home drawer -> Machine management.</summary>
+        public static void Open(TestApp app)
         {
-            Phone.WaitForText("Quick start");
-            Phone.Loop.Invoke(() => ((MainPageViewModel)Phone.TopPage.BindingContext).SCItemTappedCommand
-                .Execute(new PickerItem { Value = (int)ShorcutItemEnum.MachineManagement }));
+            app.SignIn();
+            Assert.True(Phone.Tap("icon F0C9"));
+            Phone.WaitFor(() => Phone.Tap("Machine management"), what: "the drawer's machine management");
             Phone.WaitFor(() => Phone.TopPage is MachinesPage, what: "machine management");
         }
 
