@@ -134,7 +134,6 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<MachinesPage>();
             containerRegistry.RegisterForNavigation<SpinDownPage>();
             containerRegistry.RegisterDialog<DeviceListDialog, DeviceListDialogViewModels>();
-            containerRegistry.RegisterDialog<OptionDialog, OptionDialogViewModel>();
             containerRegistry.RegisterDialog<MachineInfoDialog, MachineInfoDialogViewModel>();
             containerRegistry.RegisterDialog<IntensityDialog, IntensityDialogViewModel>();
             containerRegistry.RegisterDialog<DFUDialog, DFUDialogViewModel>();

@@ -34,6 +34,7 @@ namespace RentaVik.Tests.Jobs
             using var app = new TestApp();
             var mark = ConsoleLog.Mark();
             Phone.WaitForText("Quick start");
+            CrossBluetoothLE.Current.Adapter.StopScanningForDevicesAsync().Wait();
             Phone.Loop.Invoke(() => app.App.Container.Resolve<Prism.Services.Dialogs.IDialogService>().ShowDialog("DeviceListDialog",
                 new Prism.Services.Dialogs.DialogParameters { { "deviceType", DeviceType.HeartRate } }, null));
             var strap = Peripherals.HeartRate.Peripheral.Id.ToString();

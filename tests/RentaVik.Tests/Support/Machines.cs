@@ -36,6 +36,8 @@ namespace RentaVik.Tests
         /// <summary>The device list a workout page opens (DeviceListDialog of this type); the person taps the device and confirms.</summary>
         public static void Select(App app, DeviceType type, string name)
         {
+            // The page that opens the list has stopped any scan still running from an earlier page.
+            Plugin.BLE.CrossBluetoothLE.Current.Adapter.StopScanningForDevicesAsync().Wait();
             Phone.Loop.Invoke(() => app.Container.Resolve<IDialogService>().ShowDialog("DeviceListDialog", new DialogParameters { { "deviceType", type } }, null));
             // The row is tapped on the device's id, which only the list shows.
             var id = Peripherals.All.First(d => d.Peripheral.Name == name).Peripheral.Id.ToString();
