@@ -209,7 +209,7 @@ namespace RentaVik.Host
                 case Label label: return Clean(label.Text ?? label.FormattedText?.ToString());
                 case Entry entry: return $"<{entry.Placeholder}: {(entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? "***" : entry.Text)}>";
                 case Editor editor: return $"<{editor.Placeholder}: {editor.Text}>";
-                case Picker picker: return $"<{picker.Title}: {picker.SelectedItem}>";
+                case Picker picker: return $"<{picker.Title}: {(picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : picker.SelectedItem)}>";
                 case DatePicker date: return $"<date: {date.Date:yyyy-MM-dd}>";
                 case Switch toggle: return $"(switch {(toggle.IsToggled ? "on" : "off")})";
                 case CheckBox check: return $"(check {(check.IsChecked ? "on" : "off")})";
@@ -300,8 +300,8 @@ namespace RentaVik.Host
             }
         });
 
-        /// <summary>The hardware back button.</summary>
-        public static void Back() => Loop.Invoke(() => TopPage?.SendBackButtonPressed());
+        /// <summary>The hardware back button: the platform hands it to the app's main page, which passes it to the page shown (a navigation page pops).</summary>
+        public static void Back() => Loop.Invoke(() => Application.Current?.MainPage?.SendBackButtonPressed());
 
         /// <summary>Waits until the condition holds on the main loop, or throws after the timeout.</summary>
         public static void WaitFor(Func<bool> condition, int seconds = 10, string what = null)

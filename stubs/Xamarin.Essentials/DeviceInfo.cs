@@ -12,7 +12,8 @@ namespace Xamarin.Essentials
 
         public static string VersionString => Version.ToString();
 
-        public static Version Version => Environment.OSVersion.Version;
+        // The phone's system version (a current release of its platform), not the version of the machine running the stand-in.
+        public static Version Version => Device.RuntimePlatform == Device.iOS ? new Version(17, 0) : new Version(14, 0);
 
         public static DevicePlatform Platform => new DevicePlatform(Device.RuntimePlatform);
     }

@@ -16,6 +16,13 @@ namespace RentaVik.Tests.Jobs
         }
 
         [Fact]
+        public void SignInWithAppleOnIosReachesTheProfilePage()
+        {
+            var (output, _) = HostRun.Run("wait 4\ntap icon F0C9\ntap icon F007\ntap icon F179\nwait 4\nquit\n", 60, ("RENTAVIK_PLATFORM", "iOS"));
+            Assert.Contains("=== MemberUpdatePage \"Create profile\"", output);
+        }
+
+        [Fact]
         public void DeletedAccountOnIosIsRefusedAtTheNextSignIn()
         {
             var (output, _) = HostRun.Run(SignIn + "answer Confirm\nanswer Confirm\ntap Delete account\nwait 4\n"

@@ -33,6 +33,28 @@ namespace RentaVik.Tests.Jobs
         }
 
         [Fact]
+        public void SignInWithGoogleOrFacebookReachesTheSameResult()
+        {
+            using var app = new TestApp();
+            foreach (var provider in new[] { "icon F1A0", "icon F39E" })
+            {
+                Phone.WaitForText("Quick start");
+                Phone.Tap("icon F0C9");
+                Phone.WaitForText("icon F007");
+                Phone.Tap("icon F007");
+                Phone.WaitForText(provider);
+                Phone.Tap(provider);
+                Phone.WaitFor(() => Top == "MemberUpdatePage", 20, "the new member's profile page");
+                Phone.Back();
+                Phone.WaitFor(() => Top == "MainPage", what: "home");
+            }
+            var account = app.Server.Store.Find("social@rentavik.test");
+            Assert.Contains("google:", string.Join(" ", app.Server.Store.SocialLinks.Keys));
+            Assert.Contains("facebook:", string.Join(" ", app.Server.Store.SocialLinks.Keys));
+            Assert.All(app.Server.Store.SocialLinks.Values, id => Assert.Equal(account.Id, id));
+        }
+
+        [Fact]
         public void WrongPasswordIsRefusedWithTheAppsMessage()
         {
             using var app = new TestApp();
