@@ -269,10 +269,10 @@ namespace RentaVik.Host
             return false;
         });
 
-        /// <summary>Types into the entry or editor with this placeholder.</summary>
+        /// <summary>Types into the entry or editor with this placeholder; of several, the front one (an open dialog's, shown last).</summary>
         public static bool Type(string placeholder, string text) => Loop.Invoke(() =>
         {
-            var input = Elements().OfType<InputView>().FirstOrDefault(i => (i as Entry)?.Placeholder == placeholder || (i as Editor)?.Placeholder == placeholder);
+            var input = Elements().OfType<InputView>().LastOrDefault(i => (i as Entry)?.Placeholder == placeholder || (i as Editor)?.Placeholder == placeholder);
             if (input == null)
             {
                 return false;

@@ -221,7 +221,7 @@ namespace RentaVik.Tests.Jobs
             Phone.WaitForText("Forgot password?");
             Phone.Tap("Forgot password?");
             Phone.WaitFor(() => Phone.Type("At least 8 characters with letters and a number", "Renewed123"), what: "the reset dialog");
-            Phone.Loop.Invoke(() => Phone.Elements().OfType<Entry>().Last(e => e.Placeholder == "sample@email.com").Text = "member@rentavik.test");
+            Phone.Type("sample@email.com", "member@rentavik.test");
             Phone.Tap("Reset password");
             Phone.WaitFor(() => app.Server.Store.Find("member@rentavik.test").CheckPassword("Renewed123"), what: "the new password");
             Phone.WaitFor(() => !Phone.Render().Contains("[Reset password]"), what: "the dialog to close");
