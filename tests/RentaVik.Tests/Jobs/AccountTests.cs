@@ -1,4 +1,3 @@
-using System.Linq;
 using RentaVik.Host;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -148,28 +147,38 @@ namespace RentaVik.Tests.Jobs
             Phone.WaitFor(() => App.Database.GetMemberAsync().Name == "Member Tsai-Wang", what: "the stored member");
         }
 
-        [Fact]
-        public void ChangeThePhotoAndUploadAFacePhotoFromTheCamera()
+        static string OpenTheProfileWithACameraImage(TestApp app)
         {
-            using var app = new TestApp();
             QrImage.ShowToCamera("photo");
             app.SignIn();
             Phone.Tap("icon F0C9");
             Phone.WaitForText("Member profile");
             Phone.Tap("Member profile");
             Phone.WaitFor(() => Top == "MemberUpdatePage", what: "the profile page");
-            var account = app.Server.Store.Find("member@rentavik.test");
+            return app.Server.Store.Find("member@rentavik.test").Id;
+        }
 
+        [Fact]
+        public void ChangeTheProfilePhoto()
+        {
+            using var app = new TestApp();
+            var id = OpenTheProfileWithACameraImage(app);
             Phone.Answers.Enqueue("Change profile photo");
             Phone.Tap("icon menu");
-            Phone.WaitFor(() => app.Server.Store.Headshots.ContainsKey(account.Id), what: "the uploaded photo");
+            Phone.WaitFor(() => app.Server.Store.Headshots.ContainsKey(id), what: "the uploaded photo");
+        }
 
+        [Fact]
+        public void UploadAFacePhotoFromTheCamera()
+        {
+            using var app = new TestApp();
+            var id = OpenTheProfileWithACameraImage(app);
             Phone.Answers.Enqueue("Upload face recognition photo");
             Phone.Answers.Enqueue("Take a photo");
             Phone.Tap("icon menu");
             Phone.WaitForText("[Upload]");
             Phone.Tap("Upload");
-            Phone.WaitFor(() => app.Server.Store.Faces.ContainsKey(account.Id), what: "the uploaded face photo");
+            Phone.WaitFor(() => app.Server.Store.Faces.ContainsKey(id), what: "the uploaded face photo");
         }
 
         [Fact]
