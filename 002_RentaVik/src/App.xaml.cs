@@ -93,7 +93,9 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<MainPage, MainPageViewModel>();
 
             // Pages registered without a ViewModel get one matched by Prism's naming convention.
+            containerRegistry.RegisterForNavigation<DevicesPage>();
             containerRegistry.RegisterForNavigation<IntroPage>();
+            containerRegistry.RegisterForNavigation<ExercisePage>();
             containerRegistry.RegisterDialog<Dialogs.Views.UploadExDialog, Dialogs.ViewModels.UploadExDialogViewModel>();
             containerRegistry.RegisterForNavigation<FieldPage>();
             containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.LoginDialog, RentaVik.Dialogs.ViewModels.LoginDialogViewModel>();

@@ -35,10 +35,20 @@ namespace RentaVik.Server
             {
                 seedPath = Path.Combine(AppContext.BaseDirectory, "seed.json");
             }
-            var store = Store.Load(seedPath);
+            return await StartAsync(Store.Load(seedPath), 0);
+        }
+
+        /// <summary>Starts a stopped server again on its port with what it held, as a backend back after an outage.</summary>
+        public static Task<ServerInstance> RestartAsync(ServerInstance stopped)
+        {
+            return StartAsync(stopped.Store, new Uri(stopped.Url).Port);
+        }
+
+        static async Task<ServerInstance> StartAsync(Store store, int port)
+        {
             var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
             builder.Logging.ClearProviders();
-            builder.WebHost.UseKestrel(o => o.Listen(IPAddress.Loopback, 0));
+            builder.WebHost.UseKestrel(o => o.Listen(IPAddress.Loopback, port));
             builder.Services.ConfigureHttpJsonOptions(o => o.SerializerOptions.Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping);
             var app = builder.Build();
             RoutesAccount.Map(app, store);

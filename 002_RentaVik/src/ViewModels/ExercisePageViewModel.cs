@@ -1388,9 +1388,9 @@ namespace RentaVik.ViewModels
             int val;
             try
             {
-                // The target is kept ×10 (e.g. incline 3 → 30) and compared against
-                // MaxIncline/MinIncline on that same scale.
-                val = (EPData.Incline + adjustVal) * 10;//target incline = incline * 10 / 10
+                // The target is kept in whole percent, the scale of MaxIncline/MinIncline and of the
+                // shown incline.
+                val = EPData.Incline + adjustVal;
                 if (val > SelectedMachine.MaxIncline || val < SelectedMachine.MinIncline) return;
                 EPData.Incline = (short)val;
                 EPData.InclineSeg = (short)Math.Round(EPData.Incline / (double)SelectedMachine.MaxIncline.Value * 10, 0);

@@ -147,6 +147,10 @@ namespace RentaVik.Host.Peripherals
         {
             double Param16(bool signed) => signed ? BitConverter.ToInt16(request, 1) : BitConverter.ToUInt16(request, 1);
             bool In(double[] range, double value) => range != null && value >= range[0] && value <= range[1];
+            // Like the machines the app was written for, resistance and inclination are set as a count of the
+            // machine's increments: one byte, or two high byte first.
+            int Steps() => request.Length == 2 ? request[1] : request.Length == 3 ? request[1] << 8 | request[2] : -1;
+            double Setting(double[] range) => range == null ? 0 : Steps() * range[2];
             switch (op)
             {
                 case Reset:
@@ -163,21 +167,21 @@ namespace RentaVik.Host.Peripherals
                     TargetSpeed = Param16(false) / 100;
                     Status.Notify(new Fields().U8(0x05).U16(TargetSpeed * 100).ToArray());
                     return Success;
-                case SetInclination when request.Length >= 3:
-                    if (!In(InclinationRange, Param16(true) / 10))
+                case SetInclination when Steps() >= 0:
+                    if (!In(InclinationRange, Setting(InclinationRange)))
                     {
                         return InclinationRange == null ? NotSupported : InvalidParameter;
                     }
-                    Inclination = Param16(true) / 10;
+                    Inclination = Setting(InclinationRange);
                     Status.Notify(new Fields().U8(0x06).S16(Inclination * 10).ToArray());
                     return Success;
-                case SetResistance when request.Length >= 2:
-                    if (!In(ResistanceRange, request[1] / 10.0))
+                case SetResistance when Steps() >= 0:
+                    if (!In(ResistanceRange, Setting(ResistanceRange)))
                     {
                         return ResistanceRange == null ? NotSupported : InvalidParameter;
                     }
-                    Resistance = request[1] / 10.0;
-                    Status.Notify(new Fields().U8(0x07).U8(request[1]).ToArray());
+                    Resistance = Setting(ResistanceRange);
+                    Status.Notify(new Fields().U8(0x07).U8(Resistance * 10).ToArray());
                     return Success;
                 case SetPower when request.Length >= 3:
                     if (!In(PowerRange, Param16(true)))

@@ -9,6 +9,29 @@ namespace RentaVik.Host.Peripherals
         {
         }
 
+        private int _countdown;
+
+        /// <summary>Started from the app, the machine counts down three seconds first: the belt speed is set, no time runs yet.</summary>
+        protected override byte Control(byte op, byte[] request)
+        {
+            if (op == StartResume && !Running)
+            {
+                _countdown = 3;
+            }
+            return base.Control(op, request);
+        }
+
+        protected override void Advance(double seconds)
+        {
+            if (_countdown > 0)
+            {
+                _countdown--;
+                Data.Notify(EncodeData());
+                return;
+            }
+            base.Advance(seconds);
+        }
+
         /// <summary>The belt runs at the set speed while started.</summary>
         public override double Speed => Running ? TargetSpeed : 0;
 
