@@ -127,7 +127,9 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<JalrorixS68Page>();
             containerRegistry.RegisterForNavigation<JalrorixLifePage>();
             containerRegistry.RegisterForNavigation<ExerciseSummaryPage>();
+            containerRegistry.RegisterForNavigation<DevicesPage>();
             containerRegistry.RegisterForNavigation<IntroPage>();
+            containerRegistry.RegisterForNavigation<ExercisePage>();
             containerRegistry.RegisterDialog<Dialogs.Views.UploadExDialog, Dialogs.ViewModels.UploadExDialogViewModel>();
             containerRegistry.RegisterForNavigation<FieldPage>();
             containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.LoginDialog, RentaVik.Dialogs.ViewModels.LoginDialogViewModel>();
