@@ -286,8 +286,19 @@ namespace RentaVik.Host
             }
         });
 
-        /// <summary>The hardware back button.</summary>
-        public static void Back() => Loop.Invoke(() => TopPage?.SendBackButtonPressed());
+        /// <summary>
+        /// The hardware back button, as the platform hands it on: to the top modal page, else to the main page (a navigation
+        /// page asks its current page, then pops it); an unhandled back closes the modal page.
+        /// </summary>
+        public static void Back() => Loop.Invoke(() =>
+        {
+            var main = Application.Current?.MainPage;
+            var modal = main?.Navigation.ModalStack.LastOrDefault();
+            if (!(modal ?? main)?.SendBackButtonPressed() == true && modal != null)
+            {
+                main.Navigation.PopModalAsync();
+            }
+        });
 
         /// <summary>Waits until the condition holds on the main loop, or throws after the timeout.</summary>
         public static void WaitFor(Func<bool> condition, int seconds = 10, string what = null)
