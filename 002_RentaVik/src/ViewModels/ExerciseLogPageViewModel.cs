@@ -172,9 +172,10 @@ namespace RentaVik.ViewModels
                     {
                         Console.WriteLine("responseCode=" + response.StatusCode);
                         List<ExerciseLogItem> output = JsonConvert.DeserializeObject<List<ExerciseLogItem>>(await response.Content.ReadAsStringAsync());
-                        // The whole collection is replaced, dropping any appended pages, and the
-                        // page counter is not reset here.
+                        // The whole collection is replaced, dropping any appended pages, so the
+                        // page counter starts again from this page.
                         Exerciselogs = new ObservableCollection<ExerciseLogItem>(output);
+                        currentPage = page;
                         // NoLogs is only recalculated for the first page. For later pages an empty
                         // result says nothing about whether the member has any records.
                         if (page == 1)

@@ -50,6 +50,15 @@ namespace RentaVik.Tests.Jobs
             screen = Phone.Screen;
             Assert.Single(Regex.Matches(screen, "2026-11-25 07:00:00"));
             Assert.Contains("2026-11-01 07:00:00", screen);
+
+            // Back from the fitness tests, the list starts again at the first page and pages on.
+            Phone.Answers.Enqueue("Fitness test");
+            Assert.True(Phone.Tap("icon F56C"));
+            Phone.WaitForText("No exercise logs");
+            Assert.True(Phone.Tap("icon F56C"));
+            Phone.WaitFor(() => Cards() == 20, what: "the first page again");
+            Phone.Scroll();
+            Phone.WaitFor(() => Cards() == 25, what: "the second page again");
         }
 
         [Fact]
@@ -96,7 +105,7 @@ namespace RentaVik.Tests.Jobs
                     }
                 }
                 Workouts.Upload(rows);
-            });
+            }, () => Workouts.Upload(Workouts.Rows(Start.AddDays(1), 601, s => 120, machine: "Rower")));
             Assert.True(Phone.Tap("Indoor bike"));
             Phone.WaitForText("Avg power: 150 W");
             var screen = Phone.Screen;
@@ -114,6 +123,14 @@ namespace RentaVik.Tests.Jobs
             var points = chart.Series[4].ItemsSource.Cast<HWChartData>().ToList();
             Assert.Equal(101, points.Count);
             Assert.Equal(new[] { 0, 100, 200 }, new[] { points[0], points[1], points[100] }.Select(p => p.Watt));
+
+            // Over ten minutes the chart loads only when asked.
+            Phone.Back();
+            Assert.True(Phone.Tap("Rower"));
+            Phone.WaitForText("Avg HR: 120 bpm");
+            Assert.True(Phone.Tap("Load chart"));
+            Phone.WaitFor(() => Phone.Elements().OfType<RadCartesianChart>().Any(c => c.StyleId == "hwChart"), what: "the loaded chart");
+            Assert.Equal(602, TestApp.Find<RadCartesianChart>(c => c.StyleId == "hwChart").Series[5].ItemsSource.Cast<HWChartData>().Count());
         }
 
         [Fact]
