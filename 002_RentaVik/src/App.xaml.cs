@@ -11,6 +11,8 @@ using RentaVik.Models;
 using RentaVik.Services;
 using RentaVik.Views;
 using RentaVik.TabbedPages.Views;
+using RentaVik.Dialogs.Views;
+using RentaVik.Dialogs.ViewModels;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
@@ -98,7 +100,15 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<IntroPage>();
             containerRegistry.RegisterDialog<Dialogs.Views.UploadExDialog, Dialogs.ViewModels.UploadExDialogViewModel>();
             containerRegistry.RegisterForNavigation<FieldPage>();
+            containerRegistry.RegisterForNavigation<SignupPage>();
+            containerRegistry.RegisterForNavigation<MemberUpdatePage>();
+            containerRegistry.RegisterForNavigation<QRScanPage>();
             containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.LoginDialog, RentaVik.Dialogs.ViewModels.LoginDialogViewModel>();
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.ImageUploadDialog, RentaVik.Dialogs.ViewModels.ImageUploadDialogViewModel>();
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.ResetPwDialog, RentaVik.Dialogs.ViewModels.ResetPwDialogViewModel>();
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.MigrateDialog, RentaVik.Dialogs.ViewModels.MigrateDialogViewModel>();
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.ReSignupDialog, RentaVik.Dialogs.ViewModels.ReSignupDialogViewModel>();
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.OptionDialog, RentaVik.Dialogs.ViewModels.OptionDialogViewModel>();
             containerRegistry.RegisterForNavigation<ExerciseLogPage>();
             containerRegistry.RegisterForNavigation<ExerciseLogDetailPage>();
             containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.ImageDialog, RentaVik.Dialogs.ViewModels.ImageDialogViewModel>();
@@ -117,6 +127,18 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<JalrorixS68Page>();
             containerRegistry.RegisterForNavigation<JalrorixLifePage>();
             containerRegistry.RegisterForNavigation<ExerciseSummaryPage>();
+            containerRegistry.RegisterForNavigation<IntroPage>();
+            containerRegistry.RegisterDialog<Dialogs.Views.UploadExDialog, Dialogs.ViewModels.UploadExDialogViewModel>();
+            containerRegistry.RegisterForNavigation<FieldPage>();
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.LoginDialog, RentaVik.Dialogs.ViewModels.LoginDialogViewModel>();
+            containerRegistry.RegisterForNavigation<MachinesPage>();
+            containerRegistry.RegisterForNavigation<SpinDownPage>();
+            containerRegistry.RegisterDialog<DeviceListDialog, DeviceListDialogViewModels>();
+            containerRegistry.RegisterDialog<OptionDialog, OptionDialogViewModel>();
+            containerRegistry.RegisterDialog<MachineInfoDialog, MachineInfoDialogViewModel>();
+            containerRegistry.RegisterDialog<IntensityDialog, IntensityDialogViewModel>();
+            containerRegistry.RegisterDialog<DFUDialog, DFUDialogViewModel>();
+            containerRegistry.RegisterDialog<AccountSeDialog, AccountSeDialogViewModel>();
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Plugin.BLE.Abstractions.Contracts;
-using LanteVio.Services.Store;
 using Prism.Navigation;
 using Prism.Services;
 using Prism.Services.Dialogs;
@@ -14,21 +13,17 @@ using Laerdal.Dfu;
 using Laerdal.Dfu.EventArgs;
 using Laerdal.Dfu.Enums;
 using System.Linq;
-using Essential.Interfaces;
 using RentaVik.Services;
 using static RentaVik.Resources.AppResources;
 using System.IO;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
-using RentaVik.Entities;
 using RentaVik.Models.Member;
 using Xamarin.CommunityToolkit;
 using Xamarin.CommunityToolkit.Extensions;
 using Acr.UserDialogs;
-using LanteVio.Core.Helpers;
 using Plugin.BLE;
 using Prism.Common;
-using RentaVik.Cores.Helpers;
 using RentaVik.ViewModels;
 using Xamarin.Essentials;
 
@@ -197,12 +192,12 @@ namespace RentaVik.Dialogs.ViewModels
                         // to the local file name after the request.
                         if (string.IsNullOrEmpty(updateType))
                         {
-                            httpHeaderUrl = "https://api.vendor-updates.example/v2/firmware/download/";
+                            httpHeaderUrl = (Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://api.vendor-updates.example") + "/v2/firmware/download/";
                             newVerStr += ".zip";
                         }
                         else
                         {
-                            httpHeaderUrl = "https://app.partner-portal.example/firmware/rentavik/";
+                            httpHeaderUrl = (Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://app.partner-portal.example") + "/firmware/rentavik/";
                             httpClient.DefaultRequestHeaders.Authorization =
                                 new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", Xamarin.Essentials.Preferences.Get("Token", ""));
                         }
