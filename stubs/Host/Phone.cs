@@ -367,7 +367,8 @@ namespace RentaVik.Host
         {
             var main = Application.Current?.MainPage;
             var modal = main?.Navigation.ModalStack.LastOrDefault();
-            if (!(modal ?? main)?.SendBackButtonPressed() == true && modal != null)
+            var handled = (modal ?? main)?.SendBackButtonPressed() ?? true;
+            if (!handled && modal != null)
             {
                 main.Navigation.PopModalAsync();
             }
