@@ -19,7 +19,7 @@ namespace RentaVik.Tests
     {
         public const string Group = "000601";
 
-        /// <summary>Home menu, "Select a group", the group at that place of the action sheet (1-based).</summary>
+        /// <summary>Home menu, "Select a group", the group at that place of the action sheet (1-based); waits for the day's list.</summary>
         public static void Open(int place = 1)
         {
             Phone.Tap("icon F0C9");
@@ -29,7 +29,8 @@ namespace RentaVik.Tests
                 Phone.Answers.Enqueue($"{place}. " + (place == 2 ? "示範場域二" : "示範場域三"));
             }
             Phone.Tap("Select a group");
-            Phone.WaitFor(() => Phone.TopPage?.GetType().Name == "HCSchedulePage" && Phone.Render().Contains("METs"), what: "the group schedule");
+            Phone.WaitFor(() => Phone.TopPage?.GetType().Name == "HCSchedulePage"
+                && (Phone.Render().Contains("No schedules for this day") || Phone.Render().Contains("Target time")), what: "the group schedule");
         }
 
         /// <summary>Plans machines (meter id, METs), in this order, on a day of the group; 300 s at level 20 each.</summary>
