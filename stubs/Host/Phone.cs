@@ -357,6 +357,11 @@ namespace RentaVik.Host
                     list.SendCellAppearing(list.TemplatedItems[i]);
                 }
             }
+            // A Telerik list scrolled to its end asks for more items.
+            foreach (var list in Elements().OfType<RadListView>().ToList())
+            {
+                list.RaiseLoadOnDemand();
+            }
         });
 
         /// <summary>The hardware back button.</summary>
