@@ -67,7 +67,7 @@ namespace RentaVik.Tests.Jobs
             using var app = new TestApp();
             app.SignIn();
             GroupSchedule.Plan(Today, (0x00, 19.5));
-            GroupSchedule.Workout("Rower", 120);
+            Workouts.Upload(Workouts.Rows(DateTime.Now.AddMinutes(-5), 120, s => 100, machine: "Rower"));
             GroupSchedule.Open();
             Phone.WaitForText("Rower");
             Phone.Swipe("Indoor bike");
@@ -82,11 +82,12 @@ namespace RentaVik.Tests.Jobs
         }
 
         [Fact]
-        public void OpenAPlannedItemsProgramAndSaveIt()
+        public void OpenAPlannedItemsProgramAndALoggedWorkoutsDetail()
         {
             using var app = new TestApp();
             app.SignIn();
             GroupSchedule.Plan(Today, (0x00, 19.5));
+            Workouts.Upload(Workouts.Rows(DateTime.Now.AddMinutes(-5), 120, s => 100, machine: "Rower"));
             GroupSchedule.Open();
             Phone.WaitForText("Indoor bike");
             Phone.Swipe("Indoor bike");
@@ -100,7 +101,11 @@ namespace RentaVik.Tests.Jobs
             Assert.Equal(11, Newtonsoft.Json.Linq.JArray.Parse(day.Single().Program).Count);
 
             Phone.Tap("icon F060");
-            Phone.WaitFor(() => Phone.TopPage?.GetType().Name == "HCSchedulePage");
+            Phone.WaitForText("Rower");
+            Phone.Swipe("Rower");
+            Phone.Tap("icon F0AD");
+            Phone.WaitFor(() => Phone.TopPage is Views.ExerciseLogDetailPage, what: "the log detail");
+            Phone.WaitForText("Avg HR: 100 bpm");
         }
     }
 }

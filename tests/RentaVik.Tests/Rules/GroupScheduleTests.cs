@@ -15,7 +15,7 @@ namespace RentaVik.Tests.Rules
             using var app = new TestApp();
             app.SignIn();
             GroupSchedule.Plan(Today, (0x00, 19.5), (0x40, 10.25));
-            GroupSchedule.Workout("Rower", 120);
+            Workouts.Upload(Workouts.Rows(DateTime.Now.AddMinutes(-5), 120, s => 100, machine: "Rower"));
             GroupSchedule.Open();
             Phone.WaitForText("Rower");
             Assert.Contains("Weekly target: 300 METs", Phone.Screen);
@@ -36,7 +36,7 @@ namespace RentaVik.Tests.Rules
             using var app = new TestApp();
             app.SignIn();
             GroupSchedule.Plan(Today, (0x00, 19.5), (0x40, 10), (0x20, 8));
-            GroupSchedule.Workout("Rower", 60);
+            Workouts.Upload(Workouts.Rows(DateTime.Now.AddMinutes(-5), 60, s => 100, machine: "Rower"));
             GroupSchedule.Open();
             Phone.WaitForText("Rower");
             Phone.Drag("Cross trainer", "Indoor bike");

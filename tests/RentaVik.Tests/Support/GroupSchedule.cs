@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using Newtonsoft.Json;
 using RentaVik.Host;
-using RentaVik.Models.Exercise;
 using RentaVik.Models.Fittvp;
 using RentaVik.Models.Schedule;
 using RentaVik.Services;
@@ -65,19 +64,6 @@ namespace RentaVik.Tests
                     return rows;
                 }
             }
-        }
-
-        /// <summary>Uploads a workout of the member that ended a minute ago (one row a second, 1 MET a minute).</summary>
-        public static void Workout(string machine, int seconds)
-        {
-            var start = DateTime.Now.AddSeconds(-seconds - 60);
-            var member = App.Database.GetMemberAsync().MemberID;
-            var rows = Enumerable.Range(1, seconds).Select(s => new ExerciseData
-            {
-                LogTime = start.AddSeconds(s), LogSeq = 1, MemberID = member, Statusseconds = s, Targetseconds = seconds,
-                TotalMets = s / 60f, MachineName = machine, Status = "Running", Lastsynctime = start.AddSeconds(s)
-            }).ToList();
-            new AppService().PostExerciseAsync(rows).GetAwaiter().GetResult().EnsureSuccessStatusCode();
         }
     }
 }
