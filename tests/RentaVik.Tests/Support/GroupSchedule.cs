@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using Newtonsoft.Json;
 using RentaVik.Host;
-using RentaVik.Models.Exercise;
 using RentaVik.Models.Fittvp;
 using RentaVik.Models.Schedule;
 using RentaVik.Services;
@@ -19,7 +18,7 @@ namespace RentaVik.Tests
     {
         public const string Group = "000601";
 
-        /// <summary>Home menu, "Select a group", the group at that place of the action sheet (1-based).</summary>
+        /// <summary>Home menu, "Select a group", the group at that place of the action sheet (1-based); waits for the day's list.</summary>
         public static void Open(int place = 1)
         {
             Phone.Tap("icon F0C9");
@@ -29,7 +28,8 @@ namespace RentaVik.Tests
                 Phone.Answers.Enqueue($"{place}. " + (place == 2 ? "示範場域二" : "示範場域三"));
             }
             Phone.Tap("Select a group");
-            Phone.WaitFor(() => Phone.TopPage?.GetType().Name == "HCSchedulePage" && Phone.Render().Contains("METs"), what: "the group schedule");
+            Phone.WaitFor(() => Phone.TopPage?.GetType().Name == "HCSchedulePage"
+                && (Phone.Render().Contains("No schedules for this day") || Phone.Render().Contains("Target time")), what: "the group schedule");
         }
 
         /// <summary>Plans machines (meter id, METs), in this order, on a day of the group; 300 s at level 20 each.</summary>
@@ -64,19 +64,6 @@ namespace RentaVik.Tests
                     return rows;
                 }
             }
-        }
-
-        /// <summary>Uploads a workout of the member that ended a minute ago (one row a second, 1 MET a minute).</summary>
-        public static void Workout(string machine, int seconds)
-        {
-            var start = DateTime.Now.AddSeconds(-seconds - 60);
-            var member = App.Database.GetMemberAsync().MemberID;
-            var rows = Enumerable.Range(1, seconds).Select(s => new ExerciseData
-            {
-                LogTime = start.AddSeconds(s), LogSeq = 1, MemberID = member, Statusseconds = s, Targetseconds = seconds,
-                TotalMets = s / 60f, MachineName = machine, Status = "Running", Lastsynctime = start.AddSeconds(s)
-            }).ToList();
-            new AppService().PostExerciseAsync(rows).GetAwaiter().GetResult().EnsureSuccessStatusCode();
         }
     }
 }
