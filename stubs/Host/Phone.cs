@@ -286,8 +286,12 @@ namespace RentaVik.Host
             }
         });
 
-        /// <summary>The hardware back button.</summary>
-        public static void Back() => Loop.Invoke(() => TopPage?.SendBackButtonPressed());
+        /// <summary>The hardware back button: the platform hands it to the top modal page, else the app's main page (a navigation page passes it to its current page, then pops).</summary>
+        public static void Back() => Loop.Invoke(() =>
+        {
+            var root = Application.Current?.MainPage;
+            (root?.Navigation.ModalStack.LastOrDefault() ?? root)?.SendBackButtonPressed();
+        });
 
         /// <summary>Waits until the condition holds on the main loop, or throws after the timeout.</summary>
         public static void WaitFor(Func<bool> condition, int seconds = 10, string what = null)

@@ -60,6 +60,8 @@ namespace RentaVik.Tests.Jobs
             var shown = Phone.Log.Length;
             Phone.Tap("Member Tsai");
             Phone.WaitFor(() => Phone.Log.ToString(shown, Phone.Log.Length - shown).Contains("[ActionSheet] Approval history"), what: "the approval history");
+            Phone.Back();
+            Phone.WaitFor(() => Phone.TopPage is LessonsPage, what: "the lesson list again");
         }
 
         [Fact]
