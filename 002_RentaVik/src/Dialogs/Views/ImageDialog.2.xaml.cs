@@ -7,9 +7,18 @@ using Xamarin.Forms.Xaml;
 
 namespace RentaVik.Dialogs.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ImageDialog : Frame
     {
         private Image qrCode;
+
+        public ImageDialog()
+        {
+            // Builds the whole view in code: converters first, then a grid that stacks the QR
+            // frame over the lesson list, then the message, points list, action buttons and close
+            // button.
+            InitializeComponent();
+        }
 
         /// <summary>
         /// Every platform idiom other than a tablet, desktop included, takes the phone value.
