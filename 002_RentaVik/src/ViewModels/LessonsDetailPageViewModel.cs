@@ -63,9 +63,8 @@ namespace RentaVik.ViewModels
             // shown.
             LessonDetails = new ObservableCollection<LessonDetail>(details.Where(x => string.IsNullOrEmpty(SelectedMemberId) || x.MemberId == SelectedMemberId));
             
-            // True when at least one shown detail has no approvals, not only when the list is
-            // empty.
-            NoDetails = LessonDetails.Where(x => x.Approval.Count == 0).Any();
+            // True when no detail is shown.
+            NoDetails = !LessonDetails.Any();
         }
     }
 }

@@ -56,7 +56,9 @@ namespace RentaVik.Tests.Jobs
             Phone.Tap("Spin class");
             Phone.WaitFor(() => Phone.TopPage is LessonsDetailPage, what: "the lesson's students");
             Phone.WaitForText("Member Tsai");
-            Assert.Contains("RV000005", Phone.Screen);
+            var screen = Phone.Screen;
+            Assert.Contains("RV000005", screen);
+            Assert.DoesNotContain("No data", screen);
             var shown = Phone.Log.Length;
             Phone.Tap("Member Tsai");
             Phone.WaitFor(() => Phone.Log.ToString(shown, Phone.Log.Length - shown).Contains("[ActionSheet] Approval history"), what: "the approval history");
