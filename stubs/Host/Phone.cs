@@ -19,6 +19,14 @@ namespace RentaVik.Host
     public static class Phone
     {
         static string lastScreen = "";
+        static FormsPlatform forms;
+
+        /// <summary>The phone's platform (Device.RuntimePlatform): "Android" or "iOS"; a test may take the other phone.</summary>
+        public static string Platform
+        {
+            get => forms.RuntimePlatform;
+            set => forms.RuntimePlatform = value;
+        }
 
         public static MainLoop Loop { get; private set; }
 
@@ -69,7 +77,7 @@ namespace RentaVik.Host
             Loop = new MainLoop();
             Console.SetOut(new LogWriter(Console.Out));
             var platform = Environment.GetEnvironmentVariable("RENTAVIK_PLATFORM");
-            Device.PlatformServices = new FormsPlatform(Loop, string.IsNullOrEmpty(platform) ? Device.Android : platform);
+            Device.PlatformServices = forms = new FormsPlatform(Loop, string.IsNullOrEmpty(platform) ? Device.Android : platform);
             Device.Info = new PhoneInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
@@ -357,10 +365,27 @@ namespace RentaVik.Host
                     list.SendCellAppearing(list.TemplatedItems[i]);
                 }
             }
+            // A Telerik list scrolled to its end asks for more items.
+            foreach (var list in Elements().OfType<RadListView>().ToList())
+            {
+                list.RaiseLoadOnDemand();
+            }
         });
 
-        /// <summary>The hardware back button: the platform hands it to the app's main page, which passes it to the page shown (a navigation page pops).</summary>
-        public static void Back() => Loop.Invoke(() => Application.Current?.MainPage?.SendBackButtonPressed());
+        /// <summary>
+        /// The hardware back button, as the platform hands it on: to the top modal page, else to the main page (a navigation
+        /// page asks its current page, then pops it); an unhandled back closes the modal page.
+        /// </summary>
+        public static void Back() => Loop.Invoke(() =>
+        {
+            var main = Application.Current?.MainPage;
+            var modal = main?.Navigation.ModalStack.LastOrDefault();
+            var handled = (modal ?? main)?.SendBackButtonPressed() ?? true;
+            if (!handled && modal != null)
+            {
+                main.Navigation.PopModalAsync();
+            }
+        });
 
         /// <summary>Waits until the condition holds on the main loop, or throws after the timeout.</summary>
         public static void WaitFor(Func<bool> condition, int seconds = 10, string what = null)
