@@ -128,11 +128,7 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<JalrorixLifePage>();
             containerRegistry.RegisterForNavigation<ExerciseSummaryPage>();
             containerRegistry.RegisterForNavigation<DevicesPage>();
-            containerRegistry.RegisterForNavigation<IntroPage>();
             containerRegistry.RegisterForNavigation<ExercisePage>();
-            containerRegistry.RegisterDialog<Dialogs.Views.UploadExDialog, Dialogs.ViewModels.UploadExDialogViewModel>();
-            containerRegistry.RegisterForNavigation<FieldPage>();
-            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.LoginDialog, RentaVik.Dialogs.ViewModels.LoginDialogViewModel>();
             containerRegistry.RegisterForNavigation<MachinesPage>();
             containerRegistry.RegisterForNavigation<SpinDownPage>();
             containerRegistry.RegisterDialog<DeviceListDialog, DeviceListDialogViewModels>();
