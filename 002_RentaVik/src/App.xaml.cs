@@ -10,6 +10,7 @@ using RentaVik.ViewModels;
 using RentaVik.Models;
 using RentaVik.Services;
 using RentaVik.Views;
+using RentaVik.TabbedPages.Views;
 using RentaVik.Dialogs.Views;
 using RentaVik.Dialogs.ViewModels;
 using Microsoft.AppCenter;
@@ -94,18 +95,47 @@ namespace RentaVik
 
             // Pages registered without a ViewModel get one matched by Prism's naming convention.
             containerRegistry.RegisterForNavigation<DevicesPage>();
+            containerRegistry.RegisterForNavigation<HCSchedulePage>();
+            containerRegistry.RegisterForNavigation<HCScheduleAddPage>();
+            containerRegistry.RegisterForNavigation<ScheduleDetailPage>();
             containerRegistry.RegisterForNavigation<IntroPage>();
-            containerRegistry.RegisterForNavigation<ExercisePage>();
             containerRegistry.RegisterDialog<Dialogs.Views.UploadExDialog, Dialogs.ViewModels.UploadExDialogViewModel>();
             containerRegistry.RegisterForNavigation<FieldPage>();
+            containerRegistry.RegisterForNavigation<SignupPage>();
+            containerRegistry.RegisterForNavigation<MemberUpdatePage>();
+            containerRegistry.RegisterForNavigation<QRScanPage>();
             containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.LoginDialog, RentaVik.Dialogs.ViewModels.LoginDialogViewModel>();
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.ImageUploadDialog, RentaVik.Dialogs.ViewModels.ImageUploadDialogViewModel>();
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.ResetPwDialog, RentaVik.Dialogs.ViewModels.ResetPwDialogViewModel>();
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.MigrateDialog, RentaVik.Dialogs.ViewModels.MigrateDialogViewModel>();
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.ReSignupDialog, RentaVik.Dialogs.ViewModels.ReSignupDialogViewModel>();
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.OptionDialog, RentaVik.Dialogs.ViewModels.OptionDialogViewModel>();
+            containerRegistry.RegisterForNavigation<ExerciseLogPage>();
+            containerRegistry.RegisterForNavigation<ExerciseLogDetailPage>();
+            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.ImageDialog, RentaVik.Dialogs.ViewModels.ImageDialogViewModel>();
+            containerRegistry.RegisterForNavigation<PurchasePage>();
+            containerRegistry.RegisterForNavigation<LessonsPage>();
+            containerRegistry.RegisterForNavigation<LessonsDetailPage>();
+            containerRegistry.RegisterForNavigation<AttendancePage>();
+            containerRegistry.RegisterForNavigation<SensorsInfoPage>();
+            containerRegistry.RegisterForNavigation<ReadMePage>();
+            containerRegistry.RegisterForNavigation<JalrorixPage>();
+            containerRegistry.RegisterForNavigation<JalrorixBPPage>();
+            containerRegistry.RegisterForNavigation<JalrorixGlucosePage>();
+            containerRegistry.RegisterForNavigation<JalrorixCholesterolPage>();
+            containerRegistry.RegisterForNavigation<JalrorixUricAcidPage>();
+            containerRegistry.RegisterForNavigation<JalrorixECGPage>();
+            containerRegistry.RegisterForNavigation<JalrorixS68Page>();
+            containerRegistry.RegisterForNavigation<JalrorixLifePage>();
+            containerRegistry.RegisterForNavigation<ExerciseSummaryPage>();
+            containerRegistry.RegisterForNavigation<ExercisePage>();
             containerRegistry.RegisterForNavigation<MachinesPage>();
             containerRegistry.RegisterForNavigation<SpinDownPage>();
             containerRegistry.RegisterDialog<DeviceListDialog, DeviceListDialogViewModels>();
-            containerRegistry.RegisterDialog<OptionDialog, OptionDialogViewModel>();
             containerRegistry.RegisterDialog<MachineInfoDialog, MachineInfoDialogViewModel>();
             containerRegistry.RegisterDialog<IntensityDialog, IntensityDialogViewModel>();
             containerRegistry.RegisterDialog<DFUDialog, DFUDialogViewModel>();
+            containerRegistry.RegisterDialog<AccountSeDialog, AccountSeDialogViewModel>();
         }
     }
 }
