@@ -15,7 +15,7 @@ namespace RentaVik.Tests.Jobs
         public void RegisteredMachinesShowTheirNameTypeAndRangesReadFromTheDevice()
         {
             using var app = new TestApp();
-            Machines.Open();
+            Machines.Open(app);
             Machines.Register("RV Treadmill");
             Machines.Register("T-SoX Bike");
             Machines.Register("LanteVio Bike");
@@ -34,7 +34,7 @@ namespace RentaVik.Tests.Jobs
         public void RemovingAMachineRemovesItAndItsScheduleItems()
         {
             using var app = new TestApp();
-            Machines.Open();
+            Machines.Open(app);
             Machines.Register("RV Treadmill");
             Machines.Register("T-SoX Bike");
             foreach (var machine in App.Database.GetMachineModelsAsync())
@@ -56,7 +56,7 @@ namespace RentaVik.Tests.Jobs
         public void MachineInfoShowsDeviceInformationSetsTheWheelAndLaunchesTheUpdaterOnAndroid()
         {
             using var app = new TestApp();
-            Machines.Open();
+            Machines.Open(app);
             Machines.Register("T-SoX Bike");
             Machines.Options("T-SoX Bike");
             Assert.True(Phone.Tap("Machine details"));
@@ -85,7 +85,7 @@ namespace RentaVik.Tests.Jobs
         public void IntensityZonesAreKeptRisingAndSaved()
         {
             using var app = new TestApp();
-            Machines.Open();
+            Machines.Open(app);
             Machines.Register("T-SoX Bike");
             Machines.Options("T-SoX Bike");
             Assert.True(Phone.Tap("Interval intensity"));
@@ -109,7 +109,7 @@ namespace RentaVik.Tests.Jobs
         public void SpinDownOfTheIndoorBikeReachesSuccess()
         {
             using var app = new TestApp();
-            Machines.Open();
+            Machines.Open(app);
             Machines.Register("T-SoX Bike");
             Machines.Select(app.App, DeviceType.Machine, "T-SoX Bike");
             Machines.Options("T-SoX Bike");
@@ -124,6 +124,34 @@ namespace RentaVik.Tests.Jobs
             Peripherals.Advance(12);
             Phone.WaitForText("Spin-down complete");
             Assert.IsType<SpinDownPage>(Phone.TopPage);
+        }
+    
+        [Fact]
+        public void FirmwareUpdateOnIPhoneRunsThroughTheDfuDialogToDone()
+        {
+            using var app = new TestApp();
+            Phone.Platform = "iOS";
+            try
+            {
+                Machines.Open(app);
+                Machines.Register("T-SoX Bike");
+                Machines.Options("T-SoX Bike");
+                Assert.True(Phone.Tap("Machine details"));
+                Phone.WaitForText("Firmware version\n  icon F06A");
+                Assert.True(Phone.Tap("Firmware version"));
+                Phone.WaitForText("1A00000211: steadier resistance control.");
+                Assert.Contains("New firmware available\nVersion：1A00000211", Phone.Screen);
+
+                Assert.True(Phone.Tap("Download and Update"));
+                Phone.WaitForText("Updated.", 20);
+                Assert.Contains("[Done]", Phone.Screen);
+                Assert.Contains("Progress = 100", Phone.Screen);
+                Assert.Equal(8192, Peripherals.IndoorBike.Update.Installed.Length);
+            }
+            finally
+            {
+                Phone.Platform = "Android";
+            }
         }
     }
 }
