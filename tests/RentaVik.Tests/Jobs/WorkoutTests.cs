@@ -100,7 +100,8 @@ namespace RentaVik.Tests.Jobs
             Workout.End(exercise);
             app.Server.StopAsync().GetAwaiter().GetResult();
             Phone.Tap("Upload");
-            Phone.WaitFor(() => !Phone.Elements().OfType<Dialogs.Views.UploadExDialog>().Any() && (exercise.Available || exercise.UploadText != "Upload"), 20, "the failed upload");
+            Phone.WaitFor(() => !Phone.Elements().OfType<Dialogs.Views.UploadExDialog>().Any() && exercise.Available, 20, "the failed upload");
+            Assert.Contains("[Upload]", Screen);
             Phone.Tap("icon F060");
             Phone.WaitFor(() => Phone.TopPage is MainPage, what: "home");
             Assert.Single(App.Database.GetAllLogSeqByMember("RV000005"));

@@ -197,13 +197,13 @@ namespace RentaVik.Dialogs.ViewModels
             }
             catch (Exception e)
             {
-                // Any exception closes the dialog with countLeft 0, even if sessions remain
-                // unsent. Those sessions were never deleted, so they stay in local storage.
+                // Any exception closes the dialog with the sessions still stored as countLeft; they
+                // were never deleted, so they stay in local storage for a later attempt.
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(e);
                 UserDialogs.Instance.HideLoading();
                 UserDialogs.Instance.Alert($"{e}");
                 var dt = new DialogParameters();
-                dt.Add("countLeft", 0);
+                dt.Add("countLeft", logSeqList.Count(x => App.Database.GetExerciseDatasAsync(x).Count > 0));
                 RequestClose?.Invoke(dt);
             }
         }
