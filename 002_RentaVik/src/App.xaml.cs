@@ -128,11 +128,7 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<JalrorixLifePage>();
             containerRegistry.RegisterForNavigation<ExerciseSummaryPage>();
             containerRegistry.RegisterForNavigation<DevicesPage>();
-            containerRegistry.RegisterForNavigation<IntroPage>();
             containerRegistry.RegisterForNavigation<ExercisePage>();
-            containerRegistry.RegisterDialog<Dialogs.Views.UploadExDialog, Dialogs.ViewModels.UploadExDialogViewModel>();
-            containerRegistry.RegisterForNavigation<FieldPage>();
-            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.LoginDialog, RentaVik.Dialogs.ViewModels.LoginDialogViewModel>();
             containerRegistry.RegisterForNavigation<MachinesPage>();
             containerRegistry.RegisterForNavigation<SpinDownPage>();
             containerRegistry.RegisterDialog<DeviceListDialog, DeviceListDialogViewModels>();
@@ -141,6 +137,12 @@ namespace RentaVik
             containerRegistry.RegisterDialog<IntensityDialog, IntensityDialogViewModel>();
             containerRegistry.RegisterDialog<DFUDialog, DFUDialogViewModel>();
             containerRegistry.RegisterDialog<AccountSeDialog, AccountSeDialogViewModel>();
+            containerRegistry.RegisterForNavigation<SettingIntervalPage>();
+            containerRegistry.RegisterForNavigation<SettingWattModePage>();
+            containerRegistry.RegisterForNavigation<SettingExerciseTestPage>();
+            containerRegistry.RegisterForNavigation<ExParameterPage>();
+            containerRegistry.RegisterDialog<RPEDialog, RPEDialogViewModel>();
+            containerRegistry.RegisterDialog<VO2MaxDialog, VO2MaxDialogViewModel>();
         }
     }
 }

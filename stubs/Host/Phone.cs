@@ -213,6 +213,7 @@ namespace RentaVik.Host
                 case Editor editor: return $"<{editor.Placeholder}: {editor.Text}>";
                 case Picker picker: return $"<{picker.Title}: {picker.SelectedItem}>";
                 case DatePicker date: return $"<date: {date.Date:yyyy-MM-dd}>";
+                case TimePicker time: return $"<time: {time.Time:mm\\:ss}>";
                 case Switch toggle: return $"(switch {(toggle.IsToggled ? "on" : "off")})";
                 case CheckBox check: return $"(check {(check.IsChecked ? "on" : "off")})";
                 case TextCell cell: return Clean(cell.Text);
@@ -326,6 +327,17 @@ namespace RentaVik.Host
             var calendar = Elements().OfType<RadCalendar>().FirstOrDefault();
             calendar?.SelectDate(date);
             return calendar != null;
+        });
+
+        /// <summary>Picks this time in the n-th time picker on screen (from 1).</summary>
+        public static bool PickTime(int number, TimeSpan time) => Loop.Invoke(() =>
+        {
+            var picker = Elements().OfType<TimePicker>().Skip(number - 1).FirstOrDefault();
+            if (picker != null)
+            {
+                picker.Time = time;
+            }
+            return picker != null;
         });
 
         /// <summary>Types into the entry or editor with this placeholder.</summary>

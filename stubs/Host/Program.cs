@@ -53,6 +53,10 @@ namespace RentaVik.Host
                         Phone.Print($"> drag {arg}: {(rows.Length == 2 && Phone.Drag(rows[0], rows[1]) ? "ok" : "not on screen")}");
                         break;
                     case "date": Phone.Print($"> date {arg}: {(Phone.PickDate(DateTime.Parse(arg)) ? "ok" : "no calendar on screen")}"); break;
+                    case "time":
+                        var pick = arg.Split('=', 2);
+                        Phone.Print($"> time {arg}: {(pick.Length == 2 && Phone.PickTime(int.Parse(pick[0]), TimeSpan.ParseExact(pick[1], @"mm\:ss", null)) ? "ok" : "no such time picker")}");
+                        break;
                     case "screen": Console.WriteLine(Phone.Screen); break;
                     case "wait": Thread.Sleep(TimeSpan.FromSeconds(double.Parse(arg))); break;
                     case "pedal":
@@ -61,7 +65,7 @@ namespace RentaVik.Host
                         break;
                     case "quit": stop.Set(); return;
                     case "": break;
-                    default: Console.WriteLine("commands: tap TEXT | type PLACEHOLDER=TEXT | answer TEXT | back | scroll | swipe TEXT | drag TEXT onto TEXT | date yyyy-MM-dd | pedal KMH | screen | wait SECONDS | quit"); break;
+                    default: Console.WriteLine("commands: tap TEXT | type PLACEHOLDER=TEXT | answer TEXT | back | scroll | swipe TEXT | drag TEXT onto TEXT | date yyyy-MM-dd | time N=mm:ss | pedal KMH | screen | wait SECONDS | quit"); break;
                 }
             }
         }

@@ -4,7 +4,7 @@ using System.Windows.Input;
 using Prism.Commands;
 using Prism.Navigation;
 using RentaVik.Helpers;
-using RentaVik.Models.Device;
+using DeviceStatusCode = LanteVio.Cores.Enums.FitnessTypes;
 using RentaVik.Models.ExParam;
 using RentaVik.Models.Member;
 using RentaVik.Views;
@@ -13,7 +13,6 @@ using RentaVik.Models.Machine;
 using System;
 using RentaVik.Resources;
 using System.Linq;
-using RentaVik.Models.Setting;
 
 namespace RentaVik.ViewModels
 {

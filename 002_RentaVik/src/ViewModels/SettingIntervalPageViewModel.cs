@@ -6,7 +6,8 @@ using Prism.Navigation;
 using Prism.Services;
 using RentaVik.Models.ExParam;
 using RentaVik.Models.Machine;
-using RentaVik.Models.Members;
+using RentaVik.Consts;
+using ProductModel = LanteVio.Cores.Enums.FitnessTypes;
 using RentaVik.Models.Schedule;
 using Xamarin.Forms;
 using RentaVik.Resources;
@@ -145,7 +146,7 @@ namespace RentaVik.ViewModels
             SetLowIntensityCmd = new DelegateCommand(async () =>
             {
                 var array = Consts.CustomLists.IntensityPercentList();
-                var item = await _pageDialogService.DisplayActionSheetAsync(AppResources.HighIntensityDifficulty, null, AppResources.Cancel, array);
+                var item = await _pageDialogService.DisplayActionSheetAsync(AppResources.LowIntensityDifficulty, null, AppResources.Cancel, array);
                 if (!string.IsNullOrEmpty(item) && !item.Equals(AppResources.Cancel))
                 {
                     item = item.Replace("%", "");

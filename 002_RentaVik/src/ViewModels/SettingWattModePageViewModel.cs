@@ -8,7 +8,8 @@ using Prism.Navigation;
 using Prism.Services;
 using RentaVik.Models.ExParam;
 using RentaVik.Models.Machine;
-using RentaVik.Models.Members;
+using RentaVik.Consts;
+using ProductModel = LanteVio.Cores.Enums.FitnessTypes;
 using RentaVik.Models.Schedule;
 using RentaVik.Resources;
 using Xamarin.Forms;
@@ -98,6 +99,23 @@ namespace RentaVik.ViewModels
                 if (!string.IsNullOrEmpty(item) && !item.Equals(AppResources.Cancel))
                 {
                     ExParam.TargetStroke = int.Parse(item);
+                }
+            });
+
+            SetTotalTimeCmd = new DelegateCommand(async () =>
+            {
+                var list = new List<string>();
+                // Session length choices are 1 to 60 minutes.
+                for (int i = 1; i <= 60; i++)
+                {
+                    list.Add(i.ToString());
+                }
+
+                var array = list.ToArray();
+                var item = await _pageDialogService.DisplayActionSheetAsync(AppResources.TotalTime, null, AppResources.Cancel, array);
+                if (!string.IsNullOrEmpty(item) && !item.Equals(AppResources.Cancel))
+                {
+                    ExParam.TotalTime = TimeSpan.FromMinutes(int.Parse(item));
                 }
             });
 

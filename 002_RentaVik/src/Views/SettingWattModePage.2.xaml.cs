@@ -15,11 +15,6 @@ namespace RentaVik.Views
         private StackLayout ROWER_CHK;
         private StackLayout WATT_TIME;
 
-        public SettingWattModePage()
-        {
-            InitializeComponent();
-        }
-
         private void InitializeComponent()
         {
             var backButton = new Button { Text = "Back" };
