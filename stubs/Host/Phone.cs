@@ -19,6 +19,14 @@ namespace RentaVik.Host
     public static class Phone
     {
         static string lastScreen = "";
+        static FormsPlatform forms;
+
+        /// <summary>The phone's platform (Device.RuntimePlatform): "Android" or "iOS"; a test may take the other phone.</summary>
+        public static string Platform
+        {
+            get => forms.RuntimePlatform;
+            set => forms.RuntimePlatform = value;
+        }
 
         public static MainLoop Loop { get; private set; }
 
@@ -69,7 +77,7 @@ namespace RentaVik.Host
             Loop = new MainLoop();
             Console.SetOut(new LogWriter(Console.Out));
             var platform = Environment.GetEnvironmentVariable("RENTAVIK_PLATFORM");
-            Device.PlatformServices = new FormsPlatform(Loop, string.IsNullOrEmpty(platform) ? Device.Android : platform);
+            Device.PlatformServices = forms = new FormsPlatform(Loop, string.IsNullOrEmpty(platform) ? Device.Android : platform);
             Device.Info = new PhoneInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
@@ -211,7 +219,7 @@ namespace RentaVik.Host
                 case Label label: return Clean(label.Text ?? label.FormattedText?.ToString());
                 case Entry entry: return $"<{entry.Placeholder}: {(entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? "***" : entry.Text)}>";
                 case Editor editor: return $"<{editor.Placeholder}: {editor.Text}>";
-                case Picker picker: return $"<{picker.Title}: {picker.SelectedItem}>";
+                case Picker picker: return $"<{picker.Title}: {(picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : picker.SelectedItem)}>";
                 case DatePicker date: return $"<date: {date.Date:yyyy-MM-dd}>";
                 case TimePicker time: return $"<time: {time.Time:mm\\:ss}>";
                 case Switch toggle: return $"(switch {(toggle.IsToggled ? "on" : "off")})";
@@ -340,10 +348,10 @@ namespace RentaVik.Host
             return picker != null;
         });
 
-        /// <summary>Types into the entry or editor with this placeholder.</summary>
+        /// <summary>Types into the entry or editor with this placeholder; of several, the front one (an open dialog's, shown last).</summary>
         public static bool Type(string placeholder, string text) => Loop.Invoke(() =>
         {
-            var input = Elements().OfType<InputView>().FirstOrDefault(i => (i as Entry)?.Placeholder == placeholder || (i as Editor)?.Placeholder == placeholder);
+            var input = Elements().OfType<InputView>().LastOrDefault(i => (i as Entry)?.Placeholder == placeholder || (i as Editor)?.Placeholder == placeholder);
             if (input == null)
             {
                 return false;
@@ -369,10 +377,27 @@ namespace RentaVik.Host
                     list.SendCellAppearing(list.TemplatedItems[i]);
                 }
             }
+            // A Telerik list scrolled to its end asks for more items.
+            foreach (var list in Elements().OfType<RadListView>().ToList())
+            {
+                list.RaiseLoadOnDemand();
+            }
         });
 
-        /// <summary>The hardware back button.</summary>
-        public static void Back() => Loop.Invoke(() => TopPage?.SendBackButtonPressed());
+        /// <summary>
+        /// The hardware back button, as the platform hands it on: to the top modal page, else to the main page (a navigation
+        /// page asks its current page, then pops it); an unhandled back closes the modal page.
+        /// </summary>
+        public static void Back() => Loop.Invoke(() =>
+        {
+            var main = Application.Current?.MainPage;
+            var modal = main?.Navigation.ModalStack.LastOrDefault();
+            var handled = (modal ?? main)?.SendBackButtonPressed() ?? true;
+            if (!handled && modal != null)
+            {
+                main.Navigation.PopModalAsync();
+            }
+        });
 
         /// <summary>Waits until the condition holds on the main loop, or throws after the timeout.</summary>
         public static void WaitFor(Func<bool> condition, int seconds = 10, string what = null)

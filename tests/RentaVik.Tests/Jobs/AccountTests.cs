@@ -33,6 +33,28 @@ namespace RentaVik.Tests.Jobs
         }
 
         [Fact]
+        public void SignInWithGoogleOrFacebookReachesTheSameResult()
+        {
+            using var app = new TestApp();
+            foreach (var provider in new[] { "icon F1A0", "icon F39E" })
+            {
+                Phone.WaitForText("Quick start");
+                Phone.Tap("icon F0C9");
+                Phone.WaitForText("icon F007");
+                Phone.Tap("icon F007");
+                Phone.WaitForText(provider);
+                Phone.Tap(provider);
+                Phone.WaitFor(() => Top == "MemberUpdatePage", 20, "the new member's profile page");
+                Phone.Back();
+                Phone.WaitFor(() => Top == "MainPage", what: "home");
+            }
+            var account = app.Server.Store.Find("social@rentavik.test");
+            Assert.Contains("google:", string.Join(" ", app.Server.Store.SocialLinks.Keys));
+            Assert.Contains("facebook:", string.Join(" ", app.Server.Store.SocialLinks.Keys));
+            Assert.All(app.Server.Store.SocialLinks.Values, id => Assert.Equal(account.Id, id));
+        }
+
+        [Fact]
         public void WrongPasswordIsRefusedWithTheAppsMessage()
         {
             using var app = new TestApp();
@@ -199,7 +221,7 @@ namespace RentaVik.Tests.Jobs
             Phone.WaitForText("Forgot password?");
             Phone.Tap("Forgot password?");
             Phone.WaitFor(() => Phone.Type("At least 8 characters with letters and a number", "Renewed123"), what: "the reset dialog");
-            Phone.Loop.Invoke(() => Phone.Elements().OfType<Entry>().Last(e => e.Placeholder == "sample@email.com").Text = "member@rentavik.test");
+            Phone.Type("sample@email.com", "member@rentavik.test");
             Phone.Tap("Reset password");
             Phone.WaitFor(() => app.Server.Store.Find("member@rentavik.test").CheckPassword("Renewed123"), what: "the new password");
             Phone.WaitFor(() => !Phone.Render().Contains("[Reset password]"), what: "the dialog to close");
