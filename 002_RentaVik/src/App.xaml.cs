@@ -132,7 +132,6 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<MachinesPage>();
             containerRegistry.RegisterForNavigation<SpinDownPage>();
             containerRegistry.RegisterDialog<DeviceListDialog, DeviceListDialogViewModels>();
-            containerRegistry.RegisterDialog<OptionDialog, OptionDialogViewModel>();
             containerRegistry.RegisterDialog<MachineInfoDialog, MachineInfoDialogViewModel>();
             containerRegistry.RegisterDialog<IntensityDialog, IntensityDialogViewModel>();
             containerRegistry.RegisterDialog<DFUDialog, DFUDialogViewModel>();
