@@ -136,6 +136,12 @@ namespace RentaVik
             containerRegistry.RegisterDialog<IntensityDialog, IntensityDialogViewModel>();
             containerRegistry.RegisterDialog<DFUDialog, DFUDialogViewModel>();
             containerRegistry.RegisterDialog<AccountSeDialog, AccountSeDialogViewModel>();
+            containerRegistry.RegisterForNavigation<SettingIntervalPage>();
+            containerRegistry.RegisterForNavigation<SettingWattModePage>();
+            containerRegistry.RegisterForNavigation<SettingExerciseTestPage>();
+            containerRegistry.RegisterForNavigation<ExParameterPage>();
+            containerRegistry.RegisterDialog<RPEDialog, RPEDialogViewModel>();
+            containerRegistry.RegisterDialog<VO2MaxDialog, VO2MaxDialogViewModel>();
         }
     }
 }
