@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Linq;
 using System.Text.RegularExpressions;
 using RentaVik.Host;
@@ -7,7 +6,6 @@ using RentaVik.Models.ExerciseLog;
 using RentaVik.ViewModels;
 using RentaVik.Views;
 using Telerik.XamarinForms.Chart;
-using Xamarin.Forms;
 using Xunit;
 
 namespace RentaVik.Tests.Jobs
