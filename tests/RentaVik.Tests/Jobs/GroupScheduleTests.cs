@@ -24,6 +24,15 @@ namespace RentaVik.Tests.Jobs
             Phone.PickDate(Today.AddDays(1));
             Phone.WaitForText(Today.AddDays(1).ToString("yyyy-MM-dd"));
             Assert.Equal(Today.AddDays(1), DateTime.Parse(Preferences.Get("SelectedDate", "")));
+
+            // The calendar folds away, and the group button switches back to the first group.
+            Phone.Tap("icon F273");
+            Phone.WaitForText("icon F073");
+            Assert.False(Preferences.Get("CSwitchStatus", true));
+            Phone.Answers.Enqueue("1. 示範場域一");
+            Phone.Tap("示範場域二");
+            Phone.WaitForText("[示範場域一]");
+            Assert.Equal("000601", Preferences.Get("FieldID", ""));
         }
 
         [Fact]
