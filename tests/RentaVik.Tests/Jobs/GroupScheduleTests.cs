@@ -76,7 +76,7 @@ namespace RentaVik.Tests.Jobs
             using var app = new TestApp();
             app.SignIn();
             GroupSchedule.Plan(Today, (0x00, 19.5));
-            Workouts.Upload(Workouts.Rows(DateTime.Now.AddMinutes(-5), 120, s => 100, machine: "Rower"));
+            Workouts.Upload(Workouts.Rows(Today.AddMinutes(30), 120, s => 100, machine: "Rower"));
             GroupSchedule.Open();
             Phone.WaitForText("Rower");
             Phone.Swipe("Indoor bike");
@@ -96,7 +96,7 @@ namespace RentaVik.Tests.Jobs
             using var app = new TestApp();
             app.SignIn();
             GroupSchedule.Plan(Today, (0x00, 19.5));
-            Workouts.Upload(Workouts.Rows(DateTime.Now.AddMinutes(-5), 120, s => 100, machine: "Rower"));
+            Workouts.Upload(Workouts.Rows(Today.AddMinutes(30), 120, s => 100, machine: "Rower"));
             GroupSchedule.Open();
             Phone.WaitForText("Indoor bike");
             Phone.Swipe("Indoor bike");

@@ -15,7 +15,7 @@ namespace RentaVik.Tests.Rules
             using var app = new TestApp();
             app.SignIn();
             GroupSchedule.Plan(Today, (0x00, 19.5), (0x40, 10.25));
-            Workouts.Upload(Workouts.Rows(DateTime.Now.AddMinutes(-5), 120, s => 100, machine: "Rower"));
+            Workouts.Upload(Workouts.Rows(Today.AddMinutes(30), 120, s => 100, machine: "Rower"));
             GroupSchedule.Open();
             Phone.WaitForText("Rower");
             Assert.Contains("Weekly target: 300 METs", Phone.Screen);
@@ -31,12 +31,32 @@ namespace RentaVik.Tests.Rules
         }
 
         [Fact]
+        public void LoggedWorkoutsComeTwentyAPageAndTheNextPageOnlyAfterAFullOne()
+        {
+            using var app = new TestApp();
+            app.SignIn();
+            for (int i = 0; i < 21; i++)
+            {
+                Workouts.Upload(Workouts.Rows(Today.AddMinutes(i), 5, s => 100, machine: "Rower"));
+            }
+            GroupSchedule.Open();
+            Phone.WaitFor(() => Rows() == 20, what: "the first page of logs");
+            Phone.Scroll();
+            Phone.WaitFor(() => Rows() == 21, what: "the second page of logs");
+            Phone.Scroll();
+            System.Threading.Thread.Sleep(500);
+            Assert.Equal(21, Rows());
+        }
+
+        static int Rows() => Phone.Render().Split('\n').Count(l => l.Trim() == "Rower");
+
+        [Fact]
         public void SavedOrderIsEachPlannedRowsPlaceAndLeavesLoggedWorkoutsOut()
         {
             using var app = new TestApp();
             app.SignIn();
             GroupSchedule.Plan(Today, (0x00, 19.5), (0x40, 10), (0x20, 8));
-            Workouts.Upload(Workouts.Rows(DateTime.Now.AddMinutes(-5), 60, s => 100, machine: "Rower"));
+            Workouts.Upload(Workouts.Rows(Today.AddMinutes(30), 60, s => 100, machine: "Rower"));
             GroupSchedule.Open();
             Phone.WaitForText("Rower");
             Phone.Drag("Cross trainer", "Indoor bike");
