@@ -215,6 +215,7 @@ namespace RentaVik.Host
                 case DatePicker date: return $"<date: {date.Date:yyyy-MM-dd}>";
                 case Switch toggle: return $"(switch {(toggle.IsToggled ? "on" : "off")})";
                 case CheckBox check: return $"(check {(check.IsChecked ? "on" : "off")})";
+                case Image image: return image.Source is FileImageSource source && (ButtonOver(image) != null || image.GestureRecognizers.Count > 0) ? $"(image {source.File})" : null;
                 case TextCell cell: return Clean(cell.Text);
                 default: return null;
             }
@@ -254,9 +255,7 @@ namespace RentaVik.Host
             }
             foreach (var label in elements.Where(e => Describe(e) == text))
             {
-                // A button laid over the text in the same grid cell (drawn on top of it) takes the tap.
-                if (label is View shown && shown.Parent is Grid grid && grid.Children.Skip(grid.Children.IndexOf(shown) + 1).OfType<Button>()
-                    .LastOrDefault(b => b.IsVisible && Grid.GetRow(b) == Grid.GetRow(shown) && Grid.GetColumn(b) == Grid.GetColumn(shown)) is Button over)
+                if (label is View shown && ButtonOver(shown) is Button over)
                 {
                     ((IButtonController)over).SendClicked();
                     return true;
@@ -327,6 +326,10 @@ namespace RentaVik.Host
             calendar?.SelectDate(date);
             return calendar != null;
         });
+
+        /// <summary>A button laid over the view in the same grid cell (drawn on top of it), which takes a tap on it.</summary>
+        static Button ButtonOver(View shown) => shown.Parent is Grid grid ? grid.Children.Skip(grid.Children.IndexOf(shown) + 1).OfType<Button>()
+            .LastOrDefault(b => b.IsVisible && Grid.GetRow(b) == Grid.GetRow(shown) && Grid.GetColumn(b) == Grid.GetColumn(shown)) : null;
 
         /// <summary>Types into the entry or editor with this placeholder.</summary>
         public static bool Type(string placeholder, string text) => Loop.Invoke(() =>

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using RentaVik.Host;
-using RentaVik.ViewModels;
 using RentaVik.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -108,8 +107,7 @@ namespace RentaVik.Tests.Jobs
         {
             using var app = new TestApp();
             app.SignIn("admin@rentavik.test", "Admin1234");
-            var logo = TestApp.Find<Button>(b => b.Command != null && b.Command == (b.BindingContext as MainPageViewModel)?.ReadMeCmd);
-            Phone.Loop.Invoke(() => ((IButtonController)logo).SendClicked());
+            Assert.True(Phone.Tap("(image RentaVik_Logo_White.png)"));
             Phone.WaitFor(() => Phone.TopPage is ReadMePage, what: "the ReadMe page");
             var html = Phone.Loop.Invoke(() => ((HtmlWebViewSource)TestApp.Find<WebView>().Source).Html);
             Assert.Contains("/manual/", html);

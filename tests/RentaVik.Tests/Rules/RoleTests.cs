@@ -1,7 +1,5 @@
 using RentaVik.Host;
-using RentaVik.ViewModels;
 using RentaVik.Views;
-using Xamarin.Forms;
 using Xunit;
 
 namespace RentaVik.Tests.Rules
@@ -29,8 +27,7 @@ namespace RentaVik.Tests.Rules
         {
             using var app = new TestApp();
             app.SignIn();
-            var logo = TestApp.Find<Button>(b => b.Command != null && b.Command == (b.BindingContext as MainPageViewModel)?.ReadMeCmd);
-            Phone.Loop.Invoke(() => ((IButtonController)logo).SendClicked());
+            Assert.True(Phone.Tap("(image RentaVik_Logo_White.png)"));
             System.Threading.Thread.Sleep(500);
             Assert.IsType<MainPage>(Phone.TopPage);
         }
