@@ -127,10 +127,8 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<JalrorixS68Page>();
             containerRegistry.RegisterForNavigation<JalrorixLifePage>();
             containerRegistry.RegisterForNavigation<ExerciseSummaryPage>();
-            containerRegistry.RegisterForNavigation<IntroPage>();
-            containerRegistry.RegisterDialog<Dialogs.Views.UploadExDialog, Dialogs.ViewModels.UploadExDialogViewModel>();
-            containerRegistry.RegisterForNavigation<FieldPage>();
-            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.LoginDialog, RentaVik.Dialogs.ViewModels.LoginDialogViewModel>();
+            containerRegistry.RegisterForNavigation<DevicesPage>();
+            containerRegistry.RegisterForNavigation<ExercisePage>();
             containerRegistry.RegisterForNavigation<MachinesPage>();
             containerRegistry.RegisterForNavigation<SpinDownPage>();
             containerRegistry.RegisterDialog<DeviceListDialog, DeviceListDialogViewModels>();
@@ -138,6 +136,12 @@ namespace RentaVik
             containerRegistry.RegisterDialog<IntensityDialog, IntensityDialogViewModel>();
             containerRegistry.RegisterDialog<DFUDialog, DFUDialogViewModel>();
             containerRegistry.RegisterDialog<AccountSeDialog, AccountSeDialogViewModel>();
+            containerRegistry.RegisterForNavigation<SettingIntervalPage>();
+            containerRegistry.RegisterForNavigation<SettingWattModePage>();
+            containerRegistry.RegisterForNavigation<SettingExerciseTestPage>();
+            containerRegistry.RegisterForNavigation<ExParameterPage>();
+            containerRegistry.RegisterDialog<RPEDialog, RPEDialogViewModel>();
+            containerRegistry.RegisterDialog<VO2MaxDialog, VO2MaxDialogViewModel>();
         }
     }
 }

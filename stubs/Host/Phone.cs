@@ -219,10 +219,12 @@ namespace RentaVik.Host
                 case Label label: return Clean(label.Text ?? label.FormattedText?.ToString());
                 case Entry entry: return $"<{entry.Placeholder}: {(entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? "***" : entry.Text)}>";
                 case Editor editor: return $"<{editor.Placeholder}: {editor.Text}>";
-                case Picker picker: return $"<{picker.Title}: {picker.SelectedItem}>";
+                case Picker picker: return $"<{picker.Title}: {(picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : picker.SelectedItem)}>";
                 case DatePicker date: return $"<date: {date.Date:yyyy-MM-dd}>";
+                case TimePicker time: return $"<time: {time.Time:mm\\:ss}>";
                 case Switch toggle: return $"(switch {(toggle.IsToggled ? "on" : "off")})";
                 case CheckBox check: return $"(check {(check.IsChecked ? "on" : "off")})";
+                case Image image: return image.Source is FileImageSource source && (ButtonOver(image) != null || image.GestureRecognizers.Count > 0) ? $"(image {source.File})" : null;
                 case TextCell cell: return Clean(cell.Text);
                 default: return null;
             }
@@ -262,9 +264,7 @@ namespace RentaVik.Host
             }
             foreach (var label in elements.Where(e => Describe(e) == text))
             {
-                // A button laid over the text in the same grid cell (drawn on top of it) takes the tap.
-                if (label is View shown && shown.Parent is Grid grid && grid.Children.Skip(grid.Children.IndexOf(shown) + 1).OfType<Button>()
-                    .LastOrDefault(b => b.IsVisible && Grid.GetRow(b) == Grid.GetRow(shown) && Grid.GetColumn(b) == Grid.GetColumn(shown)) is Button over)
+                if (label is View shown && ButtonOver(shown) is Button over)
                 {
                     ((IButtonController)over).SendClicked();
                     return true;
@@ -336,10 +336,25 @@ namespace RentaVik.Host
             return calendar != null;
         });
 
-        /// <summary>Types into the entry or editor with this placeholder.</summary>
+        /// <summary>Picks this time in the n-th time picker on screen (from 1).</summary>
+        public static bool PickTime(int number, TimeSpan time) => Loop.Invoke(() =>
+        {
+            var picker = Elements().OfType<TimePicker>().Skip(number - 1).FirstOrDefault();
+            if (picker != null)
+            {
+                picker.Time = time;
+            }
+            return picker != null;
+        });
+
+        /// <summary>A button laid over the view in the same grid cell (drawn on top of it), which takes a tap on it.</summary>
+        static Button ButtonOver(View shown) => shown.Parent is Grid grid ? grid.Children.Skip(grid.Children.IndexOf(shown) + 1).OfType<Button>()
+            .LastOrDefault(b => b.IsVisible && Grid.GetRow(b) == Grid.GetRow(shown) && Grid.GetColumn(b) == Grid.GetColumn(shown)) : null;
+
+        /// <summary>Types into the entry or editor with this placeholder; of several, the front one (an open dialog's, shown last).</summary>
         public static bool Type(string placeholder, string text) => Loop.Invoke(() =>
         {
-            var input = Elements().OfType<InputView>().FirstOrDefault(i => (i as Entry)?.Placeholder == placeholder || (i as Editor)?.Placeholder == placeholder);
+            var input = Elements().OfType<InputView>().LastOrDefault(i => (i as Entry)?.Placeholder == placeholder || (i as Editor)?.Placeholder == placeholder);
             if (input == null)
             {
                 return false;
@@ -365,10 +380,27 @@ namespace RentaVik.Host
                     list.SendCellAppearing(list.TemplatedItems[i]);
                 }
             }
+            // A Telerik list scrolled to its end asks for more items.
+            foreach (var list in Elements().OfType<RadListView>().ToList())
+            {
+                list.RaiseLoadOnDemand();
+            }
         });
 
-        /// <summary>The hardware back button.</summary>
-        public static void Back() => Loop.Invoke(() => TopPage?.SendBackButtonPressed());
+        /// <summary>
+        /// The hardware back button, as the platform hands it on: to the top modal page, else to the main page (a navigation
+        /// page asks its current page, then pops it); an unhandled back closes the modal page.
+        /// </summary>
+        public static void Back() => Loop.Invoke(() =>
+        {
+            var main = Application.Current?.MainPage;
+            var modal = main?.Navigation.ModalStack.LastOrDefault();
+            var handled = (modal ?? main)?.SendBackButtonPressed() ?? true;
+            if (!handled && modal != null)
+            {
+                main.Navigation.PopModalAsync();
+            }
+        });
 
         /// <summary>Waits until the condition holds on the main loop, or throws after the timeout.</summary>
         public static void WaitFor(Func<bool> condition, int seconds = 10, string what = null)

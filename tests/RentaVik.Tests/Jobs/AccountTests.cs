@@ -1,4 +1,3 @@
-using System.Linq;
 using RentaVik.Host;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -30,6 +29,28 @@ namespace RentaVik.Tests.Jobs
             Assert.Equal("Member Tsai", App.Database.GetMemberAsync().Name);
             Assert.False(string.IsNullOrEmpty(Preferences.Get("RenewToken", "")));
             Assert.Contains("Smart exercise", Phone.Screen);
+        }
+
+        [Fact]
+        public void SignInWithGoogleOrFacebookReachesTheSameResult()
+        {
+            using var app = new TestApp();
+            foreach (var provider in new[] { "icon F1A0", "icon F39E" })
+            {
+                Phone.WaitForText("Quick start");
+                Phone.Tap("icon F0C9");
+                Phone.WaitForText("icon F007");
+                Phone.Tap("icon F007");
+                Phone.WaitForText(provider);
+                Phone.Tap(provider);
+                Phone.WaitFor(() => Top == "MemberUpdatePage", 20, "the new member's profile page");
+                Phone.Back();
+                Phone.WaitFor(() => Top == "MainPage", what: "home");
+            }
+            var account = app.Server.Store.Find("social@rentavik.test");
+            Assert.Contains("google:", string.Join(" ", app.Server.Store.SocialLinks.Keys));
+            Assert.Contains("facebook:", string.Join(" ", app.Server.Store.SocialLinks.Keys));
+            Assert.All(app.Server.Store.SocialLinks.Values, id => Assert.Equal(account.Id, id));
         }
 
         [Fact]
@@ -126,28 +147,38 @@ namespace RentaVik.Tests.Jobs
             Phone.WaitFor(() => App.Database.GetMemberAsync().Name == "Member Tsai-Wang", what: "the stored member");
         }
 
-        [Fact]
-        public void ChangeThePhotoAndUploadAFacePhotoFromTheCamera()
+        static string OpenTheProfileWithACameraImage(TestApp app)
         {
-            using var app = new TestApp();
             QrImage.ShowToCamera("photo");
             app.SignIn();
             Phone.Tap("icon F0C9");
             Phone.WaitForText("Member profile");
             Phone.Tap("Member profile");
             Phone.WaitFor(() => Top == "MemberUpdatePage", what: "the profile page");
-            var account = app.Server.Store.Find("member@rentavik.test");
+            return app.Server.Store.Find("member@rentavik.test").Id;
+        }
 
+        [Fact]
+        public void ChangeTheProfilePhoto()
+        {
+            using var app = new TestApp();
+            var id = OpenTheProfileWithACameraImage(app);
             Phone.Answers.Enqueue("Change profile photo");
             Phone.Tap("icon menu");
-            Phone.WaitFor(() => app.Server.Store.Headshots.ContainsKey(account.Id), what: "the uploaded photo");
+            Phone.WaitFor(() => app.Server.Store.Headshots.ContainsKey(id), what: "the uploaded photo");
+        }
 
+        [Fact]
+        public void UploadAFacePhotoFromTheCamera()
+        {
+            using var app = new TestApp();
+            var id = OpenTheProfileWithACameraImage(app);
             Phone.Answers.Enqueue("Upload face recognition photo");
             Phone.Answers.Enqueue("Take a photo");
             Phone.Tap("icon menu");
             Phone.WaitForText("[Upload]");
             Phone.Tap("Upload");
-            Phone.WaitFor(() => app.Server.Store.Faces.ContainsKey(account.Id), what: "the uploaded face photo");
+            Phone.WaitFor(() => app.Server.Store.Faces.ContainsKey(id), what: "the uploaded face photo");
         }
 
         [Fact]
@@ -199,7 +230,7 @@ namespace RentaVik.Tests.Jobs
             Phone.WaitForText("Forgot password?");
             Phone.Tap("Forgot password?");
             Phone.WaitFor(() => Phone.Type("At least 8 characters with letters and a number", "Renewed123"), what: "the reset dialog");
-            Phone.Loop.Invoke(() => Phone.Elements().OfType<Entry>().Last(e => e.Placeholder == "sample@email.com").Text = "member@rentavik.test");
+            Phone.Type("sample@email.com", "member@rentavik.test");
             Phone.Tap("Reset password");
             Phone.WaitFor(() => app.Server.Store.Find("member@rentavik.test").CheckPassword("Renewed123"), what: "the new password");
             Phone.WaitFor(() => !Phone.Render().Contains("[Reset password]"), what: "the dialog to close");

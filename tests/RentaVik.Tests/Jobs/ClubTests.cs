@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using RentaVik.Host;
-using RentaVik.ViewModels;
 using RentaVik.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -56,10 +55,14 @@ namespace RentaVik.Tests.Jobs
             Phone.Tap("Spin class");
             Phone.WaitFor(() => Phone.TopPage is LessonsDetailPage, what: "the lesson's students");
             Phone.WaitForText("Member Tsai");
-            Assert.Contains("RV000005", Phone.Screen);
+            var screen = Phone.Screen;
+            Assert.Contains("RV000005", screen);
+            Assert.DoesNotContain("No data", screen);
             var shown = Phone.Log.Length;
             Phone.Tap("Member Tsai");
             Phone.WaitFor(() => Phone.Log.ToString(shown, Phone.Log.Length - shown).Contains("[ActionSheet] Approval history"), what: "the approval history");
+            Phone.Back();
+            Phone.WaitFor(() => Phone.TopPage is LessonsPage, what: "the lesson list again");
         }
 
         [Fact]
@@ -104,8 +107,7 @@ namespace RentaVik.Tests.Jobs
         {
             using var app = new TestApp();
             app.SignIn("admin@rentavik.test", "Admin1234");
-            var logo = TestApp.Find<Button>(b => b.Command != null && b.Command == (b.BindingContext as MainPageViewModel)?.ReadMeCmd);
-            Phone.Loop.Invoke(() => ((IButtonController)logo).SendClicked());
+            Assert.True(Phone.Tap("(image RentaVik_Logo_White.png)"));
             Phone.WaitFor(() => Phone.TopPage is ReadMePage, what: "the ReadMe page");
             var html = Phone.Loop.Invoke(() => ((HtmlWebViewSource)TestApp.Find<WebView>().Source).Html);
             Assert.Contains("/manual/", html);

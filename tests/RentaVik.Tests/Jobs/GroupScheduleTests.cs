@@ -24,6 +24,15 @@ namespace RentaVik.Tests.Jobs
             Phone.PickDate(Today.AddDays(1));
             Phone.WaitForText(Today.AddDays(1).ToString("yyyy-MM-dd"));
             Assert.Equal(Today.AddDays(1), DateTime.Parse(Preferences.Get("SelectedDate", "")));
+
+            // The calendar folds away, and the group button switches back to the first group.
+            Phone.Tap("icon F273");
+            Phone.WaitForText("icon F073");
+            Assert.False(Preferences.Get("CSwitchStatus", true));
+            Phone.Answers.Enqueue("1. 示範場域一");
+            Phone.Tap("示範場域二");
+            Phone.WaitForText("[示範場域一]");
+            Assert.Equal("000601", Preferences.Get("FieldID", ""));
         }
 
         [Fact]
@@ -67,7 +76,7 @@ namespace RentaVik.Tests.Jobs
             using var app = new TestApp();
             app.SignIn();
             GroupSchedule.Plan(Today, (0x00, 19.5));
-            GroupSchedule.Workout("Rower", 120);
+            Workouts.Upload(Workouts.Rows(Today.AddMinutes(30), 120, s => 100, machine: "Rower"));
             GroupSchedule.Open();
             Phone.WaitForText("Rower");
             Phone.Swipe("Indoor bike");
@@ -82,11 +91,12 @@ namespace RentaVik.Tests.Jobs
         }
 
         [Fact]
-        public void OpenAPlannedItemsProgramAndSaveIt()
+        public void OpenAPlannedItemsProgramAndALoggedWorkoutsDetail()
         {
             using var app = new TestApp();
             app.SignIn();
             GroupSchedule.Plan(Today, (0x00, 19.5));
+            Workouts.Upload(Workouts.Rows(Today.AddMinutes(30), 120, s => 100, machine: "Rower"));
             GroupSchedule.Open();
             Phone.WaitForText("Indoor bike");
             Phone.Swipe("Indoor bike");
@@ -100,7 +110,11 @@ namespace RentaVik.Tests.Jobs
             Assert.Equal(11, Newtonsoft.Json.Linq.JArray.Parse(day.Single().Program).Count);
 
             Phone.Tap("icon F060");
-            Phone.WaitFor(() => Phone.TopPage?.GetType().Name == "HCSchedulePage");
+            Phone.WaitForText("Rower");
+            Phone.Swipe("Rower");
+            Phone.Tap("icon F0AD");
+            Phone.WaitFor(() => Phone.TopPage is Views.ExerciseLogDetailPage, what: "the log detail");
+            Phone.WaitForText("Avg HR: 100 bpm");
         }
     }
 }
