@@ -10,6 +10,8 @@ namespace RentaVik.Host.Peripherals
         /// <summary>The user's steps per minute while started.</summary>
         public double StepRate { get; set; } = 60;
 
+        public double Steps { get; private set; }
+
         public override double Speed => Running ? StepRate * 0.15 : 0;
 
         public override double Power => TargetPower > 0 && Running ? TargetPower : Running ? Resistance * StepRate * 0.2 : 0;
@@ -22,12 +24,21 @@ namespace RentaVik.Host.Peripherals
 
         protected override double[] PowerRange => new[] { 10.0, 350.0, 5.0 };
 
+        protected override void Advance(double seconds)
+        {
+            if (Running)
+            {
+                Steps += StepRate / 60 * seconds;
+            }
+            base.Advance(seconds);
+        }
+
         /// <summary>Flags (24 bits): total distance, step rate, resistance, power, expended energy, elapsed time.</summary>
         protected override byte[] EncodeData() => new Fields()
             .U24((1 << 2) | (1 << 3) | (1 << 7) | (1 << 8) | (1 << 10) | (1 << 13))
             .U16(Speed * 100)
             .U24(Distance)
-            .U16(Running ? StepRate : 0).U16(Running ? StepRate : 0)
+            .U16(Running ? StepRate : 0).U16(Elapsed > 0 ? Steps / (Elapsed / 60) : 0)
             .S16(Resistance)
             .S16(Power)
             .U16(Energy).U16(KcalPerHour).U8(KcalPerHour / 60)

@@ -153,5 +153,24 @@ namespace RentaVik.Tests.Jobs
                 Phone.Platform = "Android";
             }
         }
+    
+        [Fact]
+        public void TesterInstallsATestFirmwareOnAndroidThroughTheDfuDialog()
+        {
+            using var app = new TestApp();
+            app.SignIn("tester@rentavik.test", "Tester1234");
+            Assert.True(Phone.Tap("icon F0C9"));
+            Phone.WaitFor(() => Phone.Tap("Machine management"), what: "machine management");
+            Machines.Register("T-SoX Bike");
+            Machines.Options("T-SoX Bike");
+
+            Phone.Answers.Enqueue("T_SOX_AVG_3S_V1203");
+            Assert.True(Phone.Tap("Select firmware"));
+            Phone.WaitForText("T_SOX_AVG_3S_V1203: three-second averaging (test).");
+            Assert.True(Phone.Tap("Download and Update"));
+            Phone.WaitForText("Updated.", 20);
+            Assert.Contains("State = Completed", Phone.Screen);
+            Assert.Equal(8192, Peripherals.IndoorBike.Update.Installed.Length);
+        }
     }
 }

@@ -27,8 +27,9 @@ namespace RentaVik.Tests
             Server = RentaVik.Server.ServerHost.StartAsync().GetAwaiter().GetResult();
             Environment.SetEnvironmentVariable("RENTAVIK_SERVER", Server.Url);
             Phone.Start();
-            // A fresh set of devices in range.
+            // A fresh set of devices in range and no scan left running from an earlier test.
             Peripherals.AddAll();
+            Plugin.BLE.CrossBluetoothLE.Current.Adapter.StopScanningForDevicesAsync().Wait();
             while (Phone.Answers.TryDequeue(out _)) { }
             Launch();
         }
