@@ -12,7 +12,8 @@ namespace RentaVik.Tests
         public static string ShowToCamera(string text)
         {
             var pixels = new BarcodeWriterPixelData { Format = BarcodeFormat.QR_CODE, Options = new EncodingOptions { Width = 300, Height = 300, Margin = 2 } }.Write(text);
-            var path = Path.Combine(Path.GetTempPath(), "rentavik-qr-" + Guid.NewGuid().ToString("N") + ".png");
+            // Kept beside the test app's data, in its fresh folder.
+            var path = Path.Combine(Environment.GetEnvironmentVariable("XDG_DATA_HOME") ?? Path.GetTempPath(), "camera-" + Guid.NewGuid().ToString("N") + ".png");
             using (var bitmap = new SKBitmap(new SKImageInfo(pixels.Width, pixels.Height, SKColorType.Bgra8888, SKAlphaType.Premul)))
             {
                 System.Runtime.InteropServices.Marshal.Copy(pixels.Pixels, 0, bitmap.GetPixels(), pixels.Pixels.Length);
