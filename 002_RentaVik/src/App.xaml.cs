@@ -132,11 +132,16 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<MachinesPage>();
             containerRegistry.RegisterForNavigation<SpinDownPage>();
             containerRegistry.RegisterDialog<DeviceListDialog, DeviceListDialogViewModels>();
-            containerRegistry.RegisterDialog<OptionDialog, OptionDialogViewModel>();
             containerRegistry.RegisterDialog<MachineInfoDialog, MachineInfoDialogViewModel>();
             containerRegistry.RegisterDialog<IntensityDialog, IntensityDialogViewModel>();
             containerRegistry.RegisterDialog<DFUDialog, DFUDialogViewModel>();
             containerRegistry.RegisterDialog<AccountSeDialog, AccountSeDialogViewModel>();
+            containerRegistry.RegisterForNavigation<SettingIntervalPage>();
+            containerRegistry.RegisterForNavigation<SettingWattModePage>();
+            containerRegistry.RegisterForNavigation<SettingExerciseTestPage>();
+            containerRegistry.RegisterForNavigation<ExParameterPage>();
+            containerRegistry.RegisterDialog<RPEDialog, RPEDialogViewModel>();
+            containerRegistry.RegisterDialog<VO2MaxDialog, VO2MaxDialogViewModel>();
         }
     }
 }

@@ -221,8 +221,10 @@ namespace RentaVik.Host
                 case Editor editor: return $"<{editor.Placeholder}: {editor.Text}>";
                 case Picker picker: return $"<{picker.Title}: {(picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : picker.SelectedItem)}>";
                 case DatePicker date: return $"<date: {date.Date:yyyy-MM-dd}>";
+                case TimePicker time: return $"<time: {time.Time:mm\\:ss}>";
                 case Switch toggle: return $"(switch {(toggle.IsToggled ? "on" : "off")})";
                 case CheckBox check: return $"(check {(check.IsChecked ? "on" : "off")})";
+                case Image image: return image.Source is FileImageSource source && (ButtonOver(image) != null || image.GestureRecognizers.Count > 0) ? $"(image {source.File})" : null;
                 case TextCell cell: return Clean(cell.Text);
                 default: return null;
             }
@@ -262,9 +264,7 @@ namespace RentaVik.Host
             }
             foreach (var label in elements.Where(e => Describe(e) == text))
             {
-                // A button laid over the text in the same grid cell (drawn on top of it) takes the tap.
-                if (label is View shown && shown.Parent is Grid grid && grid.Children.Skip(grid.Children.IndexOf(shown) + 1).OfType<Button>()
-                    .LastOrDefault(b => b.IsVisible && Grid.GetRow(b) == Grid.GetRow(shown) && Grid.GetColumn(b) == Grid.GetColumn(shown)) is Button over)
+                if (label is View shown && ButtonOver(shown) is Button over)
                 {
                     ((IButtonController)over).SendClicked();
                     return true;
@@ -335,6 +335,21 @@ namespace RentaVik.Host
             calendar?.SelectDate(date);
             return calendar != null;
         });
+
+        /// <summary>Picks this time in the n-th time picker on screen (from 1).</summary>
+        public static bool PickTime(int number, TimeSpan time) => Loop.Invoke(() =>
+        {
+            var picker = Elements().OfType<TimePicker>().Skip(number - 1).FirstOrDefault();
+            if (picker != null)
+            {
+                picker.Time = time;
+            }
+            return picker != null;
+        });
+
+        /// <summary>A button laid over the view in the same grid cell (drawn on top of it), which takes a tap on it.</summary>
+        static Button ButtonOver(View shown) => shown.Parent is Grid grid ? grid.Children.Skip(grid.Children.IndexOf(shown) + 1).OfType<Button>()
+            .LastOrDefault(b => b.IsVisible && Grid.GetRow(b) == Grid.GetRow(shown) && Grid.GetColumn(b) == Grid.GetColumn(shown)) : null;
 
         /// <summary>Types into the entry or editor with this placeholder; of several, the front one (an open dialog's, shown last).</summary>
         public static bool Type(string placeholder, string text) => Loop.Invoke(() =>

@@ -13,13 +13,6 @@ namespace RentaVik.Tests.Jobs
 
         static string Screen => Phone.Screen;
 
-        /// <summary>Finishes a bike workout on the page: the finish button, then the confirm question.</summary>
-        static void Finish(ViewModels.ExercisePageViewModel exercise)
-        {
-            Phone.Tap("Finish workout");
-            Phone.WaitFor(() => exercise.IsEnd, 20, "the summary");
-        }
-
         [Fact]
         public void QuickStartShowsTheLiveDataOfTheBikeAndTheStrap()
         {
@@ -45,6 +38,7 @@ namespace RentaVik.Tests.Jobs
 
             Peripherals.HeartRate.BeatsPerMinute = 140;
             Phone.WaitForText("140 bpm");
+            Workout.End(exercise);
         }
 
         [Fact]
@@ -59,11 +53,11 @@ namespace RentaVik.Tests.Jobs
             Phone.Tap("icon F068");
             Phone.WaitFor(() => Peripherals.IndoorBike.Resistance == 1, what: "level 1 on the bike");
             Phone.WaitForText("Level 1");
-            Finish(bike);
+            Workout.End(bike);
             Phone.Tap("icon F060");
             Phone.WaitFor(() => Phone.TopPage is MainPage, what: "home");
 
-            Workout.QuickStart(Treadmill, strap: false);
+            var run = Workout.QuickStart(Treadmill, strap: false);
             Phone.WaitForText("0 %");
             Phone.Tap("icon F067");
             Phone.Tap("icon F067");
@@ -72,6 +66,7 @@ namespace RentaVik.Tests.Jobs
             Phone.WaitFor(() => Peripherals.Treadmill.Inclination == 1, what: "incline 1 on the treadmill");
             Phone.WaitForText("1 %");
             Phone.WaitForText("1.0 km/h");
+            Workout.End(run);
         }
 
         [Fact]
@@ -81,7 +76,7 @@ namespace RentaVik.Tests.Jobs
             app.SignIn();
             var exercise = Workout.QuickStart(Bike);
             Phone.WaitFor(() => exercise.EPData.TotalDistance > 10, 20, "some distance");
-            Finish(exercise);
+            Workout.End(exercise);
             var seq = App.Database.GetAllLogSeqByMember("RV000005").Single();
             var rows = App.Database.GetExerciseDatasAsync(seq);
             Phone.WaitForText("Summary");
@@ -102,10 +97,11 @@ namespace RentaVik.Tests.Jobs
             app.SignIn();
             var exercise = Workout.QuickStart(Bike);
             Phone.WaitFor(() => exercise.EPData.TotalDistance > 10, 20, "some distance");
-            Finish(exercise);
+            Workout.End(exercise);
             app.Server.StopAsync().GetAwaiter().GetResult();
             Phone.Tap("Upload");
-            Phone.WaitFor(() => !Phone.Elements().OfType<Dialogs.Views.UploadExDialog>().Any() && (exercise.Available || exercise.UploadText != "Upload"), 20, "the failed upload");
+            Phone.WaitFor(() => !Phone.Elements().OfType<Dialogs.Views.UploadExDialog>().Any() && exercise.Available, 20, "the failed upload");
+            Assert.Contains("[Upload]", Screen);
             Phone.Tap("icon F060");
             Phone.WaitFor(() => Phone.TopPage is MainPage, what: "home");
             Assert.Single(App.Database.GetAllLogSeqByMember("RV000005"));
@@ -159,7 +155,7 @@ namespace RentaVik.Tests.Jobs
             var exercise = Workout.QuickStart(Bike);
             Phone.WaitFor(() => exercise.EPData.TotalDistance > 5, 20, "some distance");
             Assert.Contains("bpm", Screen);
-            Finish(exercise);
+            Workout.End(exercise);
             Assert.DoesNotContain("[Upload]", Screen);
             Assert.Equal(-1, App.Database.GetLastestExLogSeq());
         }

@@ -44,6 +44,20 @@ namespace RentaVik.Tests
             return exercise;
         }
 
+        /// <summary>Ends the workout as a person does: the finish button and its question, or the belt stopped on a treadmill.</summary>
+        public static void End(ExercisePageViewModel exercise)
+        {
+            if (Phone.Loop.Invoke(() => exercise.EPData.IsInclineVisible))
+            {
+                Host.Peripherals.Peripherals.Treadmill.Running = false;
+            }
+            else
+            {
+                Phone.Tap("Finish workout");
+            }
+            Phone.WaitFor(() => exercise.IsEnd, 20, "the summary");
+        }
+
         /// <summary>Opens a device list from the devices page and taps the device (the connect question is accepted).</summary>
         public static void Connect(string button, string device)
         {
