@@ -219,7 +219,7 @@ namespace RentaVik.Host
                 case Label label: return Clean(label.Text ?? label.FormattedText?.ToString());
                 case Entry entry: return $"<{entry.Placeholder}: {(entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? "***" : entry.Text)}>";
                 case Editor editor: return $"<{editor.Placeholder}: {editor.Text}>";
-                case Picker picker: return $"<{picker.Title}: {picker.SelectedItem}>";
+                case Picker picker: return $"<{picker.Title}: {(picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : picker.SelectedItem)}>";
                 case DatePicker date: return $"<date: {date.Date:yyyy-MM-dd}>";
                 case Switch toggle: return $"(switch {(toggle.IsToggled ? "on" : "off")})";
                 case CheckBox check: return $"(check {(check.IsChecked ? "on" : "off")})";
@@ -336,10 +336,10 @@ namespace RentaVik.Host
             return calendar != null;
         });
 
-        /// <summary>Types into the entry or editor with this placeholder.</summary>
+        /// <summary>Types into the entry or editor with this placeholder; of several, the front one (an open dialog's, shown last).</summary>
         public static bool Type(string placeholder, string text) => Loop.Invoke(() =>
         {
-            var input = Elements().OfType<InputView>().FirstOrDefault(i => (i as Entry)?.Placeholder == placeholder || (i as Editor)?.Placeholder == placeholder);
+            var input = Elements().OfType<InputView>().LastOrDefault(i => (i as Entry)?.Placeholder == placeholder || (i as Editor)?.Placeholder == placeholder);
             if (input == null)
             {
                 return false;
@@ -365,10 +365,27 @@ namespace RentaVik.Host
                     list.SendCellAppearing(list.TemplatedItems[i]);
                 }
             }
+            // A Telerik list scrolled to its end asks for more items.
+            foreach (var list in Elements().OfType<RadListView>().ToList())
+            {
+                list.RaiseLoadOnDemand();
+            }
         });
 
-        /// <summary>The hardware back button.</summary>
-        public static void Back() => Loop.Invoke(() => TopPage?.SendBackButtonPressed());
+        /// <summary>
+        /// The hardware back button, as the platform hands it on: to the top modal page, else to the main page (a navigation
+        /// page asks its current page, then pops it); an unhandled back closes the modal page.
+        /// </summary>
+        public static void Back() => Loop.Invoke(() =>
+        {
+            var main = Application.Current?.MainPage;
+            var modal = main?.Navigation.ModalStack.LastOrDefault();
+            var handled = (modal ?? main)?.SendBackButtonPressed() ?? true;
+            if (!handled && modal != null)
+            {
+                main.Navigation.PopModalAsync();
+            }
+        });
 
         /// <summary>Waits until the condition holds on the main loop, or throws after the timeout.</summary>
         public static void WaitFor(Func<bool> condition, int seconds = 10, string what = null)
