@@ -1426,7 +1426,7 @@ namespace RentaVik.ViewModels
             var Characteristic2 = await ServiceMachine.GetCharacteristicAsync(new Guid("00002ad9-0000-1000-8000-00805f9b34fb"));
             if (val < SelectedMachine.MinIncline) val = SelectedMachine.MinIncline.Value;
             if (val > SelectedMachine.MaxIncline) val = SelectedMachine.MaxIncline.Value;
-            // The clamped ×10 value is divided by the machine's step size before it is sent, so
+            // The clamped value is divided by the machine's step size before it is sent, so
             // the number on the wire counts steps.
             val = (int)((double)val / SelectedMachine.MIncreIncline);
             string hex;
