@@ -61,6 +61,10 @@ namespace RentaVik.Tests.Rules
             Assert.DoesNotContain(recent, p => p.Title == "run 0");
             Assert.Contains(recent, p => p.Title == "run 1");
             Assert.Empty(App.Database.GetExParam_IntervalsAsync("RV000005", false));
+            var exercise = Phone.Loop.Invoke(() => (ExercisePageViewModel)Phone.TopPage.BindingContext);
+            Phone.WaitForText("Finish workout", 20);
+            Phone.Tap("Finish workout");
+            Phone.WaitFor(() => exercise.IsEnd, 20, "the summary");
         }
 
         [Fact]
