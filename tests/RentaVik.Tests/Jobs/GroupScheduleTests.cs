@@ -24,6 +24,15 @@ namespace RentaVik.Tests.Jobs
             Phone.PickDate(Today.AddDays(1));
             Phone.WaitForText(Today.AddDays(1).ToString("yyyy-MM-dd"));
             Assert.Equal(Today.AddDays(1), DateTime.Parse(Preferences.Get("SelectedDate", "")));
+
+            // The calendar folds away, and the group button switches back to the first group.
+            Phone.Tap("icon F273");
+            Phone.WaitForText("icon F073");
+            Assert.False(Preferences.Get("CSwitchStatus", true));
+            Phone.Answers.Enqueue("1. 示範場域一");
+            Phone.Tap("示範場域二");
+            Phone.WaitForText("[示範場域一]");
+            Assert.Equal("000601", Preferences.Get("FieldID", ""));
         }
 
         [Fact]
@@ -67,7 +76,7 @@ namespace RentaVik.Tests.Jobs
             using var app = new TestApp();
             app.SignIn();
             GroupSchedule.Plan(Today, (0x00, 19.5));
-            Workouts.Upload(Workouts.Rows(DateTime.Now.AddMinutes(-5), 120, s => 100, machine: "Rower"));
+            Workouts.Upload(Workouts.Rows(Today.AddMinutes(30), 120, s => 100, machine: "Rower"));
             GroupSchedule.Open();
             Phone.WaitForText("Rower");
             Phone.Swipe("Indoor bike");
@@ -87,7 +96,7 @@ namespace RentaVik.Tests.Jobs
             using var app = new TestApp();
             app.SignIn();
             GroupSchedule.Plan(Today, (0x00, 19.5));
-            Workouts.Upload(Workouts.Rows(DateTime.Now.AddMinutes(-5), 120, s => 100, machine: "Rower"));
+            Workouts.Upload(Workouts.Rows(Today.AddMinutes(30), 120, s => 100, machine: "Rower"));
             GroupSchedule.Open();
             Phone.WaitForText("Indoor bike");
             Phone.Swipe("Indoor bike");
