@@ -129,6 +129,7 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<ExerciseSummaryPage>();
             containerRegistry.RegisterForNavigation<DevicesPage>();
             containerRegistry.RegisterForNavigation<ExercisePage>();
+            containerRegistry.RegisterForNavigation<ExerciseMapPage>();
             containerRegistry.RegisterForNavigation<MachinesPage>();
             containerRegistry.RegisterForNavigation<SpinDownPage>();
             containerRegistry.RegisterDialog<DeviceListDialog, DeviceListDialogViewModels>();

@@ -36,6 +36,9 @@ namespace RentaVik.Host
         /// <summary>Answers for the app's platform permission messages ("1" granted when empty).</summary>
         public static ConcurrentQueue<string> PlatformAnswers { get; } = new ConcurrentQueue<string>();
 
+        /// <summary>The screen turned to landscape, as the app asks with "SetLandscapeModeOn"/"Off".</summary>
+        public static bool Landscape { get; private set; }
+
         /// <summary>Everything the phone printed (screens, dialogs, platform requests), for tests to read.</summary>
         public static StringBuilder Log { get; } = new StringBuilder();
 
@@ -132,6 +135,16 @@ namespace RentaVik.Host
                 var answer = int.Parse(NextAnswer(PlatformAnswers) ?? "1");
                 Print($"[Platform] CheckBLEPermission -> {answer}");
                 MessagingCenter.Send<object, int>(owner, "GetBLEPermission", answer);
+            });
+            MessagingCenter.Subscribe<Views.ExerciseMapPage>(owner, "SetLandscapeModeOn", sender =>
+            {
+                Landscape = true;
+                Print("[Platform] SetLandscapeModeOn -> landscape");
+            });
+            MessagingCenter.Subscribe<Views.ExerciseMapPage>(owner, "SetLandscapeModeOff", sender =>
+            {
+                Landscape = false;
+                Print("[Platform] SetLandscapeModeOff -> portrait");
             });
         }
 

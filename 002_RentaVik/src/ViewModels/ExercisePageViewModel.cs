@@ -60,7 +60,7 @@ namespace RentaVik.ViewModels
         private int lastDistance;
         private int logSeq;
         private List<int> logSeqList = new List<int>();
-        private int countWaitToSend;
+        protected int countWaitToSend;
         private int timeCadenceUnreached = -1;
         private int timeHROverHigh = -1;
         private int phase;
@@ -186,6 +186,12 @@ namespace RentaVik.ViewModels
                     SetFrameByMachine();
                     machineType = SelectedMachine.MachineType;
                     break;
+                case "MapMyRoute":
+                    SelectedMachine = parameters.GetValue<MachineModel>("MachineModel");
+                    SetFrameByMachine();
+                    machineType = SelectedMachine.MachineType;
+                    // The map page notifies the machine and starts the exercise once a route is picked.
+                    return;
                 case "SmartExercise":
                     Schedules = parameters.GetValue<List<ScheduleItem>>("Schedules");
                     machineModels = parameters.GetValue<List<MachineModel>>("MachineModels");
@@ -299,7 +305,7 @@ namespace RentaVik.ViewModels
             adapter.DeviceDisconnected -= Adapter_DeviceDisconnected;
         }
 
-        private async Task NotifyMachine()
+        internal async Task NotifyMachine()
         {
             try
             {
@@ -604,7 +610,7 @@ namespace RentaVik.ViewModels
                 return;
             }
         }
-        private void StartStopWatch()
+        protected void StartStopWatch()
         {
             // The watch starts only once per connection: it needs a connection, it must not
             // already be running, and the machine setup must be finished.
@@ -684,6 +690,7 @@ namespace RentaVik.ViewModels
                     switch (exerciseType)
                     {
                         case "QuickStart":
+                        case "MapMyRoute":
                             if (ts.TotalSeconds < 3600) EPData.TotalTime = string.Format("{0:00}:{1:00}", ts.Minutes, ts.Seconds);
                             else EPData.TotalTime = string.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
                             break;
@@ -957,7 +964,7 @@ namespace RentaVik.ViewModels
                 }
             }
         }
-        private void StopStopWatch()
+        internal void StopStopWatch()
         {
             if (!IsConnected || !stopWatch.IsRunning) return;
             IsStart = false;
@@ -1186,7 +1193,7 @@ namespace RentaVik.ViewModels
             if (isFinish) ChangeSummaryPage();
             else if (!alreadyStop) StartStopWatch();
         }
-        private async void ChangeSummaryPage()
+        internal async void ChangeSummaryPage()
         {
             Title = AppResources.Summary;
             Hint = AppResources.HintComplete;
@@ -1239,7 +1246,7 @@ namespace RentaVik.ViewModels
             }
 
         }
-        private async Task AdjustLevel(int adjustVal)
+        protected async Task AdjustLevel(int adjustVal)
         {
             int val;
             try
@@ -1313,7 +1320,7 @@ namespace RentaVik.ViewModels
             await AdjustLevel(Convert.ToInt32(value) - EPData.Level - countWaitToSend);
             isDragging = false;
         }
-        private async Task AdjustTargetWatt(int adjustVal)
+        protected async Task AdjustTargetWatt(int adjustVal)
         {
             int val;
             try
@@ -1514,7 +1521,7 @@ namespace RentaVik.ViewModels
             // at most once, tracked by Statusseconds.
             if (member == null || lastSecond <= 0) return;
             int targetS = 0;
-            if (!exerciseType.Equals("QuickStart")) targetS = Schedules[phase].TargetSeconds;
+            if (!exerciseType.Equals("QuickStart") && !exerciseType.Equals("MapMyRoute")) targetS = Schedules[phase].TargetSeconds;
             if (lastExData.Statusseconds < lastSecond)
             {
                 lastExData = new ExerciseData
