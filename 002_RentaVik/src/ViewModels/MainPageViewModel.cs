@@ -783,7 +783,8 @@ namespace RentaVik.ViewModels
         }
 
         /// <summary>
-        /// The check-in and group-schedule shortcuts are added before the network test, so they show even when offline.
+        /// The check-in and group-schedule shortcuts are added before the network test, so they show
+        /// even when offline.
         /// </summary>
         private async Task CheckHealthCircuitUser()
         {
