@@ -23,8 +23,7 @@ namespace RentaVik.Tests.Rules
             Assert.InRange(rowing.EPData.TotalDistance, (int)rower.Distance - 8, (int)rower.Distance);
             Assert.Equal((int)Math.Round(500 / (rower.Speed / 3.6)), rowing.EPData.Pace);
             Assert.DoesNotContain("km/h", Phone.Screen);
-            Phone.Tap("Finish workout");
-            Phone.WaitFor(() => rowing.IsEnd, what: "the summary");
+            Workout.End(rowing);
             Phone.Tap("icon F060");
             Phone.WaitFor(() => Phone.TopPage is MainPage, what: "home");
 
@@ -33,6 +32,7 @@ namespace RentaVik.Tests.Rules
             Phone.Tap("icon F067");
             Phone.WaitFor(() => Peripherals.CrossTrainer.Resistance == 1, what: "level 1 on the cross trainer");
             Phone.WaitFor(() => training.EPData.Watt == (int)Peripherals.CrossTrainer.Power && Phone.Screen.Contains("Level 1"), what: "power at level 1");
+            Workout.End(training);
         }
 
         [Fact]
@@ -59,6 +59,7 @@ namespace RentaVik.Tests.Rules
             Assert.Equal(danger, exercise.EPData.TotalMETs);
             Assert.Equal(0, Zone(exercise, 1) + Zone(exercise, 3));
             Assert.Contains($"Warm-up\n  {Zone(exercise, 0)} s", Phone.Screen);
+            Workout.End(exercise);
         }
 
         static int Zone(ViewModels.ExercisePageViewModel exercise, int zone) => Phone.Loop.Invoke(() => exercise.HRZoneData[zone].Value);
