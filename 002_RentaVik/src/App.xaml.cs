@@ -129,9 +129,6 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<ExerciseSummaryPage>();
             containerRegistry.RegisterForNavigation<DevicesPage>();
             containerRegistry.RegisterForNavigation<ExercisePage>();
-            containerRegistry.RegisterDialog<Dialogs.Views.UploadExDialog, Dialogs.ViewModels.UploadExDialogViewModel>();
-            containerRegistry.RegisterForNavigation<FieldPage>();
-            containerRegistry.RegisterDialog<RentaVik.Dialogs.Views.LoginDialog, RentaVik.Dialogs.ViewModels.LoginDialogViewModel>();
             containerRegistry.RegisterForNavigation<ExerciseMapPage>();
             containerRegistry.RegisterForNavigation<MachinesPage>();
             containerRegistry.RegisterForNavigation<SpinDownPage>();
