@@ -128,7 +128,6 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<JalrorixLifePage>();
             containerRegistry.RegisterForNavigation<ExerciseSummaryPage>();
             containerRegistry.RegisterForNavigation<DevicesPage>();
-            containerRegistry.RegisterForNavigation<IntroPage>();
             containerRegistry.RegisterForNavigation<ExercisePage>();
             containerRegistry.RegisterDialog<Dialogs.Views.UploadExDialog, Dialogs.ViewModels.UploadExDialogViewModel>();
             containerRegistry.RegisterForNavigation<FieldPage>();
@@ -141,6 +140,12 @@ namespace RentaVik
             containerRegistry.RegisterDialog<IntensityDialog, IntensityDialogViewModel>();
             containerRegistry.RegisterDialog<DFUDialog, DFUDialogViewModel>();
             containerRegistry.RegisterDialog<AccountSeDialog, AccountSeDialogViewModel>();
+            containerRegistry.RegisterForNavigation<SettingIntervalPage>();
+            containerRegistry.RegisterForNavigation<SettingWattModePage>();
+            containerRegistry.RegisterForNavigation<SettingExerciseTestPage>();
+            containerRegistry.RegisterForNavigation<ExParameterPage>();
+            containerRegistry.RegisterDialog<RPEDialog, RPEDialogViewModel>();
+            containerRegistry.RegisterDialog<VO2MaxDialog, VO2MaxDialogViewModel>();
         }
     }
 }
