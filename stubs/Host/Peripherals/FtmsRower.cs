@@ -17,14 +17,16 @@ namespace RentaVik.Host.Peripherals
         /// <summary>Boat speed from stroke rate and resistance.</summary>
         public override double Speed => Running ? StrokeRate * (0.28 + Resistance * 0.01) : 0;
 
-        /// <summary>The usual rowing relation P = 2.8 v³ (v in m/s).</summary>
-        public override double Power => 2.8 * Math.Pow(Speed / 3.6, 3);
+        /// <summary>The target power while rowing (resistance follows it), else the usual rowing relation P = 2.8 v³ (v in m/s).</summary>
+        public override double Power => Speed > 0 && TargetPower > 0 ? TargetPower : 2.8 * Math.Pow(Speed / 3.6, 3);
 
         protected override uint Features => (1u << 1) | (1u << 2) | (1u << 5) | (1u << 7) | (1u << 9) | (1u << 12) | (1u << 14);
 
-        protected override uint TargetSettings => 1u << 2;
+        protected override uint TargetSettings => (1u << 2) | (1u << 3);
 
         protected override double[] ResistanceRange => new[] { 1.0, 16.0, 1.0 };
+
+        protected override double[] PowerRange => new[] { 20.0, 500.0, 5.0 };
 
         protected override void Advance(double seconds)
         {
