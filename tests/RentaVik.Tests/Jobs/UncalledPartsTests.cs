@@ -12,6 +12,7 @@ using RentaVik.Models.Member;
 using RentaVik.Services;
 using RentaVik.TabbedPages.Views;
 using RentaVik.ViewModels;
+using RentaVik.Views;
 using Xamarin.Forms;
 using Xunit;
 
@@ -60,6 +61,9 @@ namespace RentaVik.Tests.Jobs
             Assert.Contains("640 m", screen);
             Assert.Contains("30 kcal", screen);
             Assert.Contains("110 bpm", screen);
+
+            Phone.Back();
+            Phone.WaitFor(() => Phone.TopPage is MainPage, what: "the home page");
         }
 
         static MainPageViewModel Home() => Phone.Loop.Invoke(() => (MainPageViewModel)Phone.TopPage.BindingContext);
