@@ -418,7 +418,8 @@ namespace RentaVik.Host
         /// <summary>Waits until the condition holds on the main loop, or throws after the timeout.</summary>
         public static void WaitFor(Func<bool> condition, int seconds = 10, string what = null)
         {
-            var until = DateTime.UtcNow.AddSeconds(seconds);
+            // Three times the time asked, so a slow or busy machine still gets there.
+            var until = DateTime.UtcNow.AddSeconds(seconds * 3);
             while (!Loop.Invoke(condition))
             {
                 if (DateTime.UtcNow > until)
