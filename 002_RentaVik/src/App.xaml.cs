@@ -140,6 +140,9 @@ namespace RentaVik
             containerRegistry.RegisterForNavigation<SettingWattModePage>();
             containerRegistry.RegisterForNavigation<SettingExerciseTestPage>();
             containerRegistry.RegisterForNavigation<ExParameterPage>();
+            containerRegistry.RegisterForNavigation<DevicesSEPage>();
+            containerRegistry.RegisterForNavigation<HrRestMeasurePage>();
+            containerRegistry.RegisterForNavigation<ScheduleTemplatePage>();
             containerRegistry.RegisterDialog<RPEDialog, RPEDialogViewModel>();
             containerRegistry.RegisterDialog<VO2MaxDialog, VO2MaxDialogViewModel>();
         }

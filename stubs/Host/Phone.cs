@@ -224,7 +224,7 @@ namespace RentaVik.Host
                 case TimePicker time: return $"<time: {time.Time:mm\\:ss}>";
                 case Switch toggle: return $"(switch {(toggle.IsToggled ? "on" : "off")})";
                 case CheckBox check: return $"(check {(check.IsChecked ? "on" : "off")})";
-                case Image image: return image.Source is FileImageSource source && (ButtonOver(image) != null || image.GestureRecognizers.Count > 0) ? $"(image {source.File})" : null;
+                case Image image: return image.Source is FileImageSource source && (ButtonOver(image) != null || image.GestureRecognizers.Count > 0 || image is FFImageLoading.Svg.Forms.SvgCachedImage) ? $"(image {source.File})" : null;
                 case TextCell cell: return Clean(cell.Text);
                 default: return null;
             }
@@ -271,6 +271,12 @@ namespace RentaVik.Host
                 }
                 for (Element e = label; e != null; e = e.Parent)
                 {
+                    // A bare button (no text of its own) laid over the layout that holds the text.
+                    if (e != label && e is View layout && ButtonOver(layout) is Button cover && Clean(cover.Text) == null)
+                    {
+                        ((IButtonController)cover).SendClicked();
+                        return true;
+                    }
                     if (e is Cell cell && cell.Parent is ListView list)
                     {
                         list.NotifyRowTapped(list.TemplatedItems.GetGlobalIndexOfItem(cell.BindingContext), cell);
@@ -279,6 +285,11 @@ namespace RentaVik.Host
                     if (e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
                     {
                         tap.SendTapped(view);
+                        return true;
+                    }
+                    if (e.Parent is RadListView rad)
+                    {
+                        rad.RaiseItemTapped(e.BindingContext);
                         return true;
                     }
                 }

@@ -210,11 +210,24 @@ namespace Telerik.XamarinForms.DataControls
             {
                 newNotifier.CollectionChanged += OnCollectionChanged;
             }
-            Rebuild();
+            // As a renderer does, the rows are built on the next layout pass, after the code that set the source has run.
+            if (!rebuildPending)
+            {
+                rebuildPending = true;
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    rebuildPending = false;
+                    Rebuild();
+                });
+            }
         }
 
         private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            if (rebuildPending)
+            {
+                return;
+            }
             if (e.Action == NotifyCollectionChangedAction.Add && e.NewStartingIndex >= 0)
             {
                 for (int i = 0; i < e.NewItems.Count; i++)
@@ -235,6 +248,8 @@ namespace Telerik.XamarinForms.DataControls
                 Rebuild();
             }
         }
+
+        private bool rebuildPending;
 
         private void Rebuild()
         {

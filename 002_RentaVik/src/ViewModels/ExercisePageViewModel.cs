@@ -1650,8 +1650,9 @@ namespace RentaVik.ViewModels
         }
         private void ResetTotal()
         {
-            // lastSecond returns to -1, so the next item's first tick passes the new-second check.
+            // lastSecond returns to -1, and the last stored row with it, so the next item's first tick passes the new-second check.
             lastSecond = -1;
+            lastExData = new ExerciseData { Statusseconds = -1 };
             EPData.TotalCalories = 0;
             EPData.TotalDistance = 0;
             EPData.TotalMETs = 0;

@@ -208,8 +208,8 @@ namespace RentaVik.Views
                 SwipeOffset = new Thickness(70, 0, 70, 0),
                 SwipeThreshold = 10,
                 Margin = OnIdiomValue(new Thickness(10, 0, 10, 0), new Thickness(20, 0, 20, 0)),
-                ItemTemplate = new DataTemplate(CreateScheduleItemView),
-                ItemSwipeContentTemplate = new DataTemplate(CreateScheduleSwipeView)
+                ItemTemplate = CreateScheduleItemView(),
+                ItemSwipeContentTemplate = CreateScheduleSwipeView()
             };
             list.SetBinding(RadListView.ItemsSourceProperty, new Binding("Schedules"));
             list.SetDynamicResource(VisualElement.BackgroundColorProperty, "WhiteDefault");

@@ -1,10 +1,7 @@
 using Prism.Navigation;
 using Telerik.XamarinForms.Common.Model;
-using RentaVik.Models.Devices;
 using RentaVik.Models.Schedule;
-using RentaVik.Shared.Services;
 using RentaVik.ViewModels;
-using RentaVik.Views.Popups;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -14,7 +11,7 @@ namespace RentaVik.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DevicesSEPage : ContentPage
     {
-        private DataTemplate CreateScheduleItemTemplate()
+        private DataTemplate CreateScheduleItemView()
         {
             // The factory runs once per realized item, so each row gets its own controls; sharing
             // views across rows would move a single view between parents.

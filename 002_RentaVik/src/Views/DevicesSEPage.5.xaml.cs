@@ -7,7 +7,7 @@ namespace RentaVik.Views
 {
     public partial class DevicesSEPage : ContentPage
     {
-        private DataTemplate CreateScheduleItemTemplate()
+        private DataTemplate CreateScheduleSwipeView()
         {
             // The factory runs once for each card, so every card gets its own frame, grid and
             // buttons.

@@ -1,12 +1,9 @@
-using Essential.UI.Controls;
-using LanteVioAI;
 using Prism.Ioc;
 using Prism.Services.Dialogs;
 using Telerik.XamarinForms.Common.Data;
 using System.Windows.Input;
 using System.Diagnostics.CodeAnalysis;
 using RentaVik.ViewModels;
-using RentaVik.Utils;
 using RentaVik.Models;
 using Xamarin.CommunityToolkit.ObjectModel;
 namespace RentaVik.Views

@@ -5,12 +5,6 @@ namespace RentaVik.Views
 {
     public partial class DevicesSEPage : ContentPage
     {
-        public DevicesSEPage()
-        {
-            InitializeComponent();
-        }
-
-
         protected override bool OnBackButtonPressed()
         {
             // Without a DevicesSEPageViewModel binding context, back does nothing.

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace RentaVik.Views
 {
-    [XamlFilePath("Views\\ScheduleDetailPage.xaml")]
     public partial class ScheduleDetailPage : ContentPage
     {
         /// <summary>

@@ -10,6 +10,7 @@ namespace RentaVik.Views
         public ScheduleDetailPage()
         {
             InitializeComponent();
+            list.ItemTemplate = new DataTemplate(CreateScheduleDetailCell);
         }
         /// <summary>
         /// Returning true tells Xamarin.Forms the back press was handled, so the page is never
