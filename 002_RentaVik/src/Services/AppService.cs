@@ -399,7 +399,7 @@ namespace RentaVik.Services {
             // The vendor's token renewal uses the custom "Renew" scheme with RenewToken, not a
             // Bearer token.
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Renew", Preferences.Get("RenewToken", ""));
-            uri = new Uri("https://api.jaltenex.plus/v2/token");
+            uri = new Uri((Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://api.jaltenex.plus") + "/v2/token");
             HttpResponseMessage response = await _client.GetAsync(uri);
             return response;
         }
@@ -408,7 +408,7 @@ namespace RentaVik.Services {
             _client = new HttpClient() { Timeout = TimeSpan.FromSeconds(10) };
             _client.DefaultRequestHeaders.Authorization =
                 new AuthenticationHeaderValue("Bearer", Preferences.Get("Jwt", ""));
-            uri = new Uri("https://api.jaltenex.plus/v2/user/profile");
+            uri = new Uri((Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://api.jaltenex.plus") + "/v2/user/profile");
             HttpResponseMessage response = await _client.GetAsync(uri);
             return response;
         }
@@ -417,7 +417,7 @@ namespace RentaVik.Services {
             _client = new HttpClient() { Timeout = TimeSpan.FromSeconds(10) };
             _client.DefaultRequestHeaders.Authorization =
                 new AuthenticationHeaderValue("Bearer", token);
-            uri = new Uri("https://api.jaltenex.plus/v2/user/profile");
+            uri = new Uri((Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://api.jaltenex.plus") + "/v2/user/profile");
             HttpResponseMessage response = await _client.GetAsync(uri);
             return response;
         }

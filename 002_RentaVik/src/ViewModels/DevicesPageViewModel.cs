@@ -23,13 +23,12 @@ namespace RentaVik.ViewModels
     /// cadence sensor, each chosen in DeviceListDialog. Play leads to the exercise page, or first
     /// to the type's setting page.
     /// </summary>
-    public class DevicesPageViewModel : ViewModelBase
+    public class DevicesPageViewModel : DevicesViewModelBase
     {
         private readonly IDialogService _dialogService;
         private readonly IAdapter adapter = CrossBluetoothLE.Current.Adapter;
         private string exerciseType;
         private MachineModel machineModel;
-        private ICharacteristic CharacteristicHRM;
 
         public DelegateCommand GoBackCommand { get; }
         public DelegateCommand ShowMachineDialogCmd { get; }
@@ -48,8 +47,6 @@ namespace RentaVik.ViewModels
         private string _machineType; public string MachineType { get => _machineType; set => SetProperty(ref _machineType, value); }
         // The glyphs match those DevicesPage.BtnAutoConn_Clicked compares against.
         private string _autoConnIcon = Preferences.Get("AutoConnect", false) ? "\uF0C1" : "\uF127"; public string AutoConnIcon { get => _autoConnIcon; set => SetProperty(ref _autoConnIcon, value); }
-        private int _heartRate; public int HeartRate { get => _heartRate; set => SetProperty(ref _heartRate, value); }
-        private Color _hrdColor = Color.Gray; public Color HRDColor { get => _hrdColor; set => SetProperty(ref _hrdColor, value); }
         private int _deviceCount; public int DeviceCount { get => _deviceCount; set => SetProperty(ref _deviceCount, value); }
         private Color _playColor = Color.Gray; public Color PlayColor { get => _playColor; set => SetProperty(ref _playColor, value); }
 
@@ -92,8 +89,6 @@ namespace RentaVik.ViewModels
             base.OnNavigatedFrom(parameters);
             adapter.DeviceConnected -= Adapter_DeviceChanged;
             adapter.DeviceDisconnected -= Adapter_DeviceChanged;
-            // Only the handler is detached: the exercise page goes on with the same notifications.
-            if (CharacteristicHRM != null) CharacteristicHRM.ValueUpdated -= HeartRateOnValueUpdated;
         }
 
         private void ShowDeviceDialog(DeviceType deviceType)
@@ -205,26 +200,6 @@ namespace RentaVik.ViewModels
             }
             if (model == null) UserDialogs.Instance.Toast(AppResources.DeviceFailRead);
             return model;
-        }
-
-        private async Task NotifyHRD()
-        {
-            var hrd = GetConnectHRD();
-            HRDColor = hrd != null ? Color.Red : Color.Gray;
-            if (hrd == null)
-            {
-                HeartRate = 0;
-                return;
-            }
-            var service = await hrd.GetServiceAsync(new Guid("0000180d-0000-1000-8000-00805f9b34fb"));
-            CharacteristicHRM = await service.GetCharacteristicAsync(new Guid("00002a37-0000-1000-8000-00805f9b34fb"));
-            await StartCharaUpdate(CharacteristicHRM, HeartRateOnValueUpdated);
-        }
-
-        private void HeartRateOnValueUpdated(object sender, CharacteristicUpdatedEventArgs e)
-        {
-            // Byte 1 is the 8-bit heart rate, read as the exercise page reads it.
-            HeartRate = e.Characteristic.Value[1];
         }
 
         private void GoExercise()

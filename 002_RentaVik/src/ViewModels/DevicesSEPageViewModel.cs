@@ -1,10 +1,8 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Threading.Tasks;
 using Plugin.BLE;
 using Plugin.BLE.Abstractions.Contracts;
-using Plugin.BLE.Abstractions.EventArgs;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services.Dialogs;
@@ -22,11 +20,10 @@ namespace RentaVik.ViewModels
     /// (ScheduleDetailPage, "Personal") or deletes it; play runs the items not yet done one after
     /// another on ExercisePage.
     /// </summary>
-    public class DevicesSEPageViewModel : ViewModelBase
+    public class DevicesSEPageViewModel : DevicesViewModelBase
     {
         private readonly IDialogService _dialogService;
         private readonly IAdapter adapter = CrossBluetoothLE.Current.Adapter;
-        private ICharacteristic CharacteristicHRM;
         private Member member;
 
         public DelegateCommand GoBackCommand { get; }
@@ -41,9 +38,7 @@ namespace RentaVik.ViewModels
         private bool _noSchedule = true; public bool NoSchedule { get => _noSchedule; set => SetProperty(ref _noSchedule, value); }
         private string _selectedDate = DateTime.Now.ToString("yyyy-MM-dd"); public string SelectedDate { get => _selectedDate; set => SetProperty(ref _selectedDate, value); }
         private MetsKit _metsKit; public MetsKit _MetsKit { get => _metsKit; set => SetProperty(ref _metsKit, value); }
-        private int _heartRate; public int HeartRate { get => _heartRate; set => SetProperty(ref _heartRate, value); }
         private int _hrRest; public int HrRest { get => _hrRest; set => SetProperty(ref _hrRest, value); }
-        private Color _hrdColor = Color.Gray; public Color HRDColor { get => _hrdColor; set => SetProperty(ref _hrdColor, value); }
         private Color _playColor = Color.Gray; public Color PlayColor { get => _playColor; set => SetProperty(ref _playColor, value); }
         private bool _isReady; public bool IsReady { get => _isReady; set => SetProperty(ref _isReady, value); }
 
@@ -100,12 +95,6 @@ namespace RentaVik.ViewModels
             await NotifyHRD();
         }
 
-        public override void OnNavigatedFrom(INavigationParameters parameters)
-        {
-            base.OnNavigatedFrom(parameters);
-            if (CharacteristicHRM != null) CharacteristicHRM.ValueUpdated -= HeartRateOnValueUpdated;
-        }
-
         /// <summary>
         /// Today's items of the member; the METs box shows the weekly target, the day's total and
         /// what is left to do.
@@ -125,25 +114,6 @@ namespace RentaVik.ViewModels
             };
             IsReady = items.Any(x => x.OnSchedule);
             PlayColor = IsReady ? Color.FromHex("#3E53A1") : Color.Gray;
-        }
-
-        private async Task NotifyHRD()
-        {
-            var hrd = GetConnectHRD();
-            HRDColor = hrd != null ? Color.Red : Color.Gray;
-            if (hrd == null)
-            {
-                HeartRate = 0;
-                return;
-            }
-            var service = await hrd.GetServiceAsync(new Guid("0000180d-0000-1000-8000-00805f9b34fb"));
-            CharacteristicHRM = await service.GetCharacteristicAsync(new Guid("00002a37-0000-1000-8000-00805f9b34fb"));
-            await StartCharaUpdate(CharacteristicHRM, HeartRateOnValueUpdated);
-        }
-
-        private void HeartRateOnValueUpdated(object sender, CharacteristicUpdatedEventArgs e)
-        {
-            HeartRate = e.Characteristic.Value[1];
         }
     }
 }

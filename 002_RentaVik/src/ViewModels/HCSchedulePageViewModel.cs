@@ -146,6 +146,12 @@ namespace RentaVik.ViewModels
                 return deleteSchedule;
             }
         }
+        /// <summary>Called by the page when it gets this view model: the schedule cards' swipe buttons run these.</summary>
+        public void SetRemoveCommands(ICommand edit, ICommand delete)
+        {
+            Converters.ScheduleOpButton.EditCommand = edit;
+            Converters.ScheduleOpButton.DeleteCommand = delete;
+        }
         ICommand editSchedule;
         public ICommand EditSchedule
         {

@@ -7,22 +7,8 @@ using Xamarin.Forms.Xaml;
 
 namespace RentaVik.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HCSchedulePage : ContentPage
     {
-        public HCSchedulePage()
-        {
-            try
-            {
-                InitializeComponent();
-            }
-            catch (Exception ex)
-            {
-
-                throw;
-            }
-        }
-
         private ListViewTemplateCell CreateScheduleItemCell()
         {
             var frame = new Frame

@@ -6,24 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace RentaVik.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HCSchedulePage : ContentPage
     {
-        public HCSchedulePage()
-        {
-            InitializeComponent();
-
-            // Only build "40" gets the 21-unit top inset, and only when the page root is a Layout;
-            // other roots are left unpadded.
-            if(VersionTracking.CurrentBuild.Equals("40"))
-            {
-                if (this.Content is Layout layout)
-                {
-                    layout.Padding = new Thickness(0, 21, 0, 0);
-                }
-            }
-        }
-
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();

@@ -1,5 +1,6 @@
 using System;
 using Telerik.XamarinForms.Input;
+using Telerik.XamarinForms.Input.Calendar;
 using Telerik.XamarinForms.Common;
 using Telerik.XamarinForms.DataControls.ListView;
 using RentaVik.ViewModels;
@@ -18,6 +19,23 @@ namespace RentaVik.Views
         public HCSchedulePage()
         {
             InitializeComponent();
+
+            // This must follow InitializeComponent, which creates the calendar field.
+            calendar.ApplyVisualStyle(CalendarVisualStyle.CreateForMaterial());
+
+            // The explicit cast throws if the binding context is another type, and leaves _vm null
+            // if no context is set yet.
+            _vm = (HCSchedulePageViewModel)this.BindingContext;
+
+            // Only build "40" gets the 21-unit top inset, and only when the page root is a Layout;
+            // other roots are left unpadded.
+            if(VersionTracking.CurrentBuild.Equals("40"))
+            {
+                if (this.Content is Layout layout)
+                {
+                    layout.Padding = new Thickness(0, 21, 0, 0);
+                }
+            }
 
             // Sized from the main page's current height, e.g. 800 gives a calendar of 320 and a
             // list of 560.
