@@ -1,6 +1,7 @@
 // Stand-in for Prism.Navigation.Xaml: {prism:NavigateTo Name} and {prism:GoBack} as commands that navigate with the
 // service of the page holding the target element. Nothing is drawn.
 using System;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using Prism.Common;
 using Xamarin.Forms;
@@ -9,45 +10,36 @@ using Xamarin.Forms.Xaml;
 namespace Prism.Navigation.Xaml
 {
     [ContentProperty(nameof(Name))]
-    public class NavigateToExtension : IMarkupExtension<ICommand>, ICommand
+    public class NavigateToExtension : NavigationExtensionBase
     {
-        private Element _target;
-
         public string Name { get; set; }
 
         public Page SourcePage { get; set; }
 
-        public event EventHandler CanExecuteChanged;
+        protected override Task Navigate(INavigationService navigationService) => navigationService.NavigateAsync(Name);
 
-        public ICommand ProvideValue(IServiceProvider serviceProvider)
-        {
-            _target = NavigationExtensionHelper.Target(serviceProvider);
-            return this;
-        }
-
-        object IMarkupExtension.ProvideValue(IServiceProvider serviceProvider) => ProvideValue(serviceProvider);
-
-        public bool CanExecute(object parameter) => true;
-
-        public async void Execute(object parameter)
-        {
-            var navigationService = NavigationExtensionHelper.ServiceFor(SourcePage, _target);
-            if (navigationService != null)
-            {
-                await navigationService.NavigateAsync(Name);
-            }
-        }
+        protected override Page Source => SourcePage;
     }
 
-    public class GoBackExtension : IMarkupExtension<ICommand>, ICommand
+    public class GoBackExtension : NavigationExtensionBase
+    {
+        protected override Task Navigate(INavigationService navigationService) => navigationService.GoBackAsync();
+    }
+
+    public abstract class NavigationExtensionBase : IMarkupExtension<ICommand>, ICommand
     {
         private Element _target;
 
         public event EventHandler CanExecuteChanged;
 
+        protected abstract Task Navigate(INavigationService navigationService);
+
+        protected virtual Page Source => null;
+
         public ICommand ProvideValue(IServiceProvider serviceProvider)
         {
-            _target = NavigationExtensionHelper.Target(serviceProvider);
+            var target = serviceProvider?.GetService(typeof(IProvideValueTarget)) as IProvideValueTarget;
+            _target = target?.TargetObject as Element;
             return this;
         }
 
@@ -55,34 +47,16 @@ namespace Prism.Navigation.Xaml
 
         public bool CanExecute(object parameter) => true;
 
+        // The page is looked up when the command runs, when the element sits in the page tree.
         public async void Execute(object parameter)
         {
-            var navigationService = NavigationExtensionHelper.ServiceFor(null, _target);
-            if (navigationService != null)
-            {
-                await navigationService.GoBackAsync();
-            }
-        }
-    }
-
-    internal static class NavigationExtensionHelper
-    {
-        internal static Element Target(IServiceProvider serviceProvider)
-        {
-            var target = serviceProvider?.GetService(typeof(IProvideValueTarget)) as IProvideValueTarget;
-            return target?.TargetObject as Element;
-        }
-
-        // The page is looked up when the command runs, when the element sits in the page tree.
-        internal static INavigationService ServiceFor(Page sourcePage, Element target)
-        {
-            var page = sourcePage ?? PageUtilities.FindPage(target);
+            var page = Source ?? PageUtilities.FindPage(_target);
             if (page == null)
             {
                 Console.Error.WriteLine("Prism navigation extension: no page holds the command's element.");
-                return null;
+                return;
             }
-            return PageNavigationService.For(page);
+            await Navigate(PageNavigationService.For(page));
         }
     }
 }

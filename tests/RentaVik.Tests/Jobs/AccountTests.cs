@@ -7,18 +7,6 @@ namespace RentaVik.Tests.Jobs
 {
     public class AccountTests
     {
-        // Home menu, avatar, LoginDialog, e-mail and password, Sign in; what follows depends on the account.
-        static void TypeSignIn(string email, string password)
-        {
-            Phone.WaitForText("Quick start");
-            Phone.Tap("icon F0C9");
-            Phone.WaitForText("icon F007");
-            Phone.Tap("icon F007");
-            Phone.WaitFor(() => Phone.Type("sample@email.com", email), what: "the sign-in dialog");
-            Phone.Type("Enter your password", password);
-            Phone.Tap("Sign in");
-        }
-
         static string Top => Phone.Loop.Invoke(() => Phone.TopPage?.GetType().Name);
 
         [Fact]
@@ -58,7 +46,7 @@ namespace RentaVik.Tests.Jobs
         {
             using var app = new TestApp();
             var mark = ConsoleLog.Mark();
-            TypeSignIn("member@rentavik.test", "Wrong1234");
+            SignInExtensions.TypeSignIn("member@rentavik.test", "Wrong1234");
             Phone.WaitFor(() => ConsoleLog.Since(mark).Contains("[Toast] Incorrect account or password."), what: "the refusal");
             Assert.Equal("", Preferences.Get("Token", ""));
             Assert.Contains("<sample@email.com: member@rentavik.test>", Phone.Screen);
@@ -68,7 +56,7 @@ namespace RentaVik.Tests.Jobs
         public void FirstSignInAsksForTheFieldAndTheChoiceBrandsHome()
         {
             using var app = new TestApp();
-            TypeSignIn("member@rentavik.test", "Member1234");
+            SignInExtensions.TypeSignIn("member@rentavik.test", "Member1234");
             Phone.WaitFor(() => Top == "FieldPage", 20, "the field page");
             Phone.Tap("示範場域一");
             Phone.WaitFor(() => Top == "MainPage" && Phone.Render().Contains("示範場域一"), 20, "home with the field's title");
@@ -106,7 +94,7 @@ namespace RentaVik.Tests.Jobs
         public void FirstSignInWithoutProfileCreatesItOnTheMemberPage()
         {
             using var app = new TestApp();
-            TypeSignIn("newbie@rentavik.test", "Newbie1234");
+            SignInExtensions.TypeSignIn("newbie@rentavik.test", "Newbie1234");
             Phone.WaitFor(() => Top == "MemberUpdatePage", 20, "the profile page");
             Assert.Equal("", Preferences.Get("Token", ""));
             Phone.Type("Name", "Newbie Lee");

@@ -9,9 +9,9 @@ namespace RentaVik.Tests
     /// </summary>
     public static class SignInExtensions
     {
-        public static void SignIn(this TestApp app, string email = "member@rentavik.test", string password = "Member1234")
+        /// <summary>Home menu, avatar, LoginDialog, e-mail and password, Sign in; what follows depends on the account.</summary>
+        public static void TypeSignIn(string email, string password)
         {
-            var mark = ConsoleLog.Mark();
             Phone.WaitForText("Quick start");
             Phone.Tap("icon F0C9");
             Phone.WaitForText("icon F007");
@@ -19,6 +19,12 @@ namespace RentaVik.Tests
             Phone.WaitFor(() => Phone.Type("sample@email.com", email), what: "the sign-in dialog");
             Phone.Type("Enter your password", password);
             Phone.Tap("Sign in");
+        }
+
+        public static void SignIn(this TestApp app, string email = "member@rentavik.test", string password = "Member1234")
+        {
+            var mark = ConsoleLog.Mark();
+            TypeSignIn(email, password);
             Phone.WaitFor(() => Phone.TopPage?.GetType().Name == "FieldPage" || SignedInHome(), 20, "the signed-in home or the field page");
             if (Phone.Loop.Invoke(() => Phone.TopPage.GetType().Name == "FieldPage"))
             {
