@@ -24,6 +24,7 @@ namespace RentaVik.Services {
         Uri uri;
 
         string BaseUrl = Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://app.training-backend.example";
+        string PartnerUrl = Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://api.jaltenex.plus";
 
         //===Accounts=== 
         public AppService() {
@@ -163,14 +164,14 @@ namespace RentaVik.Services {
             _client = new HttpClient() { Timeout = TimeSpan.FromSeconds(10) };
             // Firmware checks go to the vendor host with no Authorization header, so they work
             // before the user signs in.
-            uri = new Uri((Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://api.jaltenex.plus") + "/v2/firmware/check/" + newVerStr);
+            uri = new Uri(PartnerUrl + "/v2/firmware/check/" + newVerStr);
             HttpResponseMessage response = await _client.GetAsync(uri);
             return response;
         }
 
         public async Task<HttpResponseMessage> GetFirmwareLog(string newVerStr) {
             _client = new HttpClient() { Timeout = TimeSpan.FromSeconds(10) };
-            uri = new Uri((Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://api.jaltenex.plus") + "/v2/firmware/changelog/" + newVerStr);
+            uri = new Uri(PartnerUrl + "/v2/firmware/changelog/" + newVerStr);
             HttpResponseMessage response = await _client.GetAsync(uri);
             return response;
         }
@@ -399,7 +400,7 @@ namespace RentaVik.Services {
             // The vendor's token renewal uses the custom "Renew" scheme with RenewToken, not a
             // Bearer token.
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Renew", Preferences.Get("RenewToken", ""));
-            uri = new Uri((Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://api.jaltenex.plus") + "/v2/token");
+            uri = new Uri(PartnerUrl + "/v2/token");
             HttpResponseMessage response = await _client.GetAsync(uri);
             return response;
         }
@@ -408,7 +409,7 @@ namespace RentaVik.Services {
             _client = new HttpClient() { Timeout = TimeSpan.FromSeconds(10) };
             _client.DefaultRequestHeaders.Authorization =
                 new AuthenticationHeaderValue("Bearer", Preferences.Get("Jwt", ""));
-            uri = new Uri((Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://api.jaltenex.plus") + "/v2/user/profile");
+            uri = new Uri(PartnerUrl + "/v2/user/profile");
             HttpResponseMessage response = await _client.GetAsync(uri);
             return response;
         }
@@ -417,7 +418,7 @@ namespace RentaVik.Services {
             _client = new HttpClient() { Timeout = TimeSpan.FromSeconds(10) };
             _client.DefaultRequestHeaders.Authorization =
                 new AuthenticationHeaderValue("Bearer", token);
-            uri = new Uri((Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://api.jaltenex.plus") + "/v2/user/profile");
+            uri = new Uri(PartnerUrl + "/v2/user/profile");
             HttpResponseMessage response = await _client.GetAsync(uri);
             return response;
         }
@@ -464,7 +465,7 @@ namespace RentaVik.Services {
             _client = new HttpClient() { Timeout = TimeSpan.FromSeconds(10) };
             _client.DefaultRequestHeaders.Authorization =
                 new AuthenticationHeaderValue("Renew", Preferences.Get("RenewToken", ""));
-            uri = new Uri((Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://api.jaltenex.plus") + "/v2/qr/login/" + qrId);
+            uri = new Uri(PartnerUrl + "/v2/qr/login/" + qrId);
             HttpResponseMessage response = await _client.GetAsync(uri);
             return response;
         }
@@ -483,7 +484,7 @@ namespace RentaVik.Services {
             _client.DefaultRequestHeaders.Add("Secret", "<JALTENEX_SECRET>");
             // The hl parameter takes the short code from GetLanguage, so the reset mail follows
             // the device culture at the moment of the call.
-            uri = new Uri((Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://api.jaltenex.plus") + "/v2/user/reset?hl=" + GetLanguage());
+            uri = new Uri(PartnerUrl + "/v2/user/reset?hl=" + GetLanguage());
             HttpResponseMessage response = await _client.GetAsync(uri);
             return response;
         }
