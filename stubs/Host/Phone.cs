@@ -121,6 +121,12 @@ namespace RentaVik.Host
             {
                 var buttons = (args.Buttons ?? Enumerable.Empty<string>()).Where(b => b != null).ToList();
                 var answer = NextAnswer(Answers) ?? buttons.FirstOrDefault() ?? args.Cancel;
+                if (answer != null && !buttons.Contains(answer) && answer != args.Destruction && answer != args.Cancel)
+                {
+                    // A person can only pick a shown choice; anything else leaves the sheet as cancel does.
+                    Print($"[ActionSheet] {answer} is not among the choices: cancel");
+                    answer = args.Cancel;
+                }
                 Print($"[ActionSheet] {args.Title}: {string.Join(" | ", buttons)} [{args.Destruction}/{args.Cancel}] -> {answer}");
                 args.SetResult(answer);
             });
@@ -223,6 +229,9 @@ namespace RentaVik.Host
             return plain.Length > 0 ? plain : "icon " + string.Join(" ", text.Trim().Select(c => ((int)c).ToString("X4")));
         }
 
+        /// <summary>What an image shows: its file, else its address ("" for a photo not set).</summary>
+        static string Shown(ImageSource source) => source is FileImageSource file ? file.File : source is UriImageSource uri ? uri.Uri?.ToString() ?? "" : null;
+
         static string Describe(Element element)
         {
             switch (element)
@@ -237,7 +246,9 @@ namespace RentaVik.Host
                 case TimePicker time: return $"<time: {time.Time:mm\\:ss}>";
                 case Switch toggle: return $"(switch {(toggle.IsToggled ? "on" : "off")})";
                 case CheckBox check: return $"(check {(check.IsChecked ? "on" : "off")})";
-                case Image image: return image.Source is FileImageSource source && (ButtonOver(image) != null || image.GestureRecognizers.Count > 0 || image is FFImageLoading.Svg.Forms.SvgCachedImage) ? $"(image {source.File})" : null;
+                case Image image: return Shown(image.Source) is string name && (ButtonOver(image) != null || (image.Parent is Frame frame && ButtonOver(frame) != null) || image.GestureRecognizers.Count > 0 || image is FFImageLoading.Svg.Forms.SvgCachedImage)
+                    ? (name.Length > 0 ? $"(image {name})" : "(image)") : null;
+                case Slider slider: return $"(slider {slider.Value:0.##} of {slider.Minimum:0.##}-{slider.Maximum:0.##})";
                 case TextCell cell: return Clean(cell.Text);
                 default: return null;
             }
@@ -371,9 +382,23 @@ namespace RentaVik.Host
             return picker != null;
         });
 
-        /// <summary>A button laid over the view in the same grid cell (drawn on top of it), which takes a tap on it.</summary>
+        /// <summary>Moves the n-th slider on screen (from 1) to this value as a finger does: drag started, moved, drag completed.</summary>
+        public static bool Slide(int number, double value) => Loop.Invoke(() =>
+        {
+            var slider = Elements().OfType<Slider>().Skip(number - 1).FirstOrDefault();
+            if (slider != null)
+            {
+                ((ISliderController)slider).SendDragStarted();
+                slider.Value = value;
+                ((ISliderController)slider).SendDragCompleted();
+            }
+            return slider != null;
+        });
+
+        /// <summary>A button laid over the view in the same grid cells (drawn on top of it), which takes a tap on it.</summary>
         static Button ButtonOver(View shown) => shown.Parent is Grid grid ? grid.Children.Skip(grid.Children.IndexOf(shown) + 1).OfType<Button>()
-            .LastOrDefault(b => b.IsVisible && Grid.GetRow(b) == Grid.GetRow(shown) && Grid.GetColumn(b) == Grid.GetColumn(shown)) : null;
+            .LastOrDefault(b => b.IsVisible && Grid.GetRow(b) == Grid.GetRow(shown) && Grid.GetColumn(b) == Grid.GetColumn(shown)
+                && Grid.GetRowSpan(b) == Grid.GetRowSpan(shown) && Grid.GetColumnSpan(b) == Grid.GetColumnSpan(shown)) : null;
 
         /// <summary>Types into the entry or editor with this placeholder; of several, the front one (an open dialog's, shown last).</summary>
         public static bool Type(string placeholder, string text) => Loop.Invoke(() =>

@@ -20,13 +20,17 @@ namespace RentaVik.Host
             new Thread(() => ReadCommands(stop)) { IsBackground = true }.Start();
             stop.Wait();
             await server.StopAsync();
+            // The app's workout threads are not background threads: the phone ends the whole process.
+            Environment.Exit(0);
         }
 
         /// <summary>
         /// What a person does on the phone, one line each: "tap TEXT", "type PLACEHOLDER=TEXT", "answer TEXT"
         /// (next dialog answer), "back", "scroll" (lists on screen to their end), "swipe TEXT" (the list row showing TEXT),
-        /// "drag TEXT onto TEXT" (list rows), "date yyyy-MM-dd" (the calendar's day), "pedal KMH" (ride the simulated indoor
-        /// bike), "screen", "wait SECONDS", "quit". End of input leaves the app running.
+        /// "drag TEXT onto TEXT" (list rows), "date yyyy-MM-dd" (the calendar's day), "time N=mm:ss", "slide N=VALUE" (the
+        /// N-th slider), "pedal KMH" (ride the simulated indoor bike), "belt KMH" (the simulated treadmill's belt, set on the
+        /// machine), "pulse BPM" (the wearer's heart rate on the strap), "screen", "wait SECONDS", "quit". End of input leaves
+        /// the app running.
         /// </summary>
         static void ReadCommands(ManualResetEventSlim stop)
         {
@@ -57,15 +61,27 @@ namespace RentaVik.Host
                         var pick = arg.Split('=', 2);
                         Phone.Print($"> time {arg}: {(pick.Length == 2 && Phone.PickTime(int.Parse(pick[0]), TimeSpan.ParseExact(pick[1], @"mm\:ss", null)) ? "ok" : "no such time picker")}");
                         break;
+                    case "slide":
+                        var move = arg.Split('=', 2);
+                        Phone.Print($"> slide {arg}: {(move.Length == 2 && Phone.Slide(int.Parse(move[0]), double.Parse(move[1])) ? "ok" : "no such slider")}");
+                        break;
                     case "screen": Console.WriteLine(Phone.Screen); break;
                     case "wait": Thread.Sleep(TimeSpan.FromSeconds(double.Parse(arg))); break;
                     case "pedal":
                         Peripherals.Peripherals.IndoorBike.Pedal(double.Parse(arg));
                         Phone.Print($"> pedal the indoor bike at {arg} km/h");
                         break;
+                    case "belt":
+                        Peripherals.Peripherals.Treadmill.Belt(double.Parse(arg));
+                        Phone.Print($"> set the treadmill's belt to {arg} km/h");
+                        break;
+                    case "pulse":
+                        Peripherals.Peripherals.HeartRate.BeatsPerMinute = int.Parse(arg);
+                        Phone.Print($"> the heart rate is {arg} bpm");
+                        break;
                     case "quit": stop.Set(); return;
                     case "": break;
-                    default: Console.WriteLine("commands: tap TEXT | type PLACEHOLDER=TEXT | answer TEXT | back | scroll | swipe TEXT | drag TEXT onto TEXT | date yyyy-MM-dd | time N=mm:ss | pedal KMH | screen | wait SECONDS | quit"); break;
+                    default: Console.WriteLine("commands: tap TEXT | type PLACEHOLDER=TEXT | answer TEXT | back | scroll | swipe TEXT | drag TEXT onto TEXT | date yyyy-MM-dd | time N=mm:ss | slide N=VALUE | pedal KMH | belt KMH | pulse BPM | screen | wait SECONDS | quit"); break;
                 }
             }
         }

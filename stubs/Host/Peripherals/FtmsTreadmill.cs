@@ -11,6 +11,16 @@ namespace RentaVik.Host.Peripherals
 
         private int _countdown;
 
+        /// <summary>The person sets the belt on the machine to this speed (km/h); 0 stops the belt, ending the run.</summary>
+        public void Belt(double speed)
+        {
+            lock (Gate)
+            {
+                Running = speed > 0;
+                TargetSpeed = speed > 0 ? speed : TargetSpeed;
+            }
+        }
+
         /// <summary>Started from the app, the machine counts down three seconds first: the belt speed is set, no time runs yet.</summary>
         protected override byte Control(byte op, byte[] request)
         {
