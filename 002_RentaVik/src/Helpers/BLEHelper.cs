@@ -578,12 +578,13 @@ namespace RentaVik.Helpers
                 await StopCharaUpdate(charaNotify, LanteVioB1OnValueUpdated);
 
                 // Treadmill reply: speed min and max at bytes 4 and 5, incline min and max at
-                // bytes 7 and 8, all in whole units.
+                // bytes 7 and 8, all in whole units, so each steps by one.
                 if ((int?)machineModel.MeterID == 210) //跑步機
                 {
                     machineModel.MinSpeed = B1Value[4];
                     machineModel.MaxSpeed = B1Value[5];
                     machineModel.DefaultSpeed = B1Value[4];
+                    machineModel.MIncreSpeed = 1;
                     machineModel.Speed = string.Format("{0},{1},{2},{3}", machineModel.MinSpeed + 1,
                         machineModel.MinSpeed + 2, machineModel.MinSpeed + 3, machineModel.MinSpeed + 4);
 
@@ -594,6 +595,7 @@ namespace RentaVik.Helpers
                     machineModel.MinIncline = B1Value[7];
                     machineModel.MaxIncline = B1Value[8];
                     machineModel.DefaultIncline = B1Value[7];
+                    machineModel.MIncreIncline = 1;
                     machineModel.Incline = string.Format("{0},{1},{2},{3}", machineModel.MinIncline + 1,
                         machineModel.MinIncline + 2, machineModel.MinIncline + 3, machineModel.MinIncline + 4);
 
@@ -603,10 +605,11 @@ namespace RentaVik.Helpers
                 else
                 {
                     // Every other machine takes only its maximum load level from byte 4. The load
-                    // floor is fixed at 1 and power at 0..300 W.
+                    // floor is fixed at 1 and power at 0..300 W, both stepping by one.
                     machineModel.MinLoad = 1;
                     machineModel.MaxLoad = B1Value[4];
                     machineModel.DefaultLoad = 0;
+                    machineModel.MIncreLoad = 1;
                     machineModel.Load = string.Format("{0},{1},{2},{3}", machineModel.MinLoad + 1,
                         machineModel.MinLoad + 2, machineModel.MinLoad + 3, machineModel.MinLoad + 4);
 
@@ -617,6 +620,7 @@ namespace RentaVik.Helpers
                     machineModel.MinWatt = 0;
                     machineModel.MaxWatt = 300;
                     machineModel.DefaultWatt = 0;
+                    machineModel.MIncreWatt = 1;
                     machineModel.Watt = string.Format("{0},{1},{2},{3}", machineModel.MinWatt + 1,
                         machineModel.MinWatt + 2, machineModel.MinWatt + 3, machineModel.MinWatt + 4);
 

@@ -211,9 +211,11 @@ namespace RentaVik.ViewModels
                     NaviToPageWithParam("SettingIntervalPage", para);
                     break;
                 case "Power":
+                    if (RefuseWithoutWattRange()) return;
                     NaviToPageWithParam("SettingWattModePage", para);
                     break;
                 case "ExerciseTest":
+                    if (RefuseWithoutWattRange()) return;
                     if (GetConnectHRD() == null && !Preferences.Get("AppleWatchUsed", false))
                     {
                         UserDialogs.Instance.Toast(AppResources.FailGoExerciseTestNoHR);
@@ -228,6 +230,20 @@ namespace RentaVik.ViewModels
                     NaviToPageWithParam("ExercisePage", para);
                     break;
             }
+        }
+
+        /// <summary>
+        /// The Power and ExerciseTest setting pages start from the machine's watt range: a treadmill,
+        /// rower or cross trainer without one is refused with the toast of its type.
+        /// </summary>
+        private bool RefuseWithoutWattRange()
+        {
+            var toast = machineModel.MaxWatt != null ? null
+                : machineModel.MachineType == "Treadmill" ? AppResources.UnsupportTreadmill
+                : machineModel.MachineType == "Rower" ? AppResources.UnsupportRower
+                : machineModel.MachineType == "CrossTrainer" ? AppResources.UnsupportCrossTrainer : null;
+            if (toast != null) UserDialogs.Instance.Toast(toast);
+            return toast != null;
         }
     }
 }

@@ -56,7 +56,7 @@ namespace RentaVik.Views
                 Orientation = StackOrientation.Vertical
             };
 
-            // Header: date, machine name or test label, Strava and delete buttons
+            // Header: date, machine name or test label, Strava, share and delete buttons
             var header = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
@@ -127,6 +127,25 @@ namespace RentaVik.Views
             stravaButton.SetBinding(Button.CommandParameterProperty, new Binding("BindingContext", source: stLayout));
             stravaButton.SetBinding(Button.CommandProperty, new Binding("StravaLog"));
             header.Children.Add(stravaButton);
+
+            var shareButton = new Button
+            {
+                Text = "\uF1E0",
+                FontFamily = "FontAwesome5Pro_Solid",
+                BackgroundColor = Color.DarkSeaGreen,
+                HorizontalOptions = LayoutOptions.End,
+                VerticalOptions = LayoutOptions.CenterAndExpand,
+                FontSize = ByIdiom(18d, 36d),
+                Padding = ByIdiom(new Thickness(0), new Thickness(0)),
+                HeightRequest = ByIdiom(30d, 60d),
+                WidthRequest = ByIdiom(30d, 60d)
+            };
+            shareButton.SetDynamicResource(Button.TextColorProperty, "WhiteDefault");
+            shareButton.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsExerciseTest", converter: booleanConverter));
+            shareButton.SetBinding(BindableObject.BindingContextProperty, new Binding("BindingContext", source: list));
+            shareButton.SetBinding(Button.CommandParameterProperty, new Binding("BindingContext", source: stLayout));
+            shareButton.SetBinding(Button.CommandProperty, new Binding("ShareLog"));
+            header.Children.Add(shareButton);
 
             var deleteButton = new Button
             {

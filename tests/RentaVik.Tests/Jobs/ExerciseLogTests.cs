@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using RentaVik.Host;
 using RentaVik.Models.ExerciseLog;
-using RentaVik.ViewModels;
 using RentaVik.Views;
 using Telerik.XamarinForms.Chart;
 using Xunit;
@@ -170,8 +169,7 @@ namespace RentaVik.Tests.Jobs
             using var app = new TestApp();
             OpenLogs(app, Workout(0));
             int from = Phone.Log.Length;
-            var vm = (ExerciseLogPageViewModel)Phone.TopPage.BindingContext;
-            Phone.Loop.Invoke(() => vm.ShareLog.Execute(vm.Exerciselogs[0]));
+            Assert.True(Phone.Tap("icon F1E0"));
             Phone.WaitFor(() => Printed(from).Contains("[Share] Share workout https://fitlink.example/"), what: "the share");
         }
     }

@@ -76,6 +76,18 @@ namespace RentaVik.Tests.Jobs
         }
 
         [Fact]
+        public void ConstantPowerRefusesATreadmillWithoutAWattRangeOnTheDevicesPage()
+        {
+            using var app = new TestApp();
+            app.SignIn();
+            var mark = ConsoleLog.Mark();
+            // Play leaves the devices page on screen.
+            Presets.Settings<DevicesPageViewModel>("Constant power", "RV Treadmill");
+            Phone.WaitFor(() => ConsoleLog.Since(mark).Contains("[Toast] This treadmill is not supported."), what: "the refusal");
+            Assert.IsType<DevicesPage>(Phone.TopPage);
+        }
+
+        [Fact]
         public void FitnessTestAsksTheRpeEachStageAndRatesTheVo2MaxThenUploadsAsATest()
         {
             using var app = new TestApp();

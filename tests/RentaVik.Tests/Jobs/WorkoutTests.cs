@@ -70,6 +70,20 @@ namespace RentaVik.Tests.Jobs
         }
 
         [Fact]
+        public void LevelChangesReachTheLanteVioBike()
+        {
+            using var app = new TestApp();
+            var ride = Workout.QuickStart("LanteVio Bike", strap: false);
+            Phone.WaitForText("Level 1");
+            Phone.Tap("icon F067");
+            Phone.WaitFor(() => Peripherals.VendorMachine.Load == 2, what: "level 2 on the machine");
+            Phone.WaitForText("Level 2");
+            Phone.Tap("icon F068");
+            Phone.WaitFor(() => Peripherals.VendorMachine.Load == 1, what: "level 1 on the machine");
+            Workout.End(ride);
+        }
+
+        [Fact]
         public void FinishingUploadsTheWorkoutAndClearsItsLocalRows()
         {
             using var app = new TestApp();

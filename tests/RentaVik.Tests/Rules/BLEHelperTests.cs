@@ -116,10 +116,10 @@ namespace RentaVik.Tests.Rules
             });
 
             var t = Read(treadmill);
-            Assert.Equal((1, 18, 0, 12, "2,3,4,5"), ((int)t.MinSpeed, (int)t.MaxSpeed, (int)t.MinIncline, (int)t.MaxIncline, t.Speed));
+            Assert.Equal((1, 18, 0, 12, "2,3,4,5", 1, 1), ((int)t.MinSpeed, (int)t.MaxSpeed, (int)t.MinIncline, (int)t.MaxIncline, t.Speed, t.MIncreSpeed, t.MIncreIncline));
             Assert.Null(t.MaxLoad);
             var b = Read(Peripherals.VendorMachine);
-            Assert.Equal((1, 24, 0, 0, 300, "2,3,4,5"), ((int)b.MinLoad, (int)b.MaxLoad, (int)b.DefaultLoad, (int)b.MinWatt, (int)b.MaxWatt, b.Load));
+            Assert.Equal((1, 24, 0, 0, 300, "2,3,4,5", 1, 1), ((int)b.MinLoad, (int)b.MaxLoad, (int)b.DefaultLoad, (int)b.MinWatt, (int)b.MaxWatt, b.Load, b.MIncreLoad, (int)b.MIncreWatt));
             Assert.Null(b.MaxSpeed);
         }
 
