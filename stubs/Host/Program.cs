@@ -61,6 +61,7 @@ namespace RentaVik.Host
                     case "wait": Thread.Sleep(TimeSpan.FromSeconds(double.Parse(arg))); break;
                     case "pedal":
                         Peripherals.Peripherals.IndoorBike.Pedal(double.Parse(arg));
+                        Peripherals.Peripherals.VendorMachine.Pedal(double.Parse(arg));
                         Phone.Print($"> pedal the indoor bike at {arg} km/h");
                         break;
                     case "quit": stop.Set(); return;

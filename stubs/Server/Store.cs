@@ -1,5 +1,5 @@
 // Stand-in backend: the in-memory state of the server stand-in, loaded from seed.json at start.
-// Nothing is kept on disk and no real service or mail system is reached.
+// Only the tokens are kept on disk (Tokens.cs); no real service or mail system is reached.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -266,7 +266,7 @@ namespace RentaVik.Server
             {
                 id = $"RV{nextMember++:D6}";
             }
-            while (Accounts.ContainsKey(id));
+            while (Accounts.ContainsKey(id) || Tokens.Issued(id));
             return id;
         }
 
@@ -369,7 +369,7 @@ namespace RentaVik.Server
             return s;
         }
 
-        /// <summary>A DFU package: manifest, init packet and an application image derived from the version.</summary>
+        /// <summary>A DFU package: manifest, init packet (the image's SHA-256, then its version) and an application image derived from the version.</summary>
         static byte[] MakeFirmwareZip(string version)
         {
             var image = new byte[8192];
@@ -387,7 +387,7 @@ namespace RentaVik.Server
                     e.Write(data, 0, data.Length);
                 }
                 Add("manifest.json", Encoding.UTF8.GetBytes($"{{\"manifest\":{{\"application\":{{\"bin_file\":\"{version}.bin\",\"dat_file\":\"{version}.dat\"}}}}}}"));
-                Add(version + ".dat", SHA256.HashData(image));
+                Add(version + ".dat", SHA256.HashData(image).Concat(Encoding.UTF8.GetBytes(version)).ToArray());
                 Add(version + ".bin", image);
             }
             return ms.ToArray();

@@ -1,11 +1,14 @@
-// Stand-in backend: issues and checks the server's own tokens (HS256 JWTs signed with a key made at
-// start, opaque refresh/renew tokens) and the id_tokens of the stand-in sign-in providers.
+// Stand-in backend: issues and checks the server's own tokens (HS256 JWTs, opaque refresh/renew tokens) and the
+// id_tokens of the stand-in sign-in providers. The signing key, the refresh/renew tokens and the accounts given a
+// token are kept in a file under the app-data folder, so tokens issued before a restart stay valid after it.
 using System;
 using System.Collections.Generic;
 using System.IdentityModel.Tokens.Jwt;
+using System.IO;
 using System.Linq;
 using System.Security.Claims;
 using System.Security.Cryptography;
+using System.Text.Json;
 using Microsoft.IdentityModel.Tokens;
 
 namespace RentaVik.Server
@@ -17,11 +20,42 @@ namespace RentaVik.Server
         public static readonly TimeSpan RenewLife = TimeSpan.FromDays(182.5);
         const string Issuer = "rentavik-server";
 
-        readonly SigningCredentials signing = new SigningCredentials(new SymmetricSecurityKey(RandomNumberGenerator.GetBytes(32)), SecurityAlgorithms.HmacSha256);
+        static readonly JsonSerializerOptions FileJson = new JsonSerializerOptions { IncludeFields = true };
+
+        readonly string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "rentavik-server", "tokens.json");
+        readonly Saved saved;
+        readonly SigningCredentials signing;
         readonly SigningCredentials providerSigning = new SigningCredentials(new SymmetricSecurityKey(RandomNumberGenerator.GetBytes(32)), SecurityAlgorithms.HmacSha256);
         readonly JwtSecurityTokenHandler handler = new JwtSecurityTokenHandler { MapInboundClaims = false };
-        readonly Dictionary<string, (string Id, DateTime Exp)> refresh = new Dictionary<string, (string, DateTime)>();
-        readonly Dictionary<string, (string Id, DateTime Exp)> renew = new Dictionary<string, (string, DateTime)>();
+        readonly Dictionary<string, (string Id, DateTime Exp)> refresh;
+        readonly Dictionary<string, (string Id, DateTime Exp)> renew;
+
+        /// <summary>What is kept across starts.</summary>
+        sealed class Saved
+        {
+            public byte[] Key { get; set; } = RandomNumberGenerator.GetBytes(32);
+            public Dictionary<string, (string Id, DateTime Exp)> Refresh { get; set; } = new Dictionary<string, (string, DateTime)>();
+            public Dictionary<string, (string Id, DateTime Exp)> Renew { get; set; } = new Dictionary<string, (string, DateTime)>();
+            public HashSet<string> Subjects { get; set; } = new HashSet<string>();
+        }
+
+        public Tokens()
+        {
+            saved = File.Exists(file) ? JsonSerializer.Deserialize<Saved>(File.ReadAllText(file), FileJson) : new Saved();
+            refresh = saved.Refresh;
+            renew = saved.Renew;
+            signing = new SigningCredentials(new SymmetricSecurityKey(saved.Key), SecurityAlgorithms.HmacSha256);
+            Save();
+        }
+
+        /// <summary>Whether a token was ever issued to this account id (a new account must not take it after a restart).</summary>
+        public bool Issued(string accountId) => saved.Subjects.Contains(accountId);
+
+        void Save()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, JsonSerializer.Serialize(saved, FileJson));
+        }
 
         /// <summary>The login answer (Token2); renew stays empty for an account not yet migrated.</summary>
         public object Issue(Account a, string keepRefresh = null)
@@ -42,6 +76,8 @@ namespace RentaVik.Server
                     renew[rn] = (a.Id, DateTime.UtcNow + RenewLife);
                 }
             }
+            saved.Subjects.Add(a.Id);
+            Save();
             return new { access_token = Access(a), refresh_token = r, renew = rn, expires_in = AccessLife.TotalSeconds };
         }
 
@@ -73,6 +109,7 @@ namespace RentaVik.Server
             }
             newToken = Store.Code(24);
             refresh[newToken] = (e.Id, DateTime.UtcNow + RefreshLife);
+            Save();
             return e.Id;
         }
 
@@ -91,6 +128,7 @@ namespace RentaVik.Server
             {
                 renew.Remove(k);
             }
+            Save();
         }
 
         /// <summary>An id_token as a stand-in sign-in provider signs it.</summary>

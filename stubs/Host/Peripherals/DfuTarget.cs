@@ -1,10 +1,11 @@
 // Simulated Bluetooth LE device part (plain device stand-in, no real radio): the secure firmware update service
 // (0xFE59) of a device: create an object, take its bytes on the packet characteristic, execute; the image is
-// installed when its SHA-256 matches the init packet.
+// installed when its SHA-256 matches the init packet's first 32 bytes, and the version the rest names is handed on.
 using System;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Text;
 using Plugin.BLE.Simulation;
 
 namespace RentaVik.Host.Peripherals
@@ -15,12 +16,15 @@ namespace RentaVik.Host.Peripherals
         private const byte Success = 0x01, InvalidObject = 0x05, OperationFailed = 0x0A;
         private readonly SimulatedCharacteristic _control;
         private readonly MemoryStream _object = new MemoryStream();
+        private readonly Action<string> _installed;
         private byte _type;
         private int _size;
         private byte[] _init;
 
-        public DfuTarget(SimDevice device)
+        /// <param name="installed">Told the version of each image installed.</param>
+        public DfuTarget(SimDevice device, Action<string> installed)
         {
+            _installed = installed;
             var service = new SimulatedService(SimDevice.Uuid16(0xFE59));
             _control = new SimulatedCharacteristic(Guid.Parse("8EC90001-F315-4F60-9FB8-838830DAEA50")) { CanWrite = true, CanUpdate = true, OnWrite = OnControl };
             var packet = new SimulatedCharacteristic(Guid.Parse("8EC90002-F315-4F60-9FB8-838830DAEA50")) { CanWrite = true, OnWrite = OnPacket };
@@ -89,12 +93,13 @@ namespace RentaVik.Host.Peripherals
             }
             using (var sha = SHA256.Create())
             {
-                if (!sha.ComputeHash(data).SequenceEqual(_init))
+                if (!sha.ComputeHash(data).SequenceEqual(_init.Take(32)))
                 {
                     return OperationFailed;
                 }
             }
             Installed = data;
+            _installed(Encoding.UTF8.GetString(_init, 32, _init.Length - 32));
             _init = null;
             return Success;
         }

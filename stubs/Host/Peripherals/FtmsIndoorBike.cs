@@ -1,5 +1,6 @@
 // Simulated Bluetooth LE device (plain device stand-in, no real radio): an FTMS indoor bike (Indoor Bike Data 0x2AD2)
-// with spin-down calibration, wheel circumference setting and a firmware update service.
+// with spin-down calibration, wheel circumference setting and a firmware update service (the installed image's version
+// becomes its firmware revision).
 using System;
 
 namespace RentaVik.Host.Peripherals
@@ -8,14 +9,18 @@ namespace RentaVik.Host.Peripherals
     {
         // Spin-down: the flywheel must be brought above the high target speed, then left to coast below the low one.
         private const double SpinDownHigh = 35, SpinDownLow = 10, CoastPerSecond = 3;
+        private const string Hardware = "1.A";
         private double? _riderSpeed;
         private double _flywheel;
         private int _spinDown;
         private double _coastTime;
 
-        public FtmsIndoorBike(string address, string name) : base(address, name, "T-SoX", "00000210", "1.A", 0x2AD2)
+        public FtmsIndoorBike(string address, string name) : base(address, name, "T-SoX", "00000210", Hardware, 0x2AD2)
         {
-            Update = new DfuTarget(this);
+            // A release version is the hardware revision without its dot and then the firmware revision, as the app
+            // forms it; another (a test build) is reported whole.
+            var family = Hardware.Replace(".", "");
+            Update = new DfuTarget(this, version => Firmware = version.StartsWith(family) ? version.Substring(family.Length) : version);
         }
 
         public DfuTarget Update { get; }

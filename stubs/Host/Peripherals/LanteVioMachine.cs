@@ -1,7 +1,9 @@
 // Simulated Bluetooth LE device (plain device stand-in, no real radio): a machine speaking the LanteVio vendor protocol
 // (001_LanteVioCores: UUIDs, frames with the +1 byte offset and checksum). It answers A0 with B0 (its meter ID), A1 with
 // B1 (its ranges), A2 with B2 (its status, laid out as FitnessEx.B2ToFitness reads it), echoes A3/A5/A6/A8 as
-// B3/B5/B6/B8 after applying them, and notifies B2 once per second of its clock while started.
+// B3/B5/B6/B8 after applying them, and notifies B2 once per second of its clock while started. A machine other than a
+// treadmill begins a fresh workout on A5 Ready (FitnessStartCommand.Reset), as the app starts it, and ends it on
+// A5 Pause or Stop; a treadmill starts on A5 Start or AF. It has the Device Information service (0x180A).
 using System;
 using System.Linq;
 using LanteVio.Cores;
@@ -21,6 +23,7 @@ namespace RentaVik.Host.Peripherals
             var service = AddService(UUIDs.SHORT_GATT_SERVICE, true);
             _notify = Add(service, UUIDs.SHORT_GATT_NOTIFY_CHARACTERISTIC, notify: true);
             Add(service, UUIDs.SHORT_GATT_WRITE_CHARACTERISTIC, write: OnFrame);
+            AddDeviceInformation("Simulated Fitness", "LanteVio " + type, "SN-" + address.Substring(6), () => "1.0.5", "1.0");
         }
 
         public FitnessTypes Type { get; }
@@ -51,7 +54,7 @@ namespace RentaVik.Host.Peripherals
 
         public byte Incline { get; set; }
 
-        /// <summary>The user's cadence (bike, cross trainer) or stroke rate (rower) while started.</summary>
+        /// <summary>The user's cadence (bike, cross trainer) or stroke rate (rower) while started; 0 when not pedalling.</summary>
         public int Rpm { get; set; } = 60;
 
         public int Pulse { get; set; }
@@ -69,7 +72,16 @@ namespace RentaVik.Host.Peripherals
 
         private double Kmh => !Started ? 0 : Treadmill ? Speed / 10.0 : Rpm * (0.3 + Load * 0.005);
 
-        private int Power => !Started || Treadmill ? 0 : Watt > 0 ? Watt : (int)(Load * Rpm * 0.2);
+        private int Power => !Started || Treadmill || Rpm == 0 ? 0 : Watt > 0 ? Watt : (int)(Load * Rpm * 0.2);
+
+        /// <summary>The rider pedals at the cadence that gives this speed (km/h) at the current load; 0 stops pedalling.</summary>
+        public void Pedal(double speed)
+        {
+            lock (Gate)
+            {
+                Rpm = (int)Math.Round(speed / (0.3 + Load * 0.005));
+            }
+        }
 
         protected override void Advance(double seconds)
         {
@@ -141,13 +153,14 @@ namespace RentaVik.Host.Peripherals
                     Started = false;
                     break;
                 case FitnessStartCommand.Reset:
-                    Started = false;
+                    // Ready: a fresh workout, which a machine other than a treadmill begins at once.
+                    Started = !Treadmill;
                     Seconds = Distance = Calories = Strokes = 0;
                     break;
             }
         }
 
-        /// <summary>The B2 payload after client and meter ID, each count as two-digit pairs.</summary>
+        /// <summary>The B2 payload after client and meter ID, each count as two-digit pairs (power in 0.1 W).</summary>
         private byte[] Status()
         {
             byte[] Pair(double value) => new[] { (byte)((int)value / 100 % 100), (byte)((int)value % 100) };
@@ -160,10 +173,10 @@ namespace RentaVik.Host.Peripherals
                 case FitnessTypes.Rower:
                     var pace = Kmh > 0 ? 500 / (Kmh / 3.6) : 0;
                     return time.Concat(Pair(Strokes)).Concat(Pair(Started ? Rpm : 0)).Concat(Pair(Distance)).Concat(Pair(Calories))
-                        .Concat(Pair(Pulse)).Concat(Pair(Power)).Concat(new[] { (byte)Math.Min(pace / 60, 99), (byte)(pace % 60), Load, (byte)(Started ? 1 : 0) }).ToArray();
+                        .Concat(Pair(Pulse)).Concat(Pair(Power * 10)).Concat(new[] { (byte)Math.Min(pace / 60, 99), (byte)(pace % 60), Load, (byte)(Started ? 1 : 0) }).ToArray();
                 default:
                     return time.Concat(Pair(Kmh * 10)).Concat(Pair(Started ? Rpm : 0)).Concat(Pair(Distance / 10)).Concat(Pair(Calories))
-                        .Concat(Pair(Pulse)).Concat(Pair(Power)).Concat(new[] { Load, (byte)(Started ? 1 : 0) }).ToArray();
+                        .Concat(Pair(Pulse)).Concat(Pair(Power * 10)).Concat(new[] { Load, (byte)(Started ? 1 : 0) }).ToArray();
             }
         }
 

@@ -171,6 +171,11 @@ namespace RentaVik.Tests.Jobs
             Phone.WaitForText("Updated.", 20);
             Assert.Contains("State = Completed", Phone.Screen);
             Assert.Equal(8192, Peripherals.IndoorBike.Update.Installed.Length);
+
+            // Machine details read the installed version from the machine.
+            Assert.True(Phone.Tap("Done"));
+            Phone.WaitFor(() => Phone.Tap("Machine details"), what: "the machine options");
+            Phone.WaitForText("Firmware version\n  T_SOX_AVG_3S_V1203");
         }
     }
 }

@@ -9,12 +9,12 @@ namespace RentaVik.Tests.Jobs
 {
     public class WorkoutTests
     {
-        const string Bike = "T-SoX Bike", Treadmill = "RV Treadmill";
+        const string Bike = "T-SoX Bike", Treadmill = "RV Treadmill", VendorBike = "LanteVio Bike";
 
         static string Screen => Phone.Screen;
 
         [Fact]
-        public void QuickStartShowsTheLiveDataOfTheBikeAndTheStrap()
+        public void QuickStartShowsTheLiveDataOfTheBikesAndTheStrap()
         {
             using var app = new TestApp();
             app.SignIn();
@@ -39,6 +39,16 @@ namespace RentaVik.Tests.Jobs
             Peripherals.HeartRate.BeatsPerMinute = 140;
             Phone.WaitForText("140 bpm");
             Workout.End(exercise);
+            Phone.Tap("icon F060");
+            Phone.WaitFor(() => Phone.TopPage is MainPage, what: "home");
+
+            // The vendor bike begins its workout on the app's own start (A0, Ready, A2) and reports live data.
+            var ride = Workout.QuickStart(VendorBike, strap: false);
+            Phone.WaitFor(() => ride.EPData.Speed > 0 && ride.EPData.Cadence > 0 && ride.EPData.Watt > 0, 20, "live data of the vendor bike");
+            Assert.Contains($"{ride.EPData.Cadence} rpm", Screen);
+            Assert.Contains($"{ride.EPData.Watt} W", Screen);
+            Workout.End(ride);
+            Assert.False(Peripherals.VendorMachine.Started);
         }
 
         [Fact]

@@ -35,16 +35,30 @@ namespace RentaVik.Tests.Rules
         {
             using var app = new TestApp();
             app.SignIn();
-            long last = Now - 590;
-            Preferences.Set("LastRefreshTime", last);
-            Restart(app);
-            Phone.WaitFor(() => Phone.Render().Contains("Smart exercise"), 20, "the signed-in home");
-            Assert.Equal(last, Preferences.Get("LastRefreshTime", 0L));
+            // The backend is restarted too, on the same app-data folder: the tokens it issued before still hold.
+            app.Server.StopAsync().GetAwaiter().GetResult();
+            var server = RentaVik.Server.ServerHost.StartAsync().GetAwaiter().GetResult();
+            Environment.SetEnvironmentVariable("RENTAVIK_SERVER", server.Url);
+            try
+            {
+                long last = Now - 590;
+                Preferences.Set("LastRefreshTime", last);
+                Restart(app);
+                Phone.WaitFor(() => Phone.Render().Contains("Smart exercise"), 20, "the signed-in home");
+                Assert.Equal(last, Preferences.Get("LastRefreshTime", 0L));
+                Assert.True(Phone.Tap("icon F0C9"));
+                Assert.True(Phone.Tap("Exercise log"));
+                Phone.WaitForText("No exercise logs");
 
-            Preferences.Set("LastRefreshTime", Now - 610);
-            Restart(app);
-            Phone.WaitFor(() => Preferences.Get("LastRefreshTime", 0L) >= Now - 5, 20, "a refresh at the server");
-            Assert.Contains("Smart exercise", Phone.Screen);
+                Preferences.Set("LastRefreshTime", Now - 610);
+                Restart(app);
+                Phone.WaitFor(() => Preferences.Get("LastRefreshTime", 0L) >= Now - 5, 20, "a refresh at the server");
+                Assert.Contains("Smart exercise", Phone.Screen);
+            }
+            finally
+            {
+                server.StopAsync().GetAwaiter().GetResult();
+            }
         }
 
         [Fact]
