@@ -28,7 +28,7 @@ namespace RentaVik.Host
         /// What a person does on the phone, one line each: "tap TEXT", "type PLACEHOLDER=TEXT", "answer TEXT"
         /// (next dialog answer), "back", "scroll" (lists on screen to their end), "swipe TEXT" (the list row showing TEXT),
         /// "drag TEXT onto TEXT" (list rows), "date yyyy-MM-dd" (the calendar's day), "time N=mm:ss", "slide N=VALUE" (the
-        /// N-th slider), "pedal KMH" (ride the simulated indoor bike), "belt KMH" (the simulated treadmill's belt, set on the
+        /// N-th slider), "pedal KMH" (ride the simulated bikes), "belt KMH" (the simulated treadmill's belt, set on the
         /// machine), "pulse BPM" (the wearer's heart rate on the strap), "screen", "wait SECONDS", "quit". End of input leaves
         /// the app running.
         /// </summary>
@@ -69,7 +69,8 @@ namespace RentaVik.Host
                     case "wait": Thread.Sleep(TimeSpan.FromSeconds(double.Parse(arg))); break;
                     case "pedal":
                         Peripherals.Peripherals.IndoorBike.Pedal(double.Parse(arg));
-                        Phone.Print($"> pedal the indoor bike at {arg} km/h");
+                        Peripherals.Peripherals.VendorMachine.Pedal(double.Parse(arg));
+                        Phone.Print($"> pedal the bikes at {arg} km/h");
                         break;
                     case "belt":
                         Peripherals.Peripherals.Treadmill.Belt(double.Parse(arg));
