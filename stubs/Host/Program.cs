@@ -68,8 +68,9 @@ namespace RentaVik.Host
                     case "screen": Console.WriteLine(Phone.Screen); break;
                     case "wait": Thread.Sleep(TimeSpan.FromSeconds(double.Parse(arg))); break;
                     case "pedal":
-                        Peripherals.Peripherals.IndoorBike.Pedal(double.Parse(arg));
-                        Peripherals.Peripherals.VendorMachine.Pedal(double.Parse(arg));
+                        var speed = double.Parse(arg);
+                        Peripherals.Peripherals.IndoorBike.Pedal(speed);
+                        Peripherals.Peripherals.VendorMachine.Pedal(speed);
                         Phone.Print($"> pedal the bikes at {arg} km/h");
                         break;
                     case "belt":

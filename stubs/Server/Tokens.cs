@@ -45,7 +45,6 @@ namespace RentaVik.Server
             refresh = saved.Refresh;
             renew = saved.Renew;
             signing = new SigningCredentials(new SymmetricSecurityKey(saved.Key), SecurityAlgorithms.HmacSha256);
-            Save();
         }
 
         /// <summary>Whether a token was ever issued to this account id (a new account must not take it after a restart).</summary>

@@ -17,7 +17,10 @@ namespace RentaVik.Host.Peripherals
             lock (Gate)
             {
                 Running = speed > 0;
-                TargetSpeed = speed > 0 ? speed : TargetSpeed;
+                if (Running)
+                {
+                    TargetSpeed = speed;
+                }
             }
         }
 

@@ -75,7 +75,7 @@ namespace RentaVik.Tests.Rules
             Phone.WaitFor(() => run.EPData.TotalTime != time, what: "the clock running on");
             Assert.False(run.IsEnd);
 
-            Peripherals.Treadmill.Running = false;
+            Peripherals.Treadmill.Belt(0);
             Phone.WaitFor(() => run.IsEnd, 10, "the summary");
             Phone.WaitForText("Summary");
             Assert.Contains("0.0 km/h", Phone.Screen);

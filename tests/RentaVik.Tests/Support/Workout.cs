@@ -49,7 +49,7 @@ namespace RentaVik.Tests
         {
             if (Phone.Loop.Invoke(() => exercise.EPData.IsInclineVisible))
             {
-                Host.Peripherals.Peripherals.Treadmill.Running = false;
+                Host.Peripherals.Peripherals.Treadmill.Belt(0);
             }
             else
             {
