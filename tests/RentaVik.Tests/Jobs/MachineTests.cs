@@ -79,6 +79,19 @@ namespace RentaVik.Tests.Jobs
             Phone.WaitFor(() => !Phone.Render().Contains("Wheel circumference"), what: "the dialog to close");
             Assert.Contains("[Platform] launch app com.valvinor.tsoxdfu", Phone.Log.ToString());
             Assert.Empty(Plugin.BLE.CrossBluetoothLE.Current.Adapter.ConnectedDevices);
+
+            // A vendor-protocol machine has no FTMS feature to read: its details stay open.
+            Assert.True(Phone.Tap("Close"));
+            Machines.Register("LanteVio Bike");
+            Machines.Options("LanteVio Bike");
+            var mark = ConsoleLog.Mark();
+            Assert.True(Phone.Tap("Machine details"));
+            Phone.WaitFor(() => ConsoleLog.Since(mark).Contains("[Loading] hidden"), what: "the details to load");
+            Assert.DoesNotContain("Could not read the device data.", ConsoleLog.Since(mark));
+            foreach (var value in new[] { "Simulated Fitness", "LanteVio Recumbent", "1.0.5" })
+            {
+                Assert.Contains(value, Phone.Screen);
+            }
         }
     
         [Fact]

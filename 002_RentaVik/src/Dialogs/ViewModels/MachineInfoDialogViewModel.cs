@@ -205,7 +205,8 @@ namespace RentaVik.Dialogs.ViewModels
                         return;
                     }
                     fmFeature = await BLEHelper.GetFitnessMachineFeature(ConnectedMachine);
-                    if (fmFeature == null)
+                    // A vendor-protocol machine (MeterID set) has no FTMS feature to read, and no spin-down.
+                    if (fmFeature == null && machineModel.MeterID == null)
                     {
                         await adapter.DisconnectDeviceAsync(ConnectedMachine);
                         UserDialogs.Instance.Toast(Resources.AppResources.DeviceFailRead);
@@ -213,7 +214,7 @@ namespace RentaVik.Dialogs.ViewModels
                         RequestClose(new DialogParameters());
                         return;
                     }
-                    CanSpinDown = fmFeature.TargetSetting.SpinDownControl;
+                    CanSpinDown = fmFeature?.TargetSetting.SpinDownControl == true;
                     if (!machineModel.MachineType.Equals("IndoorBike"))
                     {
                         CanSpinDown = false;
