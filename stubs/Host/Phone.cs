@@ -296,7 +296,7 @@ namespace RentaVik.Host
                 for (Element e = label; e != null; e = e.Parent)
                 {
                     // A bare button (no text of its own) laid over the layout that holds the text.
-                    if (e != label && e is View layout && ButtonOver(layout) is Button cover && Clean(cover.Text) == null)
+                    if (e != label && e is View layout && ButtonOver(layout, bare: true) is Button cover)
                     {
                         ((IButtonController)cover).SendClicked();
                         return true;
@@ -395,9 +395,9 @@ namespace RentaVik.Host
             return slider != null;
         });
 
-        /// <summary>A button laid over the view in the same grid cells (drawn on top of it), which takes a tap on it.</summary>
-        static Button ButtonOver(View shown) => shown.Parent is Grid grid ? grid.Children.Skip(grid.Children.IndexOf(shown) + 1).OfType<Button>()
-            .LastOrDefault(b => b.IsVisible && Grid.GetRow(b) == Grid.GetRow(shown) && Grid.GetColumn(b) == Grid.GetColumn(shown)
+        /// <summary>A button laid over the view in the same grid cells (drawn on top of it), which takes a tap on it; bare: one with no text of its own.</summary>
+        static Button ButtonOver(View shown, bool bare = false) => shown.Parent is Grid grid ? grid.Children.Skip(grid.Children.IndexOf(shown) + 1).OfType<Button>()
+            .LastOrDefault(b => b.IsVisible && (!bare || Clean(b.Text) == null) && Grid.GetRow(b) == Grid.GetRow(shown) && Grid.GetColumn(b) == Grid.GetColumn(shown)
                 && Grid.GetRowSpan(b) == Grid.GetRowSpan(shown) && Grid.GetColumnSpan(b) == Grid.GetColumnSpan(shown)) : null;
 
         /// <summary>Types into the entry or editor with this placeholder; of several, the front one (an open dialog's, shown last).</summary>
