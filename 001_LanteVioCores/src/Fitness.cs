@@ -200,9 +200,9 @@ namespace LanteVio.Cores
 
         public static byte[] ConvertToA8(short watt, byte clientID, byte meterID)
         {
-            // Watt is split into tens and ones, not into high and low bytes, so 235 is sent as 23
-            // and 5. The device reads it back in the same decimal form.
-            return (new byte[] { 0xF0, 0xA8, clientID, meterID, (byte)(watt / 10), (byte)(watt % 10) }).ToByteArrayWithCheckSum();
+            // Watt is split into hundreds and remainder, not into high and low bytes, so 235 is sent
+            // as 2 and 35. The device reads it back in the same decimal form.
+            return (new byte[] { 0xF0, 0xA8, clientID, meterID, (byte)(watt / 100), (byte)(watt % 100) }).ToByteArrayWithCheckSum();
         }
 
         public static byte[] ConvertToAF(byte clientID, byte meterID)

@@ -129,8 +129,8 @@ namespace RentaVik.Host.Peripherals
                     Send(0xB6, Load);
                     break;
                 case 0xA8 when payload.Length >= 2:
-                    // Watts come as tens and ones; the echo gives them as two-digit pairs.
-                    Watt = payload[0] * 10 + payload[1];
+                    // Watts come as hundreds and rest, and the echo gives them the same way.
+                    Watt = payload[0] * 100 + payload[1];
                     Send(0xB8, (byte)(Watt / 100), (byte)(Watt % 100));
                     break;
                 case 0xAF:

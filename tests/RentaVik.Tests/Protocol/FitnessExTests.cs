@@ -37,9 +37,9 @@ namespace RentaVik.Tests.Protocol
         }
 
         [Fact]
-        public void WattIsSentAsTensAndOnes()
+        public void WattIsSentAsHundredsAndRest()
         {
-            Assert.Equal(Wire(0xF0, 0xA8, 1, 2, 23, 5), FitnessEx.ConvertToA8(235, 1, 2));
+            Assert.Equal(Wire(0xF0, 0xA8, 1, 2, 2, 35), FitnessEx.ConvertToA8(235, 1, 2));
         }
 
         [Fact]
