@@ -36,7 +36,7 @@ namespace RentaVik.Behaviors
         {
             Entry entry = sender as Entry;
 
-            if (entry != null)
+            if (entry != null && args.NewTextValue != null)
             {
                 // Under MaxLength any text containing "." is rejected, so short input stays whole
                 // numbers.
