@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using RentaVik.Models;
 using RentaVik.Models.Machine;
 using RentaVik.Resources;
@@ -48,7 +49,7 @@ namespace RentaVik.Consts
             // 20/40/60/85 % of MaxLoad. Example: MinLoad 0 and Load "1,2,3,4" with MaxLoad 200
             // give 40, 80, 120, 170.
             string[] levels = machine.Load.Equals(string.Format(defaultLoad, new object[] { (machine.MinLoad + 1), (machine.MinLoad + 2), (machine.MinLoad + 3), (machine.MinLoad + 4) })) ?
-                              string.Format(defaultLoad, new object[] { machine.MaxLoad * 0.2, machine.MaxLoad * 0.4, machine.MaxLoad * 0.6, machine.MaxLoad * 0.85 }).Split(',')
+                              string.Format(CultureInfo.InvariantCulture, defaultLoad, new object[] { machine.MaxLoad * 0.2, machine.MaxLoad * 0.4, machine.MaxLoad * 0.6, machine.MaxLoad * 0.85 }).Split(',')
                             : machine.Load.Split(',');
 
             // Each Color lookup casts Application.Current.Resources entries, so those keys must
@@ -56,10 +57,10 @@ namespace RentaVik.Consts
             return new ObservableCollection<IntervalItem>
                 {
                     new IntervalItem { Name = "暖身值", Value = 0, Color = (Color)Application.Current.Resources["IntervalBlue"] },
-                    new IntervalItem { Name = "低強度", Value = Convert.ToDouble(levels[0]), Color = (Color)Application.Current.Resources["IntervalGreen"] },
-                    new IntervalItem { Name = "中強度", Value = Convert.ToDouble(levels[1]), Color = (Color)Application.Current.Resources["IntervalYellow"] },
-                    new IntervalItem { Name = "高強度", Value = Convert.ToDouble(levels[2]), Color = (Color)Application.Current.Resources["IntervalOrange"] },
-                    new IntervalItem { Name = "危險值", Value = Convert.ToDouble(levels[3]), Color = (Color)Application.Current.Resources["IntervalRed"] },
+                    new IntervalItem { Name = "低強度", Value = Convert.ToDouble(levels[0], CultureInfo.InvariantCulture), Color = (Color)Application.Current.Resources["IntervalGreen"] },
+                    new IntervalItem { Name = "中強度", Value = Convert.ToDouble(levels[1], CultureInfo.InvariantCulture), Color = (Color)Application.Current.Resources["IntervalYellow"] },
+                    new IntervalItem { Name = "高強度", Value = Convert.ToDouble(levels[2], CultureInfo.InvariantCulture), Color = (Color)Application.Current.Resources["IntervalOrange"] },
+                    new IntervalItem { Name = "危險值", Value = Convert.ToDouble(levels[3], CultureInfo.InvariantCulture), Color = (Color)Application.Current.Resources["IntervalRed"] },
                 };
         }
 
@@ -70,15 +71,15 @@ namespace RentaVik.Consts
         public static ObservableCollection<IntervalItem> WattIntervals(MachineModel machine)
         {
             string defaultLoad = "{0},{1},{2},{3}";
-            string[] levels = string.Format(defaultLoad, new object[] { machine.MaxWatt * 0.2, machine.MaxWatt * 0.4, machine.MaxWatt * 0.6, machine.MaxWatt * 0.85 }).Split(',');
+            string[] levels = string.Format(CultureInfo.InvariantCulture, defaultLoad, new object[] { machine.MaxWatt * 0.2, machine.MaxWatt * 0.4, machine.MaxWatt * 0.6, machine.MaxWatt * 0.85 }).Split(',');
 
             return new ObservableCollection<IntervalItem>
                 {
                     new IntervalItem { Name = "暖身值", Value = 0, Color = (Color)Application.Current.Resources["IntervalBlue"] },
-                    new IntervalItem { Name = "低強度", Value = Convert.ToDouble(levels[0]), Color = (Color)Application.Current.Resources["IntervalGreen"] },
-                    new IntervalItem { Name = "中強度", Value = Convert.ToDouble(levels[1]), Color = (Color)Application.Current.Resources["IntervalYellow"] },
-                    new IntervalItem { Name = "高強度", Value = Convert.ToDouble(levels[2]), Color = (Color)Application.Current.Resources["IntervalOrange"] },
-                    new IntervalItem { Name = "危險值", Value = Convert.ToDouble(levels[3]), Color = (Color)Application.Current.Resources["IntervalRed"] },
+                    new IntervalItem { Name = "低強度", Value = Convert.ToDouble(levels[0], CultureInfo.InvariantCulture), Color = (Color)Application.Current.Resources["IntervalGreen"] },
+                    new IntervalItem { Name = "中強度", Value = Convert.ToDouble(levels[1], CultureInfo.InvariantCulture), Color = (Color)Application.Current.Resources["IntervalYellow"] },
+                    new IntervalItem { Name = "高強度", Value = Convert.ToDouble(levels[2], CultureInfo.InvariantCulture), Color = (Color)Application.Current.Resources["IntervalOrange"] },
+                    new IntervalItem { Name = "危險值", Value = Convert.ToDouble(levels[3], CultureInfo.InvariantCulture), Color = (Color)Application.Current.Resources["IntervalRed"] },
                 };
         }
 
@@ -90,16 +91,16 @@ namespace RentaVik.Consts
         {
             string defaultIncline = "{0},{1},{2},{3}";
             string[] inclines = machine.Incline.Equals(string.Format(defaultIncline, new object[] { (machine.MinIncline + 1), (machine.MinIncline + 2), (machine.MinIncline + 3), (machine.MinIncline + 4) })) ?
-                                string.Format(defaultIncline, new object[] { machine.MaxIncline * 0.2, machine.MaxIncline * 0.4, machine.MaxIncline * 0.6, machine.MaxIncline * 0.85 }).Split(',')
+                                string.Format(CultureInfo.InvariantCulture, defaultIncline, new object[] { machine.MaxIncline * 0.2, machine.MaxIncline * 0.4, machine.MaxIncline * 0.6, machine.MaxIncline * 0.85 }).Split(',')
                               : machine.Incline.Split(',');
 
             return new ObservableCollection<IntervalItem>
                 {
                     new IntervalItem { Name = "暖身值", Value = 0, Color = (Color)Application.Current.Resources["IntervalBlue"] },
-                    new IntervalItem { Name = "低強度", Value = Convert.ToDouble(inclines[0]), Color = (Color)Application.Current.Resources["IntervalGreen"] },
-                    new IntervalItem { Name = "中強度", Value = Convert.ToDouble(inclines[1]), Color = (Color)Application.Current.Resources["IntervalYellow"] },
-                    new IntervalItem { Name = "高強度", Value = Convert.ToDouble(inclines[2]), Color = (Color)Application.Current.Resources["IntervalOrange"] },
-                    new IntervalItem { Name = "危險值", Value = Convert.ToDouble(inclines[3]), Color = (Color)Application.Current.Resources["IntervalRed"] }
+                    new IntervalItem { Name = "低強度", Value = Convert.ToDouble(inclines[0], CultureInfo.InvariantCulture), Color = (Color)Application.Current.Resources["IntervalGreen"] },
+                    new IntervalItem { Name = "中強度", Value = Convert.ToDouble(inclines[1], CultureInfo.InvariantCulture), Color = (Color)Application.Current.Resources["IntervalYellow"] },
+                    new IntervalItem { Name = "高強度", Value = Convert.ToDouble(inclines[2], CultureInfo.InvariantCulture), Color = (Color)Application.Current.Resources["IntervalOrange"] },
+                    new IntervalItem { Name = "危險值", Value = Convert.ToDouble(inclines[3], CultureInfo.InvariantCulture), Color = (Color)Application.Current.Resources["IntervalRed"] }
                 };
         }
 
