@@ -104,10 +104,9 @@ namespace RentaVik.Data
             double vo2Max2 = (1.8 * ex2.Watt / weight) + 7;
             double vo2Max1 = (1.8 * ex1.Watt / weight) + 7;
 
-            // ex2.Heartrate / ex1.Heartrate is integer division when both are ints, so 150/110
-            // gives 1, and a result of 0 would give infinity. The estimate then extrapolates from
-            // the 150-bpm point up to hrMax.
-            return Math.Round(vo2Max2 + (vo2Max2 / vo2Max1) / (ex2.Heartrate / ex1.Heartrate) * (hrMax - ex2.Heartrate), 1);
+            // The heart rate ratio is computed in floating point, so 150/110 gives about 1.36.
+            // The estimate then extrapolates from the 150-bpm point up to hrMax.
+            return Math.Round(vo2Max2 + (vo2Max2 / vo2Max1) / ((double)ex2.Heartrate / ex1.Heartrate) * (hrMax - ex2.Heartrate), 1);
         }
 
         /// <summary>
@@ -134,6 +133,8 @@ namespace RentaVik.Data
                 List<ExerciseData> LastData = database.QueryAsync<ExerciseData>($"SELECT Watt FROM [ExerciseData] WHERE [LogSeq] = {logSeq} AND [RPE] > 1 ORDER BY ABS(Heartrate - {targetHR[i]}) ASC,Heartrate DESC,Watt DESC LIMIT 1", new object[] { }).Result;
                 if (LastData.Count > 0)
                     newWatt.Add(LastData[0].Watt);
+                else
+                    newWatt.Add(new ExerciseData().Watt);
             }
 
             // Each level is forced at least 2 W above the one before it, so the four targets
@@ -145,8 +146,8 @@ namespace RentaVik.Data
             }
 
 
-            // Expects four watts; if any query found no row the list is shorter and indexing
-            // throws.
+            // Always holds four watts; a query that found no row contributes a default row's
+            // watt.
             return newWatt[0] + "," + newWatt[1] + "," + newWatt[2] + "," + newWatt[3];
         }
 

@@ -25,8 +25,8 @@ namespace RentaVik.Tests.Rules
             Row(8, 150, 1500, "B");
             Row(8, 110, 1000, "E");
 
-            // 43 + (43 / 31) / (149 / 112 in whole numbers) * (190 - 149)
-            Assert.Equal(99.9, App.Database.CountVO2Max(7, 190, 75));
+            // 43 + (43 / 31) / (149 / 112) * (190 - 149)
+            Assert.Equal(85.7, App.Database.CountVO2Max(7, 190, 75));
             Assert.Equal(0, App.Database.CountVO2Max(8, 190, 75));
         }
 
