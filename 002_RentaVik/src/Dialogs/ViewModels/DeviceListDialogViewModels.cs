@@ -100,8 +100,8 @@ namespace RentaVik.Dialogs.ViewModels
                 try
                 {
                     // Every path that leaves without closing the dialog must set Available back to
-                    // true. If it stays false, later taps are ignored. The catch block does not
-                    // restore it.
+                    // true. If it stays false, later taps are ignored. The catch block also
+                    // restores it.
                     Available = false;
                     if (device != null)
                     {
@@ -258,6 +258,7 @@ namespace RentaVik.Dialogs.ViewModels
                     Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
                     UserDialogs.Instance.Toast(ex.ToString());
                     System.Console.WriteLine(ex.ToString());
+                    Available = true;
                 }
             });
         }
