@@ -145,7 +145,7 @@ namespace RentaVik.Dialogs.ViewModels
                     // The account must match the e-mail pattern or one uppercase letter followed
                     // by nine digits. The match runs on Email as typed, while Account is sent with
                     // spaces removed.
-                    if ((Regex.IsMatch(Email, pattern_email) || Regex.IsMatch(Email, pattern_phone)) && !Password.Equals(""))
+                    if ((Regex.IsMatch(Email, pattern_email, RegexOptions.IgnoreCase) || Regex.IsMatch(Email, pattern_phone)) && !Password.Equals(""))
                     {
                         var response = await _appService.PostLoginAsync(loginItem); 
 
