@@ -121,8 +121,17 @@ namespace RentaVik.Dialogs.ViewModels
                             string _cm = (cm * 10).ToString("X4");
                             _cm = _cm.Substring(2, 2) + _cm.Substring(0, 2);
 
-                            var m_CccdCharacteristic = await service.GetCharacteristicAsync(Guid.Parse("00002ad9-0000-1000-8000-00805f9b34fb"));
-                            if (await m_CccdCharacteristic.WriteAsync(ToByteArray("12" + _cm)))
+                            bool written = false;
+                            try
+                            {
+                                var m_CccdCharacteristic = await service.GetCharacteristicAsync(Guid.Parse("00002ad9-0000-1000-8000-00805f9b34fb"));
+                                written = m_CccdCharacteristic != null && await m_CccdCharacteristic.WriteAsync(ToByteArray("12" + _cm));
+                            }
+                            catch (Exception Ex)
+                            {
+                                Microsoft.AppCenter.Crashes.Crashes.TrackError(Ex);
+                            }
+                            if (written)
                             {
                                 Preferences.Set("WheelCircumference", cm);
                                 infoItem.SubName = String.Format("{0}mm", cm);
