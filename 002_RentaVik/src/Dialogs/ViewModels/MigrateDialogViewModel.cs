@@ -104,7 +104,7 @@ namespace RentaVik.Dialogs.ViewModels
                     string emailPattern = "^(?(\")(\".+?(?<!\\\\)\"@)|(([0-9a-z]((\\.(?!\\.))|[-!#\\$%&'\\*\\+/=\\?\\^`\\{\\}\\|~\\w])*)(?<=[0-9a-z])@))(?(\\[)(\\[(\\d{1,3}\\.){3}\\d{1,3}\\])|(([0-9a-z][-\\w]*[0-9a-z]*\\.)+[a-z0-9][\\-a-z0-9]{0,22}[a-z0-9]))$";
                     string uidPattern = "^[A-Z]\\d{9}$";
 
-                    if (Regex.IsMatch(Email, emailPattern) || Regex.IsMatch(Email, uidPattern))
+                    if (Regex.IsMatch(Email, emailPattern, RegexOptions.IgnoreCase) || Regex.IsMatch(Email, uidPattern))
                     {
                         if (!Password.Equals(""))
                         {
