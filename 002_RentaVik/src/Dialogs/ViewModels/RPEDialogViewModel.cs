@@ -53,13 +53,13 @@ namespace RentaVik.Dialogs.ViewModels
                     TimeLeft = 30 - (int)elapsedTime.TotalSeconds; // 更新倒數時間 
 
                     // 當倒數秒數 = 0
-                    if (TimeLeft == 0)
+                    if (TimeLeft <= 0)
                     {
                         stopWatch.Stop();
-                        RequestClose(new DialogParameters
+                        Xamarin.Forms.Device.BeginInvokeOnMainThread(() => RequestClose(new DialogParameters
                         {
                             { "RPE", RPE }
-                        });
+                        }));
                     }
                 }
             }).Start();
