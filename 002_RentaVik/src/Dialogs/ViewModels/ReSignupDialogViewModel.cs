@@ -108,6 +108,7 @@ namespace RentaVik.Dialogs.ViewModels
 					if (!response.IsSuccessStatusCode)
 					{
 						UserDialogs.Instance.Toast(AppResources.FailUpdate);
+						Available = true;
 						return;
 					}
 
