@@ -89,6 +89,7 @@ namespace RentaVik.Dialogs.ViewModels
 					if (!response.IsSuccessStatusCode)
 					{
 						UserDialogs.Instance.Toast(AppResources.FailUpdate);
+						Available = true;
 						return;
 					}
 
@@ -108,7 +109,7 @@ namespace RentaVik.Dialogs.ViewModels
 						UserDialogs.Instance.Toast(cyError.Error.Message);
 					}
 				}
-				// The early return above skips this line, leaving Available false after a
+				// The early return above skips this line, so it sets Available itself after a
 				// non-success status.
 				Available = true;
 			}
