@@ -99,13 +99,19 @@ namespace RentaVik.Dialogs.ViewModels
                     var Exdatas = App.Database.
                         GetExerciseDatasAsync(logSeqList[i]);
 
-                    // An empty session has nothing to send. Progress still advances, but nothing
-                    // is deleted and no close is raised here, so an empty last entry ends the loop
-                    // without invoking RequestClose.
+                    // An empty session has nothing to send. Progress still advances and nothing
+                    // is deleted; an empty last entry closes the dialog with countLeft 0.
                     if (Exdatas.Count == 0)
                     {
                         ProgressText = $"{AppResources.Progress}({i + 1}/{logSeqList.Count})";
                         Progress = (double)(i + 1) / logSeqList.Count;
+                        if (i + 1 == logSeqList.Count)
+                        {
+                            UserDialogs.Instance.HideLoading();
+                            var dt = new DialogParameters();
+                            dt.Add("countLeft", 0);
+                            RequestClose?.Invoke(dt);
+                        }
                         continue;
                     }
 
@@ -187,11 +193,14 @@ namespace RentaVik.Dialogs.ViewModels
 
                     else
                     {
-                        // On a non-success response the index is stepped back so the same session
-                        // is retried on the next pass. The loop exits only through the
-                        // connectivity, cancel or token checks above.
-                        i--;
+                        // On a non-success response the upload stops, reporting the current
+                        // session and those after it as left, so they stay for a later attempt.
                         UserDialogs.Instance.Toast(AppResources.FailUpload);
+                        UserDialogs.Instance.HideLoading();
+                        var dt = new DialogParameters();
+                        dt.Add("countLeft", logSeqList.Count - i);
+                        RequestClose?.Invoke(dt);
+                        break;
                     }
                 }
             }
