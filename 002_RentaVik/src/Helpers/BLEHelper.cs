@@ -915,6 +915,7 @@ namespace RentaVik.Helpers
                 index--;
 
                 if (index == 10) pos = 0;
+                if (index == 9) pos = 18;
 
                 //目標的秒數
                 targetTime = item.Seconds;
@@ -1024,9 +1025,10 @@ namespace RentaVik.Helpers
             }
             catch (Exception e)
             {
-                // Errors are shown to the user and not rethrown, so callers carry on and, for
-                // example, still enter their wait loops.
+                // Errors are shown to the user and then rethrown, so callers do not go on to
+                // wait for replies that cannot arrive.
                 await UserDialogs.Instance.AlertAsync(e.Message);
+                throw;
             }
         }
 
