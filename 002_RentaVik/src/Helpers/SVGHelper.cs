@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using static System.String;
@@ -29,7 +30,7 @@ namespace RentaVik.Helpers
             string bg_color = GetValue(json, "\"bg_color\":", p, out length);
             string line_color = GetValue(json, "\"line_color\":", p, out length);
 
-            double max_value = double.Parse(GetValue(json, "\"max_value\":", p, out length));
+            double max_value = double.Parse(GetValue(json, "\"max_value\":", p, out length), CultureInfo.InvariantCulture);
 
             int loop = int.Parse(GetValue(json, "\"loop\":", p, out length));
 
@@ -80,15 +81,15 @@ namespace RentaVik.Helpers
                 {
                     // Values over max_value are capped so no bar is taller than the drawing area;
                     // a max_value of 0 gives infinite or NaN coordinates.
-                    ListValue[j] = Math.Min(double.Parse(ListValue[j]), max_value).ToString();
+                    ListValue[j] = Math.Min(double.Parse(ListValue[j], CultureInfo.InvariantCulture), max_value).ToString(CultureInfo.InvariantCulture);
 
                     // Bar height = value / max_value * 190; e.g. value 50, max 100 gives height 95
                     // at y = 200 - 5 - 95 = 100. Each loop repeat shifts by 20 * bar count.
-                    str2.Append(Format("<rect x=\"{0}\" y=\"{1}\" width=\"20\" height=\"{2}\" fill=\"{3}\" fill-rule=\"evenodd\" " +
+                    str2.Append(Format(CultureInfo.InvariantCulture, "<rect x=\"{0}\" y=\"{1}\" width=\"20\" height=\"{2}\" fill=\"{3}\" fill-rule=\"evenodd\" " +
                         "stroke=\"{4}\" stroke-linecap=\"round\" stroke-linejoin=\"round\" stroke-width=\"{5}\" " +
                         "style=\"paint-order:markers fill stroke\" />", barwidth * j + border + barwidth * ListColor.Count * i,
-                        h - border - double.Parse(ListValue[j]) / max_value * (h - border * 2),
-                        double.Parse(ListValue[j]) / max_value * (h - border * 2),
+                        h - border - double.Parse(ListValue[j], CultureInfo.InvariantCulture) / max_value * (h - border * 2),
+                        double.Parse(ListValue[j], CultureInfo.InvariantCulture) / max_value * (h - border * 2),
                         ListColor[j], line_color, linewidth));//下边开始和底线的距离，长边长度
                 }
             }
@@ -105,16 +106,16 @@ namespace RentaVik.Helpers
                     // point and no path segment.
                     if (ListMaxValue[j].Length != 0)
                     {
-                        ListMaxValue[j] = Math.Min(double.Parse(ListMaxValue[j]), max_value).ToString();
+                        ListMaxValue[j] = Math.Min(double.Parse(ListMaxValue[j], CultureInfo.InvariantCulture), max_value).ToString(CultureInfo.InvariantCulture);
 
                         double cx = barwidth * j + border + barwidth / 2 + barwidth * ListMaxValue.Count * i;
-                        double cy = h - border - double.Parse(ListMaxValue[j]) / max_value * (h - border * 2);
+                        double cy = h - border - double.Parse(ListMaxValue[j], CultureInfo.InvariantCulture) / max_value * (h - border * 2);
 
-                        ml2.Append(cx);
+                        ml2.Append(cx.ToString(CultureInfo.InvariantCulture));
                         ml2.Append(" ");
-                        ml2.Append(cy);
+                        ml2.Append(cy.ToString(CultureInfo.InvariantCulture));
                         ml2.Append(" ");
-                        str2.Append(Format("<circle cx=\"{0}\" cy=\"{1}\" r=\"{2}\" fill=\"{3}\" " +
+                        str2.Append(Format(CultureInfo.InvariantCulture, "<circle cx=\"{0}\" cy=\"{1}\" r=\"{2}\" fill=\"{3}\" " +
                             "fill-rule=\"evenodd\" style=\"paint-order:markers fill stroke\" />", cx, cy, StEY, line_color));
                     }
                 }
@@ -122,7 +123,7 @@ namespace RentaVik.Helpers
 
             // The points joined after a single "M" form one polyline in SVG path syntax; with no
             // points the path is "M " with nothing drawn.
-            str2.Append(Format("<path d=\"M {0}\" fill=\"none\" stroke=\"{1}\" stroke-linecap=\"round\" " +
+            str2.Append(Format(CultureInfo.InvariantCulture, "<path d=\"M {0}\" fill=\"none\" stroke=\"{1}\" stroke-linecap=\"round\" " +
                 "stroke-linejoin=\"round\" stroke-width=\"{2}\" />", ml2.ToString().Trim(), line_color, StEX));
 
             str2.Append("</svg>");
@@ -147,7 +148,7 @@ namespace RentaVik.Helpers
             // the name contains this text.
             if (name.IndexOf("line_value") > 0)
             {
-                end = json.IndexOf("}", start);
+                end = r;
 
                 // An empty result when the field is not found before the entry's closing "}".
                 if (found < 0 || start > r) return "";
