@@ -43,8 +43,8 @@ namespace RentaVik.Models.Machine
         }
         /// <summary>
         /// Reading Status also sets StatusColor, so the colour is only correct after Status has
-        /// been read at least once. Reading it before any value is set throws, because _status
-        /// starts out null.
+        /// been read at least once. Reading it before any value is set returns null and shows red,
+        /// because _status starts out null.
         /// </summary>
         public string Status
         {
@@ -52,7 +52,7 @@ namespace RentaVik.Models.Machine
             {
                 // The exact string equality means only the localized "true" text shows green. Any
                 // other text, including a different culture's wording, shows red.
-                if (_status.Equals(AppResources.IntensityStatusTrue))
+                if (string.Equals(_status, AppResources.IntensityStatusTrue))
                 {
                     StatusColor = Color.Green;
                 }
