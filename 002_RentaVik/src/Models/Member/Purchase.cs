@@ -117,7 +117,7 @@ namespace RentaVik.Models.Member
         public bool IsUsageLimitZero => UsageLimit == 0;
 
         [JsonIgnore]
-        public int ApprovalCount => Approval.Count;
+        public int ApprovalCount => Approval?.Count ?? 0;
 
         /// <summary>
         /// StateText is re-evaluated against the local clock on every read and does not raise
