@@ -31,8 +31,8 @@ namespace RentaVik.Models
         [JsonProperty(PropertyName = "people")]
 		public short People
         {
-            // Note that IsTempVisible, IsHumVisible and IsOxyVisible raise no change notification
-            // when the readings are set, so bound visibility updates only when rebound.
+            // Note that IsTempVisible, IsHumVisible and IsOxyVisible raise a change notification
+            // when the readings change, so bound visibility updates without rebinding.
             get { return _people; }
             set { SetProperty(ref _people, value); }
         }
@@ -48,7 +48,7 @@ namespace RentaVik.Models
 		public float? Temp
         {
             get { return _temp; }
-            set { SetProperty(ref _temp, value); }
+            set { if (SetProperty(ref _temp, value)) RaisePropertyChanged(nameof(IsTempVisible)); }
         }
 
         /// <summary>
@@ -62,7 +62,7 @@ namespace RentaVik.Models
 		public short? Hum
         {
             get { return _hum; }
-            set { SetProperty(ref _hum, value); }
+            set { if (SetProperty(ref _hum, value)) RaisePropertyChanged(nameof(IsHumVisible)); }
         }
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace RentaVik.Models
 		public float? Oxy
         {
             get { return _oxy; }
-            set { SetProperty(ref _oxy, value); }
+            set { if (SetProperty(ref _oxy, value)) RaisePropertyChanged(nameof(IsOxyVisible)); }
         }
 
 		/// <summary>
