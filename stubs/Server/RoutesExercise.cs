@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
-using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 
@@ -26,21 +25,17 @@ namespace RentaVik.Server
                 }
             });
 
-            // X2: a fitness test. The app's URL is malformed ("Testing?/V2?strength=..?percentile=.."),
-            // so the raw query is read by hand.
-            app.MapPost("/api/Exercise/Testing", async (HttpContext ctx) =>
+            // X2: a fitness test, with its strength and percentile in the query.
+            app.MapPost("/api/Exercise/Testing/V2", async (HttpContext ctx) =>
             {
                 var rows = Web.Body<List<Row>>(await Web.Text(ctx));
-                var query = Uri.UnescapeDataString(ctx.Request.QueryString.Value ?? "");
-                var strength = Regex.Match(query, @"strength=([^?&]*)").Groups[1].Value;
-                var percentile = Regex.Match(query, @"percentile=(-?\d+)");
                 lock (s)
                 {
-                    if (!percentile.Success)
+                    if (!int.TryParse(ctx.Request.Query["percentile"], out var percentile))
                     {
                         return Web.Error(400, "No percentile");
                     }
-                    return Save(s, ctx, rows, true, strength, int.Parse(percentile.Groups[1].Value));
+                    return Save(s, ctx, rows, true, ctx.Request.Query["strength"], percentile);
                 }
             });
 

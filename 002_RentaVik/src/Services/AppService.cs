@@ -190,7 +190,7 @@ namespace RentaVik.Services {
         public async Task<HttpResponseMessage> PostExerciseTestAsync(List<ExerciseData> items, string strength, int percentile) {
             _client = new HttpClient() { Timeout = TimeSpan.FromSeconds(100) };
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Preferences.Get("Token", ""));
-            uri = new Uri(BaseUrl + $"/api/Exercise/Testing?/V2?strength={strength}?percentile={percentile}");
+            uri = new Uri(BaseUrl + $"/api/Exercise/Testing/V2?strength={strength}&percentile={percentile}");
             var content = new StringContent(JsonConvert.SerializeObject(items), Encoding.UTF8, "application/json");
             return await _client.PostAsync(uri, content);
         }
