@@ -1530,7 +1530,7 @@ namespace RentaVik.ViewModels
                     LogSeq = logSeq,
                     MemberID = member.MemberID,
                     Loads = Convert.ToInt32(EPData.Level),
-                    Speed = Convert.ToInt32(EPData.Speed) * 10,
+                    Speed = Convert.ToInt32(EPData.Speed * 10),
                     RPM = EPData.Cadence,
                     Watt = EPData.Watt * 10,
                     Incline = EPData.Incline,

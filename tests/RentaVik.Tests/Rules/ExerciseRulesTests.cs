@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using RentaVik.Host;
 using RentaVik.Host.Peripherals;
 using RentaVik.Views;
@@ -68,8 +69,11 @@ namespace RentaVik.Tests.Rules
         public void ATreadmillWorkoutEndsWhenTheBeltStopsNotFromTheFinishButton()
         {
             using var app = new TestApp();
+            app.SignIn();
             var run = Workout.QuickStart("RV Treadmill", strap: false);
             Phone.WaitForText("1.0 km/h");
+            Peripherals.Treadmill.Belt(5.4);
+            Phone.WaitForText("5.4 km/h");
             Phone.Tap("Finish workout");
             var time = run.EPData.TotalTime;
             Phone.WaitFor(() => run.EPData.TotalTime != time, what: "the clock running on");
@@ -79,6 +83,8 @@ namespace RentaVik.Tests.Rules
             Phone.WaitFor(() => run.IsEnd, 10, "the summary");
             Phone.WaitForText("Summary");
             Assert.Contains("0.0 km/h", Phone.Screen);
+            // Speeds are kept in tenths of a km/h.
+            Assert.Contains(App.Database.GetExerciseDatasAsync(App.Database.GetAllLogSeqByMember("RV000005").Single()), r => r.Speed == 54);
         }
     }
 }
