@@ -453,8 +453,8 @@ namespace RentaVik.ViewModels
                         NoSchedule = false;
                     }
                     // Logged workouts are appended after the planned rows, so the planned rows
-                    // always come first in the list. Refreshing reuses the current page number,
-                    // not page 1.
+                    // always come first in the list. Loading starts again from page 1.
+                    currentPage = 1;
                     AddExerciseLog(currentPage);
                 }
                 else
@@ -466,6 +466,8 @@ namespace RentaVik.ViewModels
             catch (Exception e)
             {
                 Console.WriteLine("System Error:" + e);
+                ScheduleList = new ObservableCollection<ScheduleItem>();
+                UserDialogs.Instance.Toast(AppResources.FailLoading);
             }
         }
 
@@ -480,10 +482,17 @@ namespace RentaVik.ViewModels
                 var response = await _service.GetExerciseLogAysnc(page, AppResources.All, SelectedDate);
                 if (response.IsSuccessStatusCode)
                 {
-                    // Only the latest page is kept in ExerciseLogList, so editing a log row from
-                    // an earlier page finds no match by LogSeq.
-                    ExerciseLogList = JsonConvert.DeserializeObject<ObservableCollection<ExerciseLogItem>>(await response.Content.ReadAsStringAsync());
-                    for (int i = 0; i < ExerciseLogList.Count; i++)
+                    // ExerciseLogList gathers every loaded page and starts over at page 1.
+                    var pageLogs = JsonConvert.DeserializeObject<ObservableCollection<ExerciseLogItem>>(await response.Content.ReadAsStringAsync());
+                    if (page == 1 || ExerciseLogList == null)
+                    {
+                        ExerciseLogList = new ObservableCollection<ExerciseLogItem>();
+                    }
+                    foreach (var log in pageLogs)
+                    {
+                        ExerciseLogList.Add(log);
+                    }
+                    for (int i = ExerciseLogList.Count - pageLogs.Count; i < ExerciseLogList.Count; i++)
                     {
                         ScheduleList.Add(new ScheduleItem()
                         {
@@ -506,7 +515,7 @@ namespace RentaVik.ViewModels
                     }
                     // The empty state stays only if there is no plan and this page brought no log
                     // entries.
-                    if (ExerciseLogList.Count == 0 && NoSchedule == true)
+                    if (pageLogs.Count == 0 && NoSchedule == true)
                     {
                         NoSchedule = true;
                     }
@@ -526,53 +535,61 @@ namespace RentaVik.ViewModels
         #region ReOrder
         public async void ReorderAsync()
         {
-            List<Fittvp> edit = new List<Fittvp>();
-            for (int i = 0; i < ScheduleList.Count; i++)
+            try
             {
-                if (ScheduleList[i].IsSchedule)
-                {
-                    // Order becomes the row's position in the whole list, logged workouts
-                    // included. Planned rows always come before log rows, so the numbers follow
-                    // the displayed order.
-                    ScheduleList[i].Order = i;
-                    edit.Add(new Fittvp()
-                    {
-                        FittvpId = ScheduleList[i].FittvpID,
-                        Order = (byte)ScheduleList[i].Order,
-                        DeviceType = ScheduleList[i].MeterID,
-                        TargetSeconds = ScheduleList[i].TargetSeconds.ToString(),
-                        Mets = ScheduleList[i].METs.ToString(),
-                        Program = ScheduleList[i].Program
-                    });
-                }
-
-            }
-            EditFittvp editFittvp = new EditFittvp()
-            {
-                GroupId = Preferences.Get("FieldID", string.Empty),
-                EventTime = DateTime.Parse(SelectedDate),
-                Data = edit
-            };
-            using (UserDialogs.Instance.Loading(AppResources.LoadingInfo))
-            {
-                var response = await _service.EditHCScheduleAysnc(editFittvp);
-                if (response.IsSuccessStatusCode)
-                {
-                    UserDialogs.Instance.Toast(AppResources.SuccessSave);
-                    IsReorder = false;
-                }
-                else
-                {
-                    UserDialogs.Instance.Toast(AppResources.FailSave);
-                }
-                // Planned rows get their banner color back whether or not the save succeeded.
+                List<Fittvp> edit = new List<Fittvp>();
                 for (int i = 0; i < ScheduleList.Count; i++)
                 {
                     if (ScheduleList[i].IsSchedule)
                     {
-                        ScheduleList[i].BannerColor = "#6495ED";
+                        // Order becomes the row's position in the whole list, logged workouts
+                        // included. Planned rows always come before log rows, so the numbers follow
+                        // the displayed order.
+                        ScheduleList[i].Order = i;
+                        edit.Add(new Fittvp()
+                        {
+                            FittvpId = ScheduleList[i].FittvpID,
+                            Order = (byte)ScheduleList[i].Order,
+                            DeviceType = ScheduleList[i].MeterID,
+                            TargetSeconds = ScheduleList[i].TargetSeconds.ToString(),
+                            Mets = ScheduleList[i].METs.ToString(),
+                            Program = ScheduleList[i].Program
+                        });
+                    }
+
+                }
+                EditFittvp editFittvp = new EditFittvp()
+                {
+                    GroupId = Preferences.Get("FieldID", string.Empty),
+                    EventTime = DateTime.Parse(SelectedDate),
+                    Data = edit
+                };
+                using (UserDialogs.Instance.Loading(AppResources.LoadingInfo))
+                {
+                    var response = await _service.EditHCScheduleAysnc(editFittvp);
+                    if (response.IsSuccessStatusCode)
+                    {
+                        UserDialogs.Instance.Toast(AppResources.SuccessSave);
+                        IsReorder = false;
+                    }
+                    else
+                    {
+                        UserDialogs.Instance.Toast(AppResources.FailSave);
+                    }
+                    // Planned rows get their banner color back whether or not the save succeeded.
+                    for (int i = 0; i < ScheduleList.Count; i++)
+                    {
+                        if (ScheduleList[i].IsSchedule)
+                        {
+                            ScheduleList[i].BannerColor = "#6495ED";
+                        }
                     }
                 }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("System Error:" + e);
+                UserDialogs.Instance.Toast(AppResources.FailSave);
             }
         }
         #endregion
@@ -593,9 +610,12 @@ namespace RentaVik.ViewModels
                     }
                     if (response.IsSuccessStatusCode)
                     {
-                        // CurrentMets is the sum of planned METs from the last load, and a deleted
-                        // logged workout is subtracted from it as well.
-                        _MetsKit.CurrentMets -= scheduleItem.METs;
+                        // CurrentMets is the sum of planned METs from the last load, so only a
+                        // deleted planned row is subtracted from it.
+                        if (scheduleItem.IsSchedule)
+                        {
+                            _MetsKit.CurrentMets -= scheduleItem.METs;
+                        }
                         // IndexOf finds the row by reference, so it must be the instance that is
                         // still in ScheduleList.
                         var index = ScheduleList.IndexOf(scheduleItem);

@@ -24,10 +24,11 @@ namespace RentaVik.Tests.Rules
             Phone.Swipe("Recumbent bike");
             Phone.Tap("icon F2ED");
             Phone.WaitForText("Current: 19.5 METs");
-            // A logged workout is not counted in the day's METs, yet deleting it takes its 2 METs off.
+            // A logged workout is not counted in the day's METs, so deleting it leaves them as they are.
             Phone.Swipe("Rower");
             Phone.Tap("icon F2ED");
-            Phone.WaitForText("Current: 17.5 METs");
+            Phone.WaitFor(() => !Phone.Screen.Contains("Rower"), what: "the workout to go");
+            Assert.Contains("Current: 19.5 METs", Phone.Screen);
         }
 
         [Fact]
@@ -46,6 +47,11 @@ namespace RentaVik.Tests.Rules
             Phone.Scroll();
             System.Threading.Thread.Sleep(500);
             Assert.Equal(21, Rows());
+
+            // A log from the first page still opens its detail.
+            Phone.Swipe("Rower");
+            Phone.Tap("icon F0AD");
+            Phone.WaitForText("Avg HR: 100 bpm");
         }
 
         static int Rows() => Phone.Render().Split('\n').Count(l => l.Trim() == "Rower");
