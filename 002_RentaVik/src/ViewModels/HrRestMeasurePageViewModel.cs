@@ -125,6 +125,7 @@ namespace RentaVik.ViewModels
                 // Any failure while finding the service or characteristic is shown only as a
                 // toast, and the page stays usable through the watch path.
                 UserDialogs.Instance.Toast(ex.ToString());
+                ConnectedHRD = null;
             }
         }
 
