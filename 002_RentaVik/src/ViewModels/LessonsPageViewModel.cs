@@ -139,9 +139,9 @@ namespace RentaVik.ViewModels
 
                         Lessons = new ObservableCollection<Lesson>(LessonsOrigin.Where(x => (string.IsNullOrEmpty(GroupID) || x.GroupId == GroupID) && x.MenuType == 1));
 
-                        // Groups come only from MenuType 1 lessons in the current group, so once a
-                        // group is chosen the sheet offers only that group and "All".
-                        Groups = Lessons.Select(x => x.GroupId + ". " + x.GroupName).Distinct().ToList();
+                        // Groups come from all loaded lessons, so the sheet offers every group and
+                        // "All" whichever group is stored.
+                        Groups = LessonsOrigin.Select(x => x.GroupId + ". " + x.GroupName).Distinct().ToList();
                         Groups.Insert(0, AppResources.All);
 
                         // Recovers the group name from the "id. name" entry, e.g. "3. Yoga" gives
