@@ -105,12 +105,11 @@ namespace RentaVik.ViewModels
                          {
                              new TreadmillProgram
                              {
-                                 // The .Value accessors throw when the default is null, so a
-                                 // machine missing its default speed, incline or load cannot be
-                                 // scheduled.
-                                 Speed=machineModel.DefaultSpeed.Value,
+                                 // A missing default speed, incline or load is stored as zero
+                                 // in the program.
+                                 Speed=machineModel.DefaultSpeed.GetValueOrDefault(),
                                  Stamp=true,
-                                 Incline=machineModel.DefaultIncline.Value ,
+                                 Incline=machineModel.DefaultIncline.GetValueOrDefault() ,
                                  InclineStamp=true,
                                  Seconds=0
                              }
@@ -145,7 +144,7 @@ namespace RentaVik.ViewModels
                          {
                              new UtilityProgram
                              {
-                                 Loads=machineModel.DefaultLoad.Value,
+                                 Loads=machineModel.DefaultLoad.GetValueOrDefault(),
                                  Stamp=true,
                                  Seconds=0
                              }
