@@ -339,6 +339,9 @@ namespace RentaVik.ViewModels
                         {
                             Console.WriteLine("responseCode=" + httpResponseMessage.StatusCode);
                             // Update SQLite Memberdata.
+                            Member.Gender = (byte)SelectedGender.Value;
+                            Member.ExType = (byte)SelectedEXType.Value;
+                            Member.PerDate = (byte)SelectedPerDate.Value;
                             await App.Database.UpdateMemberDatasAsync(Member);
 
                             UserDialogs.Instance.Toast(AppResources.SuccessUpdate);
@@ -396,40 +399,48 @@ namespace RentaVik.ViewModels
         /// </summary>
         public async Task UploadHeadshot()
         {   
-            using (UserDialogs.Instance.Loading(AppResources.LoadingInfo))
+            try
             {
-                FileResult file = await MediaPicker.PickPhotoAsync();
-                if (file == null)
-                    return;
-                // Refresh happens before the bearer token is read from preferences below, so the
-                // request carries the renewed token.
-                if (await CommonHelper.RefreshTokenAsync(_appService) != ErrorCode.Success)
+                using (UserDialogs.Instance.Loading(AppResources.LoadingInfo))
                 {
-                    UserDialogs.Instance.Toast(AppResources.FailUpdateHeadshot);
-                    return;
-                }
+                    FileResult file = await MediaPicker.PickPhotoAsync();
+                    if (file == null)
+                        return;
+                    // Refresh happens before the bearer token is read from preferences below, so the
+                    // request carries the renewed token.
+                    if (await CommonHelper.RefreshTokenAsync(_appService) != ErrorCode.Success)
+                    {
+                        UserDialogs.Instance.Toast(AppResources.FailUpdateHeadshot);
+                        return;
+                    }
             
-                MultipartFormDataContent multipartContent = new MultipartFormDataContent();
-                multipartContent.Add(new StreamContent(await file.OpenReadAsync()), "files", file.FileName);//参数(filestream,参数名，文件全名带后缀)  
-                var ManInfofilesDataContent = multipartContent;           
-                // Post Request
-                HttpClient httpClient = new HttpClient
-                {
-                    Timeout = TimeSpan.FromSeconds(10),
-                    DefaultRequestHeaders =
-                        {
-                            Authorization = new AuthenticationHeaderValue("Bearer", Preferences.Get("Token", "")),
-                        }
-                };
-                var response = await httpClient.PostAsync((Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://app.example") + "/api/profile/UploadImage", ManInfofilesDataContent);
-                if (response.IsSuccessStatusCode)
-                {
-                    UserDialogs.Instance.Toast(AppResources.SuccessUpdateHeadshot);
+                    MultipartFormDataContent multipartContent = new MultipartFormDataContent();
+                    multipartContent.Add(new StreamContent(await file.OpenReadAsync()), "files", file.FileName);//参数(filestream,参数名，文件全名带后缀)  
+                    var ManInfofilesDataContent = multipartContent;           
+                    // Post Request
+                    HttpClient httpClient = new HttpClient
+                    {
+                        Timeout = TimeSpan.FromSeconds(10),
+                        DefaultRequestHeaders =
+                            {
+                                Authorization = new AuthenticationHeaderValue("Bearer", Preferences.Get("Token", "")),
+                            }
+                    };
+                    var response = await httpClient.PostAsync((Environment.GetEnvironmentVariable("RENTAVIK_SERVER") ?? "https://app.example") + "/api/profile/UploadImage", ManInfofilesDataContent);
+                    if (response.IsSuccessStatusCode)
+                    {
+                        UserDialogs.Instance.Toast(AppResources.SuccessUpdateHeadshot);
+                    }
+                    else
+                    {
+                        UserDialogs.Instance.Toast(AppResources.FailUpdateHeadshot);
+                    }           
                 }
-                else
-                {
-                    UserDialogs.Instance.Toast(AppResources.FailUpdateHeadshot);
-                }           
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex);
+                UserDialogs.Instance.Toast(AppResources.FailUpdateHeadshot);
             }
         }
 

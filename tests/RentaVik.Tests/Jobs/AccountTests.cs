@@ -130,9 +130,14 @@ namespace RentaVik.Tests.Jobs
             Phone.WaitFor(() => Top == "MemberUpdatePage", what: "the profile page");
             Phone.WaitForText("<Name: Member Tsai>");
             Phone.Type("Name", "Member Tsai-Wang");
+            // The other gender, chosen as the platform's picker does.
+            var gender = TestApp.Find<Picker>(p => p.Title == "Gender");
+            var otherGender = 1 - App.Database.GetMemberAsync().Gender;
+            Phone.Loop.Invoke(() => gender.SelectedIndex = otherGender);
             Phone.Tap("Save");
             Phone.WaitFor(() => app.Server.Store.Find("member@rentavik.test").Profile.Name == "Member Tsai-Wang", what: "the server's profile");
             Phone.WaitFor(() => App.Database.GetMemberAsync().Name == "Member Tsai-Wang", what: "the stored member");
+            Assert.Equal(otherGender, App.Database.GetMemberAsync().Gender);
         }
 
         static string OpenTheProfileWithACameraImage(TestApp app)
