@@ -34,6 +34,7 @@ namespace RentaVik.ViewModels
         Member member;
         string ScheduleType;
         bool isTreadmill;
+        bool isLoading;
         int minValue1, minValue2;
         int dragStartedValue1, dragStartedValue2;
         /// <summary>
@@ -118,6 +119,7 @@ namespace RentaVik.ViewModels
             ScheduleDetailList = new ObservableCollection<ScheduleDetailItem>();
             GetSuggest();
 
+            isLoading = true;
             if (ScheduleType.Equals("Personal"))
             {
                 SetScheduleDetail();
@@ -126,6 +128,7 @@ namespace RentaVik.ViewModels
             {
                 SetScheduleDetail_Fittvp();
             }
+            isLoading = false;
         }
 
         /// <summary>
@@ -307,9 +310,10 @@ namespace RentaVik.ViewModels
         }
 
         /// <summary>
-        /// Only appends a row while the schedule has fewer than 20 value changes, counted as runs
-        /// of equal (Value1, Value2) pairs, because that is the number of stored entries. When the
-        /// limit is hit, this undoes the 30 seconds that the caller already added.
+        /// Only appends a row that starts a new run while the schedule has fewer than 20 value
+        /// changes, counted as runs of equal (Value1, Value2) pairs, because that is the number of
+        /// stored entries. When the limit is hit outside Initialize, this undoes the 30 seconds
+        /// that the caller already added.
         /// </summary>
         public void AddScheduleDetail(int seconds, int value1, int value2)
         {
@@ -322,9 +326,9 @@ namespace RentaVik.ViewModels
                     jsonCount++;
                 }
             }
-            // Below 20 runs is required before adding. The drag handlers allow up to 20, counting
-            // runs only up to the dragged row.
-            if (jsonCount < 20)
+            // Below 20 runs is required before adding a row that starts a new run. The drag
+            // handlers allow up to 20, counting runs only up to the dragged row.
+            if (jsonCount < 20 || (ScheduleDetailCount > 0 && ScheduleDetailList[ScheduleDetailCount - 1].Value1 == value1 && ScheduleDetailList[ScheduleDetailCount - 1].Value2 == value2))
             {
                 string parameter1, parameter2;
                 if ((Machine.DeviceID & 0xFF) == 0xD2)
@@ -360,9 +364,12 @@ namespace RentaVik.ViewModels
             else
             {
                 // Assumes the caller already added 30 to TargetSeconds, as IncreaseTime does.
-                // Initialize callers did not, so a rejected row there shortens TargetSeconds.
-                ScheduleItem.TargetSeconds -= 30;
-                UserDialogs.Instance.Toast(AppResources.JsonOver20Alert);
+                // Initialize callers did not, so rows rejected while loading are skipped here.
+                if (!isLoading)
+                {
+                    ScheduleItem.TargetSeconds -= 30;
+                    UserDialogs.Instance.Toast(AppResources.JsonOver20Alert);
+                }
             }
         }
 
