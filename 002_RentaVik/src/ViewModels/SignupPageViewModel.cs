@@ -51,7 +51,7 @@ namespace RentaVik.ViewModels
                     return;
                 }
 
-                if (!System.Text.RegularExpressions.Regex.IsMatch(SignupItem.Email, pattern))
+                if (!System.Text.RegularExpressions.Regex.IsMatch(SignupItem.Email, pattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase))
                 {
                     UserDialogs.Instance.Toast(AppResources.WrongEFormatInfo);
                     return;
@@ -107,7 +107,7 @@ namespace RentaVik.ViewModels
                     return;
                 }
 
-                if (!System.Text.RegularExpressions.Regex.IsMatch(SignupItem.Email, pattern))
+                if (!System.Text.RegularExpressions.Regex.IsMatch(SignupItem.Email, pattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase))
                 {
                     UserDialogs.Instance.Toast(AppResources.WrongEFormatInfo);
                     return;
