@@ -147,6 +147,12 @@ namespace RentaVik.ViewModels
                 var characteristic = characteristicUpdatedEventArgs.Characteristic;
                 Console.WriteLine($"FMS:{characteristic?.Value.ToHexString()}");
 
+                // Only spin-down status notifications (byte 0 is 0x14) are handled.
+                if (Convert.ToInt16(characteristic.Value.GetValue(0)) != 0x14)
+                {
+                    return;
+                }
+
                 // Byte 1 of the status payload selects the phase: 0x02 success, 0x03 failure, 0x04
                 // stop pedaling; other values leave the phase and texts unchanged.
                 switch (Convert.ToInt16(characteristic.Value.GetValue(1)))
@@ -297,6 +303,8 @@ namespace RentaVik.ViewModels
                     await StopCharaUpdate(Characteristic3, IndoorBikeDataOnValueUpdated);
                 }
             }
+
+            adapter.DeviceDisconnected -= Adapter_DeviceDisconnected;
 
             // With no exercise type the machine is disconnected before going back; with one it
             // stays connected for DevicesPage.
