@@ -373,7 +373,7 @@ namespace RentaVik.Views
             footer.Children.Add(footerRow);
             root.Children.Add(footer);
 
-            Content = root;
+            Content = new ContentView { Content = root };
         }
 
         /// <summary>
