@@ -412,7 +412,7 @@ namespace RentaVik.Views
                     mapSpan = new MapSpan(polyline.Geopath[index], 0.01, 0.01);
                     this.myMap.MoveToRegion(mapSpan);
 
-                    double distance = CalculateDistance(index);
+                    double distance = index < pointsRoute.Length - 1 ? CalculateDistance(index) : 0;
                     totalDistance += distance;
 
                     if (index < pointsRoute.Length - 2)
@@ -433,7 +433,7 @@ namespace RentaVik.Views
                 }
 
                 // 停止Timer
-                if (index >= pointsRoute.Length - 1)
+                if (index >= pointsRoute.Length)
                 {
                     // 結束Exercise
                     viewModel.StopStopWatch();
@@ -443,7 +443,7 @@ namespace RentaVik.Views
 
                 // Returning false stops the timer, either when the view model reports the end or
                 // after the last trackpoint has been reached.
-                return !viewModel.IsEnd && index < pointsRoute.Length - 1;
+                return !viewModel.IsEnd && index < pointsRoute.Length;
             });
         }
 

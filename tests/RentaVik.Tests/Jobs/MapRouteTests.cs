@@ -34,8 +34,8 @@ namespace RentaVik.Tests.Jobs
 
             Phone.WaitFor(() => map.IsEnd, 40, "the summary at the route's end");
             Phone.WaitForText("Summary");
-            // The pin stops at the route's last-but-one point, where the ride ends.
-            Assert.Equal(-0.122434, Phone.Loop.Invoke(() => myMap.Pins[0].Position.Longitude));
+            // The pin reaches the route's last point, where the ride ends.
+            Assert.Equal(-0.121712, Phone.Loop.Invoke(() => myMap.Pins[0].Position.Longitude));
             Assert.True(map.EPData.TotalDistance >= 150);
             // Flat rides at level 1; 5 % and 10 % on normal add two levels a percent.
             var seq = App.Database.GetAllLogSeqByMember("RV000005").Single();
