@@ -12,9 +12,12 @@ namespace RentaVik.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ExercisePage : ContentPage
     {
+        private bool exerciseToggled;
+
         #region local methodes
         private void PImageTouch_Pressed(object sender, EventArgs e)
         {
+            exerciseToggled = false;
             if (BindingContext is ExercisePageViewModel PageVM)
             {
                 // A long press of 2 to 4 events sets LongPress without pausing. The next press
@@ -30,12 +33,18 @@ namespace RentaVik.Views
                     {
                         case true:
                             if (PageVM.CancelCommand.CanExecute())
+                            {
                                 PageVM.CancelCommand.Execute();
+                                exerciseToggled = true;
+                            }
                             break;
 
                         case false:
                             if (PageVM.StartCommand.CanExecute())
+                            {
                                 PageVM.StartCommand.Execute();
+                                exerciseToggled = true;
+                            }
                             break;
                     };
             };
@@ -45,24 +54,26 @@ namespace RentaVik.Views
         {
             if (BindingContext is ExercisePageViewModel PageVM)
             {
-                // This flips IsExercise on every release. Pressed relies on it being flipped after
-                // its own switch.
-                switch (PageVM.IsExercise)
-                {
-                    case true:
-                        PageVM.IsExercise = false;
-                        break;
+                // This flips IsExercise on a release that follows a start or cancel. Pressed relies
+                // on it being flipped after its own switch.
+                flLongPress = 0;
+                if (exerciseToggled)
+                    switch (PageVM.IsExercise)
+                    {
+                        case true:
+                            PageVM.IsExercise = false;
+                            break;
 
-                    case false:
-                        PageVM.IsExercise = true;
-                        break;
-                };
+                        case false:
+                            PageVM.IsExercise = true;
+                            break;
+                    };
             };
         }
 
         /// <summary>
         /// Each long-press event raises flLongPress. On the 2nd event LongPress is set, and from
-        /// the 5th on the pause/resume step runs.
+        /// the 5th the pause/resume step runs.
         /// </summary>
         private async void PImageTouch_LongPressing(object sender, EventArgs e)
         {
@@ -75,9 +86,10 @@ namespace RentaVik.Views
                             flLongPress++;
                             if (flLongPress == 2)
                                 LongPress = true;
-                            if (flLongPress > 4)
+                            if (flLongPress == 5)
                             {
                                 LongPress = false;
+                                exerciseToggled = false;
                                 if (PageVM.PauseResumeCommand.CanExecute())
                                 {
                                     // The flag is flipped before Execute, so the command sees the
