@@ -1,3 +1,4 @@
+using RentaVik.Converters;
 using RentaVik.Models.Schedule;
 using RentaVik.Services;
 using RentaVik.ViewModels;
@@ -76,21 +77,21 @@ namespace RentaVik.Views
 
                 var value1TitleLabel = new Label();
                 value1TitleLabel.SetBinding(Label.TextProperty, nameof(ScheduleItem.Value1T));
-                // These six labels all take their visibility from IsTemplate, so they are hidden
-                // together when it is false.
-                value1TitleLabel.SetBinding(VisualElement.IsVisibleProperty, nameof(ScheduleItem.IsTemplate));
+                // The four set-value labels are shown when IsTemplate is false; the two template
+                // labels are shown when it is true.
+                value1TitleLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding(nameof(ScheduleItem.IsTemplate), converter: new BooleanConverter()));
 
                 var value1Label = new Label();
                 value1Label.SetBinding(Label.TextProperty, nameof(ScheduleItem.Value1));
-                value1Label.SetBinding(VisualElement.IsVisibleProperty, nameof(ScheduleItem.IsTemplate));
+                value1Label.SetBinding(VisualElement.IsVisibleProperty, new Binding(nameof(ScheduleItem.IsTemplate), converter: new BooleanConverter()));
 
                 var value2TitleLabel = new Label();
                 value2TitleLabel.SetBinding(Label.TextProperty, nameof(ScheduleItem.Value2T));
-                value2TitleLabel.SetBinding(VisualElement.IsVisibleProperty, nameof(ScheduleItem.IsTemplate));
+                value2TitleLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding(nameof(ScheduleItem.IsTemplate), converter: new BooleanConverter()));
 
                 var value2Label = new Label();
                 value2Label.SetBinding(Label.TextProperty, nameof(ScheduleItem.Value2));
-                value2Label.SetBinding(VisualElement.IsVisibleProperty, nameof(ScheduleItem.IsTemplate));
+                value2Label.SetBinding(VisualElement.IsVisibleProperty, new Binding(nameof(ScheduleItem.IsTemplate), converter: new BooleanConverter()));
 
                 var templateTitleLabel = new Label();
                 templateTitleLabel.SetBinding(Label.TextProperty, nameof(ScheduleItem.TemplateTitle));
