@@ -42,8 +42,14 @@ namespace RentaVik.Views
             calendar.HeightRequest = Application.Current.MainPage.Height * 0.4;
             list.HeightRequest = Application.Current.MainPage.Height * 0.7;
             // The saved value is read back with the current culture's rules, since it is written
-            // with ToString() after a selection change.
-            calendar.SelectedDate = DateTime.Parse(Preferences.Get("SelectedDate", DateTime.Now.ToString("yyyy-MM-dd")));
+            // with ToString() after a selection change; a value that does not parse, such as one
+            // saved under another language, gives today.
+            DateTime selectedDate;
+            if (!DateTime.TryParse(Preferences.Get("SelectedDate", DateTime.Now.ToString("yyyy-MM-dd")), out selectedDate))
+            {
+                selectedDate = DateTime.Now;
+            }
+            calendar.SelectedDate = selectedDate;
 
             LocalizationResourceManager.Current.Init(AppResources.ResourceManager);
             RentaVik.Resources.AppResources.Culture = LocalizationResourceManager.Current.CurrentCulture;
