@@ -56,35 +56,35 @@ namespace RentaVik.BLE.BluetoothLE
                 .SelectMany(m => BluetoothLEEx.GetCharacteristicObservable(m, "00002A29-0000-1000-8000-00805F9B34FB"))
                 .SelectMany(m => BluetoothLEEx.ReadObservable(m))
                 .Take(1) // Since we only need this value once
-                .Subscribe(m => { return; });
+                .Subscribe(m => { return; }, ex => { return; });
 
             // Information Service: Model Number String
             _infoService
                 .SelectMany(m => BluetoothLEEx.GetCharacteristicObservable(m, "00002A24-0000-1000-8000-00805F9B34FB"))
                 .SelectMany(m => BluetoothLEEx.ReadObservable(m))
                 .Take(1) // Since we only need this value once
-                .Subscribe(m => { return; });
+                .Subscribe(m => { return; }, ex => { return; });
 
             // Information Service: Serial Number String
             _infoService
                 .SelectMany(m => BluetoothLEEx.GetCharacteristicObservable(m, "00002A25-0000-1000-8000-00805F9B34FB"))
                 .SelectMany(m => BluetoothLEEx.ReadObservable(m))
                 .Take(1) // Since we only need this value once
-                .Subscribe(m => { return; });
+                .Subscribe(m => { return; }, ex => { return; });
 
             // Information Service: Firmware Revision String
             _infoService
                 .SelectMany(m => BluetoothLEEx.GetCharacteristicObservable(m, "00002A27-0000-1000-8000-00805F9B34FB"))
                 .SelectMany(m => BluetoothLEEx.ReadObservable(m))
                 .Take(1) // Since we only need this value once
-                .Subscribe(m => { return; });
+                .Subscribe(m => { return; }, ex => { return; });
 
             // Information Service: Software Revision String
             _infoService
                 .SelectMany(m => BluetoothLEEx.GetCharacteristicObservable(m, "00002A26-0000-1000-8000-00805F9B34FB"))
                 .SelectMany(m => BluetoothLEEx.ReadObservable(m))
                 .Take(1) // Since we only need this value once
-                .Subscribe(m => { return; });
+                .Subscribe(m => { return; }, ex => { return; });
         }
 
     }
