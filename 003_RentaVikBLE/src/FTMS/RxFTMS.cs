@@ -23,7 +23,7 @@ namespace RentaVik.BLE.FTMS
         private const string _indoorBikeData = "00002AD2-0000-1000-8000-00805F9B34FB";
 
         private const string _fitnessMachineFeature = "00002ACC-0000-1000-8000-00805F9B34FB";
-        private const string _controlPoint = "00002AD2-0000-1000-8000-00805F9B34FB";
+        private const string _controlPoint = "00002AD9-0000-1000-8000-00805F9B34FB";
 
         private readonly IObservable<IService> _infoService;
         private readonly IObservable<IService> _fitnessService;
