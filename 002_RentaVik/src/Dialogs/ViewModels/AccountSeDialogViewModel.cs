@@ -68,7 +68,7 @@ namespace RentaVik.Dialogs.ViewModels
                     UserDialogs.Instance.Toast(AppResources.EmailInCompleteAlert);
                     return;
                 }
-                if (!Regex.IsMatch(ChangeEmailModel.Email, emailpattern))
+                if (!Regex.IsMatch(ChangeEmailModel.Email, emailpattern, RegexOptions.IgnoreCase))
                 {
                     UserDialogs.Instance.Toast(AppResources.WrongEFormatInfo);
                     return;
@@ -109,7 +109,7 @@ namespace RentaVik.Dialogs.ViewModels
                     UserDialogs.Instance.Toast(AppResources.InfoInCompleteAlert);
                     return;
                 }
-                if (!Regex.IsMatch(ChangeEmailModel.Email, emailpattern))
+                if (!Regex.IsMatch(ChangeEmailModel.Email, emailpattern, RegexOptions.IgnoreCase))
                 {
                     UserDialogs.Instance.Toast(AppResources.WrongEFormatInfo);
                     return;

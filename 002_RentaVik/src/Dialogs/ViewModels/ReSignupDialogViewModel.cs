@@ -74,7 +74,7 @@ namespace RentaVik.Dialogs.ViewModels
 					return;
 				}
 
-				if (!Regex.IsMatch(ReSignupItem.Email, pattern))
+				if (!Regex.IsMatch(ReSignupItem.Email, pattern, RegexOptions.IgnoreCase))
 				{
 					UserDialogs.Instance.Toast(AppResources.WrongEFormatInfo);
 					return;

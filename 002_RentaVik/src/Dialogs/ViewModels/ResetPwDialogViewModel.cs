@@ -60,7 +60,7 @@ namespace RentaVik.Dialogs.ViewModels
 					return;
 				}
 
-				if (!Regex.IsMatch(LoginItem.Account, pattern))
+				if (!Regex.IsMatch(LoginItem.Account, pattern, RegexOptions.IgnoreCase))
 				{
 					UserDialogs.Instance.Toast(AppResources.WrongEFormatInfo);
 					return;
