@@ -1,5 +1,6 @@
 using Prism.Navigation;
 using Telerik.XamarinForms.Common.Model;
+using RentaVik.Converters;
 using RentaVik.Models.Schedule;
 using RentaVik.ViewModels;
 using Xamarin.Essentials;
@@ -37,8 +38,8 @@ namespace RentaVik.Views
                 var targetSeconds = new Label();
                 targetSeconds.SetBinding(Label.TextProperty, nameof(ScheduleItem.TargetSeconds));
 
-                // Child order is the on-screen order, top to bottom; the template-only rows go
-                // last so hiding them leaves no gaps among the shared rows.
+                // Child order is the on-screen order, top to bottom; the rows shown by IsTemplate
+                // go last so hiding them leaves no gaps among the shared rows.
                 var layout = new StackLayout
                 {
                     Children =
@@ -49,10 +50,10 @@ namespace RentaVik.Views
                         onSchedule,
                         mets,
                         targetSeconds,
-                        CreateTemplateLabel(nameof(ScheduleItem.Value1T)),
-                        CreateTemplateLabel(nameof(ScheduleItem.Value1)),
-                        CreateTemplateLabel(nameof(ScheduleItem.Value2T)),
-                        CreateTemplateLabel(nameof(ScheduleItem.Value2)),
+                        CreateTemplateLabel(nameof(ScheduleItem.Value1T), false),
+                        CreateTemplateLabel(nameof(ScheduleItem.Value1), false),
+                        CreateTemplateLabel(nameof(ScheduleItem.Value2T), false),
+                        CreateTemplateLabel(nameof(ScheduleItem.Value2), false),
                         CreateTemplateLabel(nameof(ScheduleItem.TemplateTitle)),
                         CreateTemplateLabel(nameof(ScheduleItem.TemplateName))
                     }
@@ -63,14 +64,14 @@ namespace RentaVik.Views
         }
 
         /// <summary>
-        /// Builds a label that shows one template property and is visible only while the bound
-        /// item's IsTemplate is true, so non-template entries hide all six of these rows.
+        /// Builds a label that shows one property: a template label is visible only while the
+        /// bound item's IsTemplate is true, a set-value label only while it is false.
         /// </summary>
-        private static Label CreateTemplateLabel(string path)
+        private static Label CreateTemplateLabel(string path, bool shownOnTemplate = true)
         {
             var label = new Label();
             label.SetBinding(Label.TextProperty, path);
-            label.SetBinding(VisualElement.IsVisibleProperty, nameof(ScheduleItem.IsTemplate));
+            label.SetBinding(VisualElement.IsVisibleProperty, new Binding(nameof(ScheduleItem.IsTemplate), converter: shownOnTemplate ? null : new BooleanConverter()));
             return label;
         }
     }
