@@ -74,7 +74,7 @@ namespace RentaVik.Dialogs.ViewModels
 					return;
 				}
 
-				if (!Regex.IsMatch(ReSignupItem.Email, pattern))
+				if (!Regex.IsMatch(ReSignupItem.Email, pattern, RegexOptions.IgnoreCase))
 				{
 					UserDialogs.Instance.Toast(AppResources.WrongEFormatInfo);
 					return;
@@ -108,6 +108,7 @@ namespace RentaVik.Dialogs.ViewModels
 					if (!response.IsSuccessStatusCode)
 					{
 						UserDialogs.Instance.Toast(AppResources.FailUpdate);
+						Available = true;
 						return;
 					}
 
