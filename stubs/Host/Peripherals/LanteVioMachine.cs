@@ -1,5 +1,5 @@
 // Simulated Bluetooth LE device (plain device stand-in, no real radio): a machine speaking the LanteVio vendor protocol
-// (001_LanteVioCores: UUIDs, frames with the +1 byte offset and checksum). It answers A0 with B0 (its meter ID), A1 with
+// (LanteVio.Cores: UUIDs, frames with the +1 byte offset and checksum). It answers A0 with B0 (its meter ID), A1 with
 // B1 (its ranges), A2 with B2 (its status, laid out as FitnessEx.B2ToFitness reads it), echoes A3/A5/A6/A8 as
 // B3/B5/B6/B8 after applying them, and notifies B2 once per second of its clock while started. A machine other than a
 // treadmill begins a fresh workout on A5 Ready (FitnessStartCommand.Reset), as the app starts it, and ends it on
