@@ -157,7 +157,7 @@ namespace RentaVik.Helpers
 
                     // Keeps the range at least one unit wide, so pickers built from Min..Max never
                     // end up empty or reversed.
-                    if ((int?) machineModel.MaxSpeed <= (int?) machineModel.MinSpeed)
+                    if (machineModel.MaxSpeed <= machineModel.MinSpeed)
                         machineModel.MaxSpeed = (short?) (machineModel.MinSpeed + 1);
                 }
 
@@ -184,7 +184,7 @@ namespace RentaVik.Helpers
                     machineModel.Incline = string.Format("{0},{1},{2},{3}", machineModel.MinIncline + 1,
                         machineModel.MinIncline + 2, machineModel.MinIncline + 3, machineModel.MinIncline + 4);
 
-                    if ((int?) machineModel.MaxIncline <= (int?) machineModel.MinIncline)
+                    if (machineModel.MaxIncline <= machineModel.MinIncline)
                         machineModel.MaxIncline = (byte) (machineModel.MinIncline + 1);
                 }
 
@@ -216,7 +216,7 @@ namespace RentaVik.Helpers
                     machineModel.Load = string.Format("{0},{1},{2},{3}", machineModel.MinLoad + 1,
                         machineModel.MinLoad + 2, machineModel.MinLoad + 3, machineModel.MinLoad + 4);
 
-                    if ((int?) machineModel.MaxLoad <= (int?) machineModel.MinLoad)
+                    if (machineModel.MaxLoad <= machineModel.MinLoad)
                         machineModel.MaxLoad = (byte) (machineModel.MinLoad + 1);
                 }
 
@@ -239,7 +239,7 @@ namespace RentaVik.Helpers
                     machineModel.MaxWatt = BitConverter.ToInt16(v, 2);
 
                     //TSoX用最大只要300
-                    if ((int?) machineModel.MaxWatt > 300)
+                    if (machineModel.MaxWatt > 300)
                     {
                         machineModel.MaxWatt = 300;
                     }
@@ -250,7 +250,7 @@ namespace RentaVik.Helpers
                     machineModel.Watt = string.Format("{0},{1},{2},{3}", machineModel.MinWatt + 1,
                         machineModel.MinWatt + 2, machineModel.MinWatt + 3, machineModel.MinWatt + 4);
 
-                    if ((int?) machineModel.MaxWatt <= (int?) machineModel.MinWatt)
+                    if (machineModel.MaxWatt <= machineModel.MinWatt)
                         machineModel.MaxWatt = (short) (machineModel.MinWatt + 1);
                 }
 
@@ -579,7 +579,7 @@ namespace RentaVik.Helpers
 
                 // Treadmill reply: speed min and max at bytes 4 and 5, incline min and max at
                 // bytes 7 and 8, all in whole units, so each steps by one.
-                if ((int?)machineModel.MeterID == 210) //跑步機
+                if (machineModel.MeterID == 210) //跑步機
                 {
                     machineModel.MinSpeed = B1Value[4];
                     machineModel.MaxSpeed = B1Value[5];
@@ -588,7 +588,7 @@ namespace RentaVik.Helpers
                     machineModel.Speed = string.Format("{0},{1},{2},{3}", machineModel.MinSpeed + 1,
                         machineModel.MinSpeed + 2, machineModel.MinSpeed + 3, machineModel.MinSpeed + 4);
 
-                    if ((int?)machineModel.MaxSpeed <= (int?)machineModel.MinSpeed)
+                    if (machineModel.MaxSpeed <= machineModel.MinSpeed)
                         machineModel.MaxSpeed = (short?)(machineModel.MinSpeed + 1);
 
 
@@ -599,7 +599,7 @@ namespace RentaVik.Helpers
                     machineModel.Incline = string.Format("{0},{1},{2},{3}", machineModel.MinIncline + 1,
                         machineModel.MinIncline + 2, machineModel.MinIncline + 3, machineModel.MinIncline + 4);
 
-                    if ((int?)machineModel.MaxIncline <= (int?)machineModel.MinIncline)
+                    if (machineModel.MaxIncline <= machineModel.MinIncline)
                         machineModel.MaxIncline = (byte?)(machineModel.MinIncline + 1);
                 }
                 else
@@ -613,7 +613,7 @@ namespace RentaVik.Helpers
                     machineModel.Load = string.Format("{0},{1},{2},{3}", machineModel.MinLoad + 1,
                         machineModel.MinLoad + 2, machineModel.MinLoad + 3, machineModel.MinLoad + 4);
 
-                    if ((int?)machineModel.MaxLoad <= (int?)machineModel.MinLoad)
+                    if (machineModel.MaxLoad <= machineModel.MinLoad)
                         machineModel.MaxLoad = (byte)(machineModel.MinLoad + 1);
 
 
@@ -624,7 +624,7 @@ namespace RentaVik.Helpers
                     machineModel.Watt = string.Format("{0},{1},{2},{3}", machineModel.MinWatt + 1,
                         machineModel.MinWatt + 2, machineModel.MinWatt + 3, machineModel.MinWatt + 4);
 
-                    if ((int?)machineModel.MaxWatt <= (int?)machineModel.MinWatt)
+                    if (machineModel.MaxWatt <= machineModel.MinWatt)
                         machineModel.MaxWatt = (short)(machineModel.MinWatt + 1);
                 }
 
@@ -667,7 +667,7 @@ namespace RentaVik.Helpers
         {
             await SetLanteVioWrite(service);
 
-            if ((int?)machineModel.MeterID == 210)
+            if (machineModel.MeterID == 210)
             {
                 await charaWrite.WriteAsync(FitnessEx.ConvertToA0(0, (byte)machineModel.MeterID));
                 // Each value is cast to one byte, so height or weight above 255 wraps around.
@@ -728,7 +728,7 @@ namespace RentaVik.Helpers
 
             await SetLanteVioWrite(service);
 
-            if ((int?)machineModel.MeterID == 210)
+            if (machineModel.MeterID == 210)
             {
                 await charaWrite.WriteAsync(FitnessEx.ConvertToA5(FitnessStartCommand.Stop, 0, (byte)machineModel.MeterID));
                 await charaWrite.WriteAsync(FitnessEx.ConvertToAF(0, (byte)machineModel.MeterID));

@@ -165,7 +165,7 @@ namespace RentaVik.ViewModels
                         {
                             // The planned row is matched to its machine by meter ID. An ID not in
                             // MachineList gives null, and the next line then throws.
-                            var selectedMachine = MachineList.FirstOrDefault(x => (int?)x.MeterID == item.MeterID);
+                            var selectedMachine = MachineList.FirstOrDefault(x => x.MeterID == item.MeterID);
                             #region For Non-FP Machine empty Program
                             // Only the low byte of DeviceID marks a treadmill, so 0x100d2 matches
                             // 0xd2. Treadmills get Speed and Incline defaults, and every other
@@ -418,7 +418,7 @@ namespace RentaVik.ViewModels
                         data.Add(new ScheduleItem()
                         {
                             Field = Field,
-                            Machine = MachineList.FirstOrDefault(x => (int?)x.MeterID == Fittvps[i].DeviceType).MachineName,
+                            Machine = MachineList.FirstOrDefault(x => x.MeterID == Fittvps[i].DeviceType).MachineName,
                             TargetSeconds = int.Parse(Fittvps[i].TargetSeconds),
                             Value1T = min,
                             Value2T = max,
