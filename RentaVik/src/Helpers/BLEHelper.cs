@@ -579,7 +579,7 @@ namespace RentaVik.Helpers
 
                 // Treadmill reply: speed min and max at bytes 4 and 5, incline min and max at
                 // bytes 7 and 8, all in whole units, so each steps by one.
-                if (machineModel.MeterID == 210) //跑步機
+                if (machineModel.MeterID == (byte)FitnessTypes.Treadmill) //跑步機
                 {
                     machineModel.MinSpeed = B1Value[4];
                     machineModel.MaxSpeed = B1Value[5];
@@ -667,7 +667,7 @@ namespace RentaVik.Helpers
         {
             await SetLanteVioWrite(service);
 
-            if (machineModel.MeterID == 210)
+            if (machineModel.MeterID == (byte)FitnessTypes.Treadmill)
             {
                 await charaWrite.WriteAsync(FitnessEx.ConvertToA0(0, (byte)machineModel.MeterID));
                 // Each value is cast to one byte, so height or weight above 255 wraps around.
@@ -728,7 +728,7 @@ namespace RentaVik.Helpers
 
             await SetLanteVioWrite(service);
 
-            if (machineModel.MeterID == 210)
+            if (machineModel.MeterID == (byte)FitnessTypes.Treadmill)
             {
                 await charaWrite.WriteAsync(FitnessEx.ConvertToA5(FitnessStartCommand.Stop, 0, (byte)machineModel.MeterID));
                 await charaWrite.WriteAsync(FitnessEx.ConvertToAF(0, (byte)machineModel.MeterID));

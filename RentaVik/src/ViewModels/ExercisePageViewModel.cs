@@ -367,7 +367,7 @@ namespace RentaVik.ViewModels
                     }
                     // A metered treadmill inside a schedule gets the whole program and total
                     // duration with its start command, and resumes from lastSecond.
-                    if (Schedules != null && SelectedMachine.MeterID == 0xD2) await BLEHelper.WriteLanteVioStart(ServiceMachine, SelectedMachine, member, programT, lastSecond, Schedules.Sum(x => x.TargetSeconds));
+                    if (Schedules != null && SelectedMachine.MeterID == (byte)FitnessTypes.Treadmill) await BLEHelper.WriteLanteVioStart(ServiceMachine, SelectedMachine, member, programT, lastSecond, Schedules.Sum(x => x.TargetSeconds));
                     else
                     {
                         if (exerciseType.Equals("Power") || exerciseType.Equals("ExerciseTest")) await BLEHelper.WriteLanteVioStart_WattMode(ServiceMachine, SelectedMachine);
@@ -635,7 +635,7 @@ namespace RentaVik.ViewModels
                 }
                 else
                 {
-                    while (SelectedMachine.MeterID == 0xD2)
+                    while (SelectedMachine.MeterID == (byte)FitnessTypes.Treadmill)
                     {
                         // For the metered treadmill the thread polls once a second. It sends the
                         // start command while the meter waits, and leaves once the meter reports
@@ -949,7 +949,7 @@ namespace RentaVik.ViewModels
                     }
                     else
                     {
-                        if (SelectedMachine.MeterID == 0xD2)
+                        if (SelectedMachine.MeterID == (byte)FitnessTypes.Treadmill)
                         {
                             if (FitnessData.MachineSeconds != null)
                             {

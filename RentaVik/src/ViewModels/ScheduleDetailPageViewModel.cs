@@ -139,7 +139,7 @@ namespace RentaVik.ViewModels
         {
             try
             {
-                if ((Machine.DeviceID & 0xFF) == 0xD2)
+                if ((Machine.DeviceID & 0xFF) == (byte)DeviceID.TM)
                 {
                     speedArray = Machine.Speed.Split(',');
                     inclineArray = Machine.Incline.Split(',');
@@ -166,7 +166,7 @@ namespace RentaVik.ViewModels
             try
             {
                 int index = 0;
-                if ((Machine.DeviceID & 0xFF) == 0xD2)
+                if ((Machine.DeviceID & 0xFF) == (byte)DeviceID.TM)
                 {
                     isTreadmill = true;
                     List<TreadmillProgram> jsonDetailTreadmill = Newtonsoft.Json.JsonConvert.DeserializeObject<List<TreadmillProgram>>(ScheduleItem.Program);
@@ -224,7 +224,7 @@ namespace RentaVik.ViewModels
             try
             {
                 int index = 0;
-                if ((Machine.DeviceID & 0xFF) == 0xD2)
+                if ((Machine.DeviceID & 0xFF) == (byte)DeviceID.TM)
                 {
                     isTreadmill = true;
                     List<ProgramsData> jsonDetailTreadmill = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ProgramsData>>(ScheduleItem.Program);
@@ -331,7 +331,7 @@ namespace RentaVik.ViewModels
             if (jsonCount < 20 || (ScheduleDetailCount > 0 && ScheduleDetailList[ScheduleDetailCount - 1].Value1 == value1 && ScheduleDetailList[ScheduleDetailCount - 1].Value2 == value2))
             {
                 string parameter1, parameter2;
-                if ((Machine.DeviceID & 0xFF) == 0xD2)
+                if ((Machine.DeviceID & 0xFF) == (byte)DeviceID.TM)
                 {
                     parameter1 = "speed";
                     parameter2 = "incline";
@@ -576,7 +576,7 @@ namespace RentaVik.ViewModels
         {
             Available = false;
             string jsonString = ScheduleItem.Program;
-            if ((Machine.DeviceID & 0xFF) == 0xD2)
+            if ((Machine.DeviceID & 0xFF) == (byte)DeviceID.TM)
             {
                 List<TreadmillProgram> treadmillPrograms = new List<TreadmillProgram>();
                 bool value1Stamp = true, value2Stamp = true;
@@ -679,7 +679,7 @@ namespace RentaVik.ViewModels
         {
             Available = false;
             string jsonString = ScheduleItem.Program;
-            if ((Machine.DeviceID & 0xFF) == 0xD2)
+            if ((Machine.DeviceID & 0xFF) == (byte)DeviceID.TM)
             {
                 List<ProgramsData> treadmillPrograms = new List<ProgramsData>();
                 for (int i = 0; i < ScheduleDetailList.Count; i++)
@@ -761,7 +761,7 @@ namespace RentaVik.ViewModels
             {
                 int index = ScheduleDetailList.IndexOf(item);
                 string parameter;
-                if ((Machine.DeviceID & 0xFF) == 0xD2)
+                if ((Machine.DeviceID & 0xFF) == (byte)DeviceID.TM)
                 {
                     parameter = "speed";
                 }
@@ -811,7 +811,7 @@ namespace RentaVik.ViewModels
             {
                 int index = ScheduleDetailList.IndexOf(item);
                 string parameter;
-                if ((Machine.DeviceID & 0xFF) == 0xD2)
+                if ((Machine.DeviceID & 0xFF) == (byte)DeviceID.TM)
                 {
                     parameter = "incline";
                 }

@@ -11,6 +11,7 @@ using RentaVik.Consts;
 using RentaVik.Helpers;
 using RentaVik.Models.Exercise;
 using RentaVik.Models.jalteNex;
+using RentaVik.Models.Machine;
 using RentaVik.Models.Member;
 using RentaVik.Resources;
 using RentaVik.Services;
@@ -233,7 +234,7 @@ namespace RentaVik.Dialogs.ViewModels
 
             // Only the low byte of DeviceID is compared and sent as meter_id. A low byte of 210
             // selects the treadmill payload.
-            if ((deviceID & 0xFF) == 210)
+            if ((deviceID & 0xFF) == (byte)DeviceID.TM)
             {
                 Treadmill_Sampling _sampling = new Treadmill_Sampling();
                 for (int i = 0; i < datas.Count; i++)
