@@ -188,6 +188,9 @@ namespace RentaVik.Tests.Jobs
             var legacy = app.Server.Store.Find("legacy@rentavik.test");
             Assert.True(legacy.Migrated);
             Assert.Equal("B123456789", legacy.IdNumber);
+            // The linked password is kept in secure storage only.
+            Phone.WaitFor(() => SecureStorage.GetAsync("Password").Result == "Vendor1234", what: "the linked password");
+            Assert.False(Preferences.ContainsKey("Password"));
         }
 
         [Fact]
@@ -202,6 +205,8 @@ namespace RentaVik.Tests.Jobs
             var mark = ConsoleLog.Mark();
             Phone.Tap("Link account");
             Phone.WaitFor(() => ConsoleLog.Since(mark).Contains("Wrong account or password"), what: "the failed link");
+            // A failed link keeps no password; the sign-up sends the one the member signed in with.
+            Assert.False(Preferences.ContainsKey("Password"));
             Phone.Tap("No account yet? Sign up");
             Phone.WaitFor(() => Phone.Type("At least 8 characters with letters and a number", "Kao12345"), what: "the add-email dialog");
             Phone.Type("Enter the password again", "Kao12345");

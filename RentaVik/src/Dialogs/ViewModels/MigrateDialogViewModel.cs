@@ -109,7 +109,6 @@ namespace RentaVik.Dialogs.ViewModels
                         if (!Password.Equals(""))
                         {
                             Preferences.Set("Email", Email);
-                            Preferences.Set("Password", Password);
 
                             HttpResponseMessage responseMessage = await _appService.PostMigrateAsync(member);
 
@@ -121,6 +120,7 @@ namespace RentaVik.Dialogs.ViewModels
                                 Preferences.Set("Token", Token.AccessToken);
                                 Preferences.Set("RefreshToken", Token.RefreshToken);
                                 Preferences.Set("RenewToken", Token.Renew);
+                                await SecureStorage.SetAsync("Password", Password);
 
                                 UserDialogs.Instance.Toast(Resources.AppResources.SuccessLinkjalteNex);
                                 RequestClose(new DialogParameters());

@@ -51,8 +51,6 @@ namespace RentaVik.Dialogs.ViewModels
 			// Runs before the commands exist; if a member with an e-mail is stored, the e-mail
 			// field is filled in and locked.
 			CheckEmailExist();
-			// An empty stored password makes every submit fail the completeness check below.
-			ReSignupItem.OldPassword = Preferences.Get("Password", "");
 			
 			ResetCmd = new DelegateCommand(() => ResetAccount());
 			CloseCommand = new DelegateCommand(() => RequestClose(new DialogParameters()));
@@ -62,6 +60,9 @@ namespace RentaVik.Dialogs.ViewModels
 		{
 			try
 			{
+				// An empty stored password makes every submit fail the completeness check below.
+				ReSignupItem.OldPassword = await SecureStorage.GetAsync("Password") ?? "";
+
 				/// Email定義
 				string pattern = "^(?(\")(\".+?(?<!\\\\)\"@)|(([0-9a-z]((\\.(?!\\.))|[-!#\\$%&'\\*\\+/=\\?\\^`\\{\\}\\|~\\w])*)(?<=[0-9a-z])@))(?(\\[)(\\[(\\d{1,3}\\.){3}\\d{1,3}\\])|(([0-9a-z][-\\w]*[0-9a-z]*\\.)+[a-z0-9][\\-a-z0-9]{0,22}[a-z0-9]))$";
 
