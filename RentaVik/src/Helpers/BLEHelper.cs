@@ -37,13 +37,13 @@ namespace RentaVik.Helpers
         private static ICharacteristic charaNotify;
         private static ICharacteristic charaWrite;
         /// <summary>
-        /// 200 marks "no reply yet". GetLanteVioDeviceType waits until the B0 handler overwrites it
-        /// with byte 3 of the reply.
+        /// 200 marks "no reply yet". GetLanteVioDeviceType waits up to 5 s for the B0 handler to
+        /// overwrite it with byte 3 of the reply.
         /// </summary>
         private static byte MeterID;
         /// <summary>
-        /// An empty array marks "no reply yet". GetLanteVioSupportRange waits until the B1 handler
-        /// stores a checked reply here.
+        /// An empty array marks "no reply yet". GetLanteVioSupportRange waits up to 5 s for the B1
+        /// handler to store a checked reply here.
         /// </summary>
         private static byte[] B1Value;
 
@@ -470,7 +470,7 @@ namespace RentaVik.Helpers
 
         /// <summary>
         /// Asks the machine for its meter ID with an A0 command and maps the ID to a type and
-        /// DeviceID. Unknown IDs fall back to IndoorBike.
+        /// DeviceID. Unknown IDs, and no reply within 5 s, fall back to IndoorBike.
         /// </summary>
         public static async Task<MachineModel> GetLanteVioDeviceType(IService service, MachineModel machineModel)
         {
@@ -485,12 +485,14 @@ namespace RentaVik.Helpers
             await charaWrite.WriteAsync(FitnessEx.ConvertToA0(0, 0));
 
             //Delay等待取得數據
-            while (MeterID == 200)
+            var waitEnd = DateTime.Now.AddSeconds(5);
+            while (MeterID == 200 && DateTime.Now < waitEnd)
             {
                 if (Device.RuntimePlatform == Device.iOS)
                 {
                     await charaNotify.StartUpdatesAsync();
                 }
+                await Task.Delay(100);
             }
 
             // Unsubscribes so later notifications cannot overwrite MeterID.
@@ -567,12 +569,14 @@ namespace RentaVik.Helpers
                 await charaWrite.WriteAsync(FitnessEx.ConvertToA1(0, (byte)machineModel.MeterID));
 
                 //Delay等待取得數據
-                while (B1Value.Length == 0)
+                var waitEnd = DateTime.Now.AddSeconds(5);
+                while (B1Value.Length == 0 && DateTime.Now < waitEnd)
                 {
                     if (Device.RuntimePlatform == Device.iOS)
                     {
                         await charaNotify.StartUpdatesAsync();
                     }
+                    await Task.Delay(100);
                 }
 
                 await StopCharaUpdate(charaNotify, LanteVioB1OnValueUpdated);

@@ -109,18 +109,26 @@ namespace RentaVik.Tests.Rules
             using var app = new TestApp();
             var treadmill = new LanteVioMachine("0000000000D1", "Vendor treadmill", FitnessTypes.Treadmill);
             Add(treadmill.Peripheral);
-            MachineModel Read(LanteVioMachine machine) => OnMain(async () =>
+            MachineModel Read(SimulatedPeripheral peripheral) => OnMain(async () =>
             {
-                var service = Service(machine.Peripheral, UUIDs.SHORT_GATT_SERVICE);
+                var service = Service(peripheral, UUIDs.SHORT_GATT_SERVICE);
                 return await BLEHelper.GetLanteVioSupportRange(service, await BLEHelper.GetLanteVioDeviceType(service, new MachineModel()));
             });
 
-            var t = Read(treadmill);
+            var t = Read(treadmill.Peripheral);
             Assert.Equal((1, 18, 0, 12, "2,3,4,5", 1, 1), ((int)t.MinSpeed, (int)t.MaxSpeed, (int)t.MinIncline, (int)t.MaxIncline, t.Speed, t.MIncreSpeed, t.MIncreIncline));
             Assert.Null(t.MaxLoad);
-            var b = Read(Peripherals.VendorMachine);
+            var b = Read(Peripherals.VendorMachine.Peripheral);
             Assert.Equal((1, 24, 0, 0, 300, "2,3,4,5", 1, 1), ((int)b.MinLoad, (int)b.MaxLoad, (int)b.DefaultLoad, (int)b.MinWatt, (int)b.MaxWatt, b.Load, b.MIncreLoad, (int)b.MIncreWatt));
             Assert.Null(b.MaxSpeed);
+
+            // A machine that never answers gives no ranges once the waits run out.
+            var silent = new SimulatedPeripheral(Guid.Parse("00000000-0000-0000-0000-0000000000D2"), "Silent vendor");
+            var service = new SimulatedService(UUIDs.SHORT_GATT_SERVICE);
+            service.Characteristics.Add(new SimulatedCharacteristic(UUIDs.SHORT_GATT_NOTIFY_CHARACTERISTIC) { CanUpdate = true });
+            service.Characteristics.Add(new SimulatedCharacteristic(UUIDs.SHORT_GATT_WRITE_CHARACTERISTIC) { CanWrite = true, OnWrite = frame => true });
+            silent.Services.Add(service);
+            Assert.Null(Read(Add(silent)));
         }
 
         [Fact]
