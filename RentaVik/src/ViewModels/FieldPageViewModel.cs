@@ -130,11 +130,6 @@ namespace RentaVik.ViewModels
             //Event of field Tapped
             ItemTappedCmd = new DelegateCommand<FieldItem>(async field =>
             {
-                 // The choice is saved and the logo changed before the confirmation is shown.
-                 // Cancelling does not undo either, so the new venue stays in effect.
-                 Preferences.Set("FieldID", field.GroupID);
-                CheckField(field.GroupID);
-
                 string Msg = "";
                 // "0" is the personal-use entry. Every other GroupID is treated as a named venue.
                 if (field.GroupID == "0")
@@ -148,7 +143,10 @@ namespace RentaVik.ViewModels
                 var confirm = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(AppResources.ConfirmWindow, Msg, AppResources.Confirm, AppResources.Cancel);
                 if (confirm)
                 {
-                    // Navigation to the main page happens only after the user confirms.
+                    // The choice is saved, the logo changed and the main page shown only after
+                    // the user confirms.
+                    Preferences.Set("FieldID", field.GroupID);
+                    CheckField(field.GroupID);
                     await _navigationService.NavigateAsync("MainPage");
                 }
             });

@@ -58,6 +58,12 @@ namespace RentaVik.Tests.Jobs
             using var app = new TestApp();
             SignInExtensions.TypeSignIn("member@rentavik.test", "Member1234");
             Phone.WaitFor(() => Top == "FieldPage", 20, "the field page");
+            // A venue the person declines is not kept.
+            var mark = ConsoleLog.Mark();
+            Phone.Answers.Enqueue("Cancel");
+            Phone.Tap("示範場域二");
+            Phone.WaitFor(() => ConsoleLog.Since(mark).Contains("-> Cancel"), what: "the declined venue");
+            Assert.Equal("", Preferences.Get("FieldID", ""));
             Phone.Tap("示範場域一");
             Phone.WaitFor(() => Top == "MainPage" && Phone.Render().Contains("示範場域一"), 20, "home with the field's title");
             Assert.Equal("000601", Preferences.Get("FieldID", ""));
