@@ -68,7 +68,9 @@ namespace Prism.Navigation
         private async Task NavigateInternalAsync(string uri, INavigationParameters parameters)
         {
             var app = Application.Current ?? throw new InvalidOperationException("There is no Application.Current.");
-            bool absolute = uri.StartsWith("/") || app.MainPage == null;
+            // A page still being built for the first navigation navigates from itself: Xamarin.Forms keeps its
+            // modal pushes until the page is shown.
+            bool absolute = uri.StartsWith("/") || (app.MainPage == null && _page == null);
             var segments = uri.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
             if (segments.Length == 0)
             {
@@ -161,7 +163,7 @@ namespace Prism.Navigation
                 await navigation.PushAsync(page, false);
                 return;
             }
-            await app.MainPage.Navigation.PushModalAsync(page, false);
+            await (app.MainPage ?? context).Navigation.PushModalAsync(page, false);
         }
 
         private async Task GoBackInternalAsync(INavigationParameters parameters)
