@@ -239,11 +239,6 @@ namespace RentaVik.ViewModels
             _appService = appService;
             try
             {
-                // CheckLogin is async void, so the constructor goes on before the login state,
-                // lists and refresh have finished; the rest of the constructor must not depend on
-                // them.
-                CheckLogin();
-
                 var blEpermission = CrossBluetoothLE.Current.IsOn;
                 VersionCode = VersionTracking.CurrentVersion;
                 var snapVersion = Preferences.Get(SettingKey.VersionCode.ToString(), "");
@@ -254,6 +249,11 @@ namespace RentaVik.ViewModels
                     Preferences.Set(SettingKey.VersionCode.ToString(), VersionCode);
                     Preferences.Remove(SettingKey.FieldID.ToString());
                 }
+
+                // CheckLogin is async void, so the constructor goes on before the login state,
+                // lists and refresh have finished; the rest of the constructor must not depend on
+                // them. It runs after the version check, so CheckField sees a dropped field.
+                CheckLogin();
             }
             catch (Exception ex)
             {

@@ -123,6 +123,11 @@ namespace RentaVik.Tests.Jobs
             Phone.Tap("icon F0C9");
             Phone.WaitForText("Member Tsai");
             Assert.Contains("Exercise log", Phone.Screen);
+
+            // The first start after an update asks for the venue again.
+            Preferences.Set("VersionCode", "0.9");
+            app.Launch();
+            Phone.WaitFor(() => Top == "FieldPage", 20, "the field page");
         }
 
         [Fact]
