@@ -792,19 +792,18 @@ namespace RentaVik.Helpers
         /// <summary>
         /// Packs the program segments that remain after second "current" into the vendor tables.
         /// A6/A7 hold speed, A8 holds incline, and A9/AA hold segment durations, with each table
-        /// limited by its 24-byte frame. Reverse works in place, so the caller's list order changes
-        /// and the matched segment's Seconds is overwritten with current.
+        /// limited by its 24-byte frame. The caller's list keeps its order, but the matched
+        /// segment's Seconds is overwritten with current.
         /// </summary>
         public static async Task WriteLanteVioA4A6A7A8A9AA(List<TreadmillProgram> programs, MachineModel machineModel, int current, int target)
         {
             #region 計算要寫入跑步機的Data值
 
             var list = new List<TreadmillProgram>();
-            programs.Reverse();
             // Walks from the last segment backward and stops at the one already running at
             // "current". That one is clamped to start at current, so its duration becomes only the
             // time that is left.
-            foreach (var item in programs)
+            foreach (var item in Enumerable.Reverse(programs))
             {
                 if (item.Seconds <= current)
                 {

@@ -165,6 +165,16 @@ namespace RentaVik.Tests.Rules
             Assert.Equal(new byte[] { 0, 30, 1, 0, 1, 0 }.Concat(Enumerable.Repeat(new byte[] { 0, 30 }, 7).SelectMany(x => x)), Table(0xA9));
             Assert.Equal(new byte[] { 1, 2, 3 }.Concat(Enumerable.Repeat((byte)3, 17)), Table(0xA8));
             Assert.Equal(Enumerable.Repeat(new byte[] { 1, 20 }, 10).SelectMany(x => x), Table(0xA7));
+
+            // A reconnect at 90 s sends the same program again, from there.
+            frames.Clear();
+            OnMain(async () =>
+            {
+                await BLEHelper.WriteLanteVioStart(Service(peripheral, UUIDs.SHORT_GATT_SERVICE), new MachineModel { MeterID = 210 }, member, programs, 90, 180);
+                return 0;
+            });
+            Assert.Equal(new byte[] { 0, 80, 1, 20 }.Concat(Enumerable.Repeat(new byte[] { 1, 20 }, 8).SelectMany(x => x)), Table(0xA6));
+            Assert.Equal(new byte[] { 0, 30, 1, 0 }.Concat(Enumerable.Repeat(new byte[] { 0, 30 }, 8).SelectMany(x => x)), Table(0xA9));
         }
     }
 }
