@@ -58,6 +58,12 @@ namespace RentaVik.Tests.Jobs
             using var app = new TestApp();
             SignInExtensions.TypeSignIn("member@rentavik.test", "Member1234");
             Phone.WaitFor(() => Top == "FieldPage", 20, "the field page");
+            // A venue the person declines is not kept.
+            var mark = ConsoleLog.Mark();
+            Phone.Answers.Enqueue("Cancel");
+            Phone.Tap("示範場域二");
+            Phone.WaitFor(() => ConsoleLog.Since(mark).Contains("-> Cancel"), what: "the declined venue");
+            Assert.Equal("", Preferences.Get("FieldID", ""));
             Phone.Tap("示範場域一");
             Phone.WaitFor(() => Top == "MainPage" && Phone.Render().Contains("示範場域一"), 20, "home with the field's title");
             Assert.Equal("000601", Preferences.Get("FieldID", ""));
@@ -117,6 +123,11 @@ namespace RentaVik.Tests.Jobs
             Phone.Tap("icon F0C9");
             Phone.WaitForText("Member Tsai");
             Assert.Contains("Exercise log", Phone.Screen);
+
+            // The first start after an update asks for the venue again.
+            Preferences.Set("VersionCode", "0.9");
+            app.Launch();
+            Phone.WaitFor(() => Top == "FieldPage", 20, "the field page");
         }
 
         [Fact]
@@ -188,6 +199,9 @@ namespace RentaVik.Tests.Jobs
             var legacy = app.Server.Store.Find("legacy@rentavik.test");
             Assert.True(legacy.Migrated);
             Assert.Equal("B123456789", legacy.IdNumber);
+            // The linked password is kept in secure storage only.
+            Phone.WaitFor(() => SecureStorage.GetAsync("Password").Result == "Vendor1234", what: "the linked password");
+            Assert.False(Preferences.ContainsKey("Password"));
         }
 
         [Fact]
@@ -202,6 +216,8 @@ namespace RentaVik.Tests.Jobs
             var mark = ConsoleLog.Mark();
             Phone.Tap("Link account");
             Phone.WaitFor(() => ConsoleLog.Since(mark).Contains("Wrong account or password"), what: "the failed link");
+            // A failed link keeps no password; the sign-up sends the one the member signed in with.
+            Assert.False(Preferences.ContainsKey("Password"));
             Phone.Tap("No account yet? Sign up");
             Phone.WaitFor(() => Phone.Type("At least 8 characters with letters and a number", "Kao12345"), what: "the add-email dialog");
             Phone.Type("Enter the password again", "Kao12345");
