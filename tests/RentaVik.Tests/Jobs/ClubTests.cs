@@ -60,7 +60,7 @@ namespace RentaVik.Tests.Jobs
             Assert.DoesNotContain("No data", screen);
             var shown = Phone.Log.Length;
             Phone.Tap("Member Tsai");
-            Phone.WaitFor(() => Phone.Log.ToString(shown, Phone.Log.Length - shown).Contains("[ActionSheet] Approval history"), what: "the approval history");
+            Phone.WaitFor(() => { lock (Phone.Log) return Phone.Log.ToString(shown, Phone.Log.Length - shown).Contains("[ActionSheet] Approval history"); }, what: "the approval history");
             Phone.Back();
             Phone.WaitFor(() => Phone.TopPage is LessonsPage, what: "the lesson list again");
         }

@@ -30,7 +30,7 @@ namespace RentaVik.Tests.Jobs
 
         static Action Workout(int day, int seconds = 60) => () => Workouts.Upload(Workouts.Rows(Start.AddDays(day), seconds, s => 100 + day));
 
-        static string Printed(int from) => Phone.Log.ToString().Substring(from);
+        static string Printed(int from) { lock (Phone.Log) return Phone.Log.ToString().Substring(from); }
 
         [Fact]
         public void BrowseLogsShowsTheUploadedWorkoutsAndScrollingLoadsTheNextPage()
@@ -137,7 +137,7 @@ namespace RentaVik.Tests.Jobs
             OpenLogs(app, Workout(0), Workout(1));
             Phone.Answers.Enqueue("Cancel");
             Assert.True(Phone.Tap("icon F00D"));
-            Phone.WaitFor(() => Phone.Log.ToString().Contains("Delete this exercise log? [Confirm/Cancel] -> Cancel"));
+            Phone.WaitFor(() => { lock (Phone.Log) return Phone.Log.ToString().Contains("Delete this exercise log? [Confirm/Cancel] -> Cancel"); });
             Assert.Equal(2, Cards());
 
             Assert.True(Phone.Tap("icon F00D"));

@@ -46,7 +46,7 @@ namespace RentaVik.Tests.Jobs
             Assert.True(Phone.Tap("Delete machine"));
             Phone.WaitFor(() => !Phone.Render().Contains("RV Treadmill"), what: "the card to go");
 
-            Assert.Contains("[Alert] Confirm: Delete this machine?", Phone.Log.ToString());
+            lock (Phone.Log) Assert.Contains("[Alert] Confirm: Delete this machine?", Phone.Log.ToString());
             Assert.Contains("T-SoX Bike", Phone.Screen);
             Assert.Equal(new[] { "T-SoX Bike" }, App.Database.GetMachineModelsAsync().Select(m => m.MachineName));
             Assert.Equal(new[] { "T-SoX Bike" }, App.Database.GetScheduleItemsAsync("m1").Select(s => s.Machine));
@@ -77,7 +77,7 @@ namespace RentaVik.Tests.Jobs
 
             Assert.True(Phone.Tap("Firmware version"));
             Phone.WaitFor(() => !Phone.Render().Contains("Wheel circumference"), what: "the dialog to close");
-            Assert.Contains("[Platform] launch app com.valvinor.tsoxdfu", Phone.Log.ToString());
+            lock (Phone.Log) Assert.Contains("[Platform] launch app com.valvinor.tsoxdfu", Phone.Log.ToString());
             Assert.Empty(Plugin.BLE.CrossBluetoothLE.Current.Adapter.ConnectedDevices);
 
             // A vendor-protocol machine has no FTMS feature to read: its details stay open.
