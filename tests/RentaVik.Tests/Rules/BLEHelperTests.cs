@@ -152,11 +152,12 @@ namespace RentaVik.Tests.Rules
                 new TreadmillProgram { Seconds = 120, Speed = 12, Incline = 3 },
             };
             var member = new Member { Gender = 1, Height = 175, Weight = 70, Birth = DateTime.Today.AddYears(-30) };
-            OnMain(async () =>
+            void Start(int current) => OnMain(async () =>
             {
-                await BLEHelper.WriteLanteVioStart(Service(peripheral, UUIDs.SHORT_GATT_SERVICE), new MachineModel { MeterID = 210 }, member, programs, 30, 180);
+                await BLEHelper.WriteLanteVioStart(Service(peripheral, UUIDs.SHORT_GATT_SERVICE), new MachineModel { MeterID = 210 }, member, programs, current, 180);
                 return 0;
             });
+            Start(30);
 
             byte[] Table(byte code) => frames.Single(f => f[1] == code).Skip(4).Take(20).ToArray();
             Assert.Equal(new byte[] { 0xA0, 0xA3, 0xA4, 0xA6, 0xA7, 0xA8, 0xA9, 0xAA, 0xAF }, frames.Select(f => f[1]));
@@ -168,11 +169,7 @@ namespace RentaVik.Tests.Rules
 
             // A reconnect at 90 s sends the same program again, from there.
             frames.Clear();
-            OnMain(async () =>
-            {
-                await BLEHelper.WriteLanteVioStart(Service(peripheral, UUIDs.SHORT_GATT_SERVICE), new MachineModel { MeterID = 210 }, member, programs, 90, 180);
-                return 0;
-            });
+            Start(90);
             Assert.Equal(new byte[] { 0, 80, 1, 20 }.Concat(Enumerable.Repeat(new byte[] { 1, 20 }, 8).SelectMany(x => x)), Table(0xA6));
             Assert.Equal(new byte[] { 0, 30, 1, 0 }.Concat(Enumerable.Repeat(new byte[] { 0, 30 }, 8).SelectMany(x => x)), Table(0xA9));
         }
